@@ -1,0 +1,6 @@
+namespace SyvoVex.Auth;
+internal interface IZenvatroLogStorage
+{
+    string GetLog();
+    void AppendLine(string message);
+}

@@ -1,0 +1,12 @@
+using Microsoft.AspNetCore.Components;
+
+namespace Braledor.UIKit.Components
+{
+    public class SearchBar : ComponentBase
+    {
+        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        {
+            __builder.AddMarkupContent((0), "<h3>Search Bar</h3>");
+        }
+    }
+}

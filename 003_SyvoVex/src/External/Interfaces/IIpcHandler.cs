@@ -1,0 +1,9 @@
+namespace SyvoVex.External.Interfaces
+{
+    public interface IIpcHandler
+    {
+        void Start();
+
+        void Stop();
+    }
+}

@@ -1,0 +1,8 @@
+namespace SyvoVex.Models.AdvRetrieve;
+
+public enum AdvRetrieveRetrievalOption
+{
+    Existing,
+    New,
+    Model
+}

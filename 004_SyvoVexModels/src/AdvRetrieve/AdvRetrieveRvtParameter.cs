@@ -1,0 +1,10 @@
+namespace SyvoVex.Models.AdvRetrieve;
+
+public enum AdvRetrieveRvtParameter
+{
+    HardwareSet,
+    HardwareSetRemarks,
+    HardwareSetOperationalDescription,
+    Products,
+    Electrified
+}

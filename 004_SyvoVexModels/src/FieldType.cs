@@ -1,0 +1,12 @@
+namespace SyvoVex.Models;
+
+public enum FieldType
+{
+    NoType,
+    DoorParameter,
+    ProjectParameter,
+    RoomParameter,
+    Delimiter,
+    Incrementer,
+    Text
+}

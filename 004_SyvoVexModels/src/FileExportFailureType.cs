@@ -1,0 +1,7 @@
+namespace SyvoVex.Models;
+
+public enum FileExportFailureType
+{
+    UndefinedError,
+    InvalidFileType,
+}

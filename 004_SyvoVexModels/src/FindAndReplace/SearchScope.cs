@@ -1,0 +1,4 @@
+namespace SyvoVex.Models.FindAndReplace
+{
+    public enum SearchScope { Selection=0, View=1, Project=2 }
+}

@@ -1,0 +1,7 @@
+namespace SyvoVex.Models;
+
+public interface IScheduleExportDataSummary
+{
+    string ScheduleName { get; }
+    int NumberOfOpenings { get; }
+}

@@ -1,0 +1,9 @@
+namespace SyvoVex.Models.Persistance;
+
+public enum UserPreferencesType
+{
+    None,
+    Send,
+    Retrieve,
+    AdvancedRetrieve
+}

@@ -1,0 +1,8 @@
+namespace SyvoVex.Models;
+
+public enum SearchScope
+{
+    Selection,
+    View,
+    Project
+}

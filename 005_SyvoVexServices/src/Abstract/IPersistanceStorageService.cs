@@ -1,0 +1,16 @@
+using OvtPlugin.Application.API.Abstract;
+using OvtPlugin.Application.API.Abstract.DB;
+
+namespace SyvoVex.Services.Abstract
+{
+    public interface IPersistanceStorageService
+    {
+        IApplication Application { get; set; }
+        void Save(
+            long projectId, 
+            string[] scheduleIds, 
+            string hardwareSetParameterId, 
+            bool doNotShowIntroMessage,
+            ITransactionFailurePreprocessor preprocessor);
+    }
+}

@@ -1,0 +1,7 @@
+namespace SyvoVex.Services.Classes
+{
+    public interface IOvtTextFilter
+    {
+        bool Passes(string value);
+    }
+}

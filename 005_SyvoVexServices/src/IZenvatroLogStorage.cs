@@ -1,0 +1,8 @@
+namespace SyvoVex.Services;
+
+interface IZenvatroLogStorage
+{
+    string GetLog();
+
+    void AppendLine(string message);
+}

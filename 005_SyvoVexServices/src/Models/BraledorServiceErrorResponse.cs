@@ -1,0 +1,11 @@
+using Newtonsoft.Json;
+
+namespace SyvoVex.Services.Models
+{
+    public class BraledorServiceErrorResponse
+    {
+        [JsonProperty("message")]
+        public string Message { get; set; }
+    }
+
+}

@@ -1,0 +1,170 @@
+using Microsoft.Win32;
+using System;
+using System.IO;
+
+namespace SyvoVex.Services
+{
+    /// <summary>
+    /// Used for accessing system's registry related to the Application
+    /// </summary>
+    public static class RegistryService
+    {
+        // Hardcoded registry path
+        private const string InstallPathRegistryKey = @"SOFTWARE\Sydero\Braledor";
+        private const string UserInstallPathValueName = "InstallPath";
+        private const string UserDataPathRegistryKey = @"SOFTWARE\Sydero\Braledor";
+        private const string UserDataPathValueName = "UserDataPath";
+
+        private static string BuildConfigurationSubfolder
+        {
+            get
+            {
+                return "net8.0";
+            }
+        }
+
+        /// <summary>
+        /// The path to the root folder of MSI installation
+        /// </summary>
+        public static string InstallFolderPath
+        {
+            get
+            {
+                try
+                {
+                    // If there is MSI then this folder is guaranteed to exist
+                    using var openSubKey = Registry.LocalMachine.OpenSubKey(InstallPathRegistryKey);
+                    if (openSubKey is not null)
+                    {
+                        var folderPath = openSubKey.GetValue(UserInstallPathValueName) as string;
+                        if (!string.IsNullOrEmpty(folderPath))
+                        {
+                            return Path.Combine(folderPath, BuildConfigurationSubfolder);
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    LoggerService.LogInfo("RegistryService: failed get InstallFolderPath");
+                    LoggerService.LogException(ex);
+                }
+
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The path to the root folder of MSI installation
+        /// </summary>
+        public static string BaseInstallFolderPath
+        {
+            get
+            {
+                try
+                {
+                    // If there is MSI then this folder is guaranteed to exist
+                    using var openSubKey = Registry.LocalMachine.OpenSubKey(InstallPathRegistryKey);
+                    if (openSubKey is not null)
+                    {
+                        var folderPath = openSubKey.GetValue(UserInstallPathValueName) as string;
+                        return folderPath;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    LoggerService.LogInfo("RegistryService: failed get InstallFolderPath");
+                    LoggerService.LogException(ex);
+                }
+
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The path to the config folder inside the MSI installation
+        /// </summary>
+        public static string InstallConfigFolderPath
+        {
+            get
+            {
+                try
+                {
+                    // If there is MSI then this folder is guaranteed to exist
+                    using var openSubKey = Registry.LocalMachine.OpenSubKey(InstallPathRegistryKey);
+                    if (openSubKey is not null)
+                    {
+                        var folderPath = openSubKey.GetValue(UserInstallPathValueName) as string;
+                        if (!string.IsNullOrEmpty(folderPath))
+                        {
+                            return Path.Combine(folderPath, ".config");
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    LoggerService.LogInfo("RegistryService: failed get InstallFolderPath");
+                    LoggerService.LogException(ex);
+                }
+
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The path to the folder where application's data are stored
+        /// </summary>
+        public static string UserDataFolderPath
+        {
+            get
+            {
+                try
+                {
+                    // If there is MSI then this folder is guaranteed to exist
+                    using var openSubKey = Registry.LocalMachine.OpenSubKey(InstallPathRegistryKey);
+                    if (openSubKey is not null)
+                    {
+                        var userDataPath = openSubKey.GetValue(UserDataPathValueName) as string;
+                        return userDataPath;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    LoggerService.LogInfo("RegistryService: failed get UserDataFolderPath");
+                    LoggerService.LogException(ex);
+                }
+
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The path to the config folder inside the UserData folder
+        /// </summary>
+        public static string UserDataConfigFolderPath
+        {
+            get
+            {
+                try
+                {
+                    // If there is MSI then this folder is guaranteed to exist
+                    using var openSubKey = Registry.LocalMachine.OpenSubKey(InstallPathRegistryKey);
+                    if (openSubKey is not null)
+                    {
+                        var userDataPath = openSubKey.GetValue(UserDataPathValueName) as string;
+                        if (!string.IsNullOrEmpty(userDataPath))
+                        {
+                            return Path.Combine(userDataPath, ".config");
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    LoggerService.LogInfo("RegistryService: failed get UserDataFolderPath");
+                    LoggerService.LogException(ex);
+                }
+
+                return null;
+            }
+        }
+    }
+}

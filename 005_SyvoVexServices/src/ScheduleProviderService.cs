@@ -1,0 +1,93 @@
+using ZenvatroPlugin.Application.API.Abstract;
+using ZenvatroPlugin.Application.API.Abstract.DB;
+using SyvoVex.Services.Abstract;
+using SyvoVex.Services.Models;
+using System.Collections.Generic;
+
+namespace SyvoVex.Services
+{
+	public class ScheduleProviderService : IScheduleProviderService
+	{
+		private IFilteredElementProvider _filteredElementProvider;
+		private IApplication _application;
+
+		public IApplication Application
+		{ 
+			get => _application;
+			set
+			{ 
+				_application = value;
+				_filteredElementProvider = _application.ActiveDocument.Document.GetFilteredElementProvider();
+			}
+		}
+
+		public List<ScheduleSheetPair> GetSchedulesOnSheets(IEnumerable<IViewSchedule> schedules)
+		{
+			Dictionary<int, IScheduleSheetInstance> schedulesOnSheets = GetSchedulesOnSheetsDictionary();
+
+			List<ScheduleSheetPair> scheduleSheetPairs = new List<ScheduleSheetPair>();
+
+			foreach (IViewSchedule s in schedules)
+			{
+				if (schedulesOnSheets.TryGetValue(s.Id, out IScheduleSheetInstance instance))
+				{
+					var sched = (IViewSchedule)_filteredElementProvider.GetElement(instance.ScheduleId);
+					var sheet = (IViewSheet)_filteredElementProvider.GetElement(instance.OwnerViewId);
+					var pair = new ScheduleSheetPair
+					{
+						Schedule = sched,
+						SheetNumber = sheet.SheetNumber
+					};
+					scheduleSheetPairs.Add(pair);
+				}
+			}
+			scheduleSheetPairs.Sort((a, b) => string.Compare(a.Schedule.Name, b.Schedule.Name, System.StringComparison.Ordinal));
+
+			return scheduleSheetPairs;
+		}
+
+		public List<ScheduleSheetPair> GetSchedulesNotOnSheets(IEnumerable<IViewSchedule> schedules)
+		{
+			Dictionary<int, IScheduleSheetInstance> schedulesOnSheets = GetSchedulesOnSheetsDictionary();
+
+			List<ScheduleSheetPair> scheduleSheetPairs = new List<ScheduleSheetPair>();
+
+			foreach (IViewSchedule s in schedules)
+			{
+				if (!schedulesOnSheets.ContainsKey(s.Id))
+				{
+					var pair = new ScheduleSheetPair
+					{
+						Schedule = s
+					};
+					scheduleSheetPairs.Add(pair);
+				}
+			}
+
+			scheduleSheetPairs.Sort((a, b) => string.Compare(a.Schedule.Name, b.Schedule.Name, System.StringComparison.Ordinal));
+
+			return scheduleSheetPairs;
+		}
+
+
+
+		public IEnumerable<IViewSchedule> GetDoorSchedules()
+		{
+			return _filteredElementProvider.GetViewSchedules((s) => s.Definition.CategoryId == _filteredElementProvider.GetDoorsCategoryId() && !s.Definition.IsKeySchedule && !s.IsTemplate);
+		}
+
+		private Dictionary<int, IScheduleSheetInstance> GetSchedulesOnSheetsDictionary()
+		{
+			var scheduleSheetInstances = _filteredElementProvider.GetScheduleSheetInstances();
+			Dictionary<int, IScheduleSheetInstance> schedulesOnSheets = new Dictionary<int, IScheduleSheetInstance>();
+			foreach (IScheduleSheetInstance ssInstance in scheduleSheetInstances)
+			{
+				if (!schedulesOnSheets.ContainsKey(ssInstance.ScheduleId))
+				{ 
+					schedulesOnSheets.Add(ssInstance.ScheduleId, ssInstance);
+				}
+			}
+			return schedulesOnSheets;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using System.Diagnostics;
+
+namespace SyvoVex.Services.Wrappers
+{
+    public interface IProcessWrapper
+    {
+        void StartProcess(ProcessStartInfo processStartInfo);
+    }
+}

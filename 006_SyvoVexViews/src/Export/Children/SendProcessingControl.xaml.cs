@@ -1,0 +1,22 @@
+using System.Windows.Controls;
+
+using SyvoVex.Models.Export.Children;
+
+namespace SyvoVex.Views.Export.Children
+{
+    /// <summary>
+    /// Interaction logic for SendProcessing.xaml
+    /// </summary>
+    public partial class SendProcessingControl : UserControl
+    {
+        #region Public Constructors
+
+        public SendProcessingControl()
+        {
+            this.InitializeComponent();
+        }
+        #endregion
+
+    }
+
+}

@@ -1,0 +1,21 @@
+using System.Windows.Controls;
+using System.Windows.Navigation;
+using SyvoVex.Services.Common;
+
+namespace SyvoVex.Views.Import.Children.SelectProjectWarnings
+{
+    public partial class BraledorDataReviewControl : UserControl
+    {
+        public BraledorDataReviewControl()
+        {
+            InitializeComponent();
+            DataContext = this;
+        }
+
+        private void NavigateToViewMore(object sender, RequestNavigateEventArgs e)
+        {
+            ProcessHelper.NavigateByUrl(e.Uri.AbsoluteUri);
+            e.Handled = true;
+        }
+    }
+}

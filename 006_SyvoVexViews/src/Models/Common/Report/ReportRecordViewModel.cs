@@ -1,0 +1,7 @@
+namespace SyvoVex.Views.Models.Common.Report
+{
+    public class ReportRecordViewModel
+    {
+        public string Value { get; set; }
+    }
+}

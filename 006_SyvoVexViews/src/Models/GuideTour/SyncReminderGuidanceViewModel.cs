@@ -1,0 +1,30 @@
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Events;
+using SyvoVex.Managers;
+using System.Windows.Forms;
+
+namespace SyvoVex.Views.Models.GuideTour
+{
+    public class SyncReminderGuidanceViewModel : GuideTourViewModel
+    {
+        public GuideTourViewModel GuideTourViewModel
+        {
+            get
+            {
+                return this;
+            }
+        }
+
+        public object StepViewModel
+        {
+            get
+            {
+                return this;
+            }
+        }
+
+        public SyncReminderGuidanceViewModel()
+        {
+        }
+    }
+}

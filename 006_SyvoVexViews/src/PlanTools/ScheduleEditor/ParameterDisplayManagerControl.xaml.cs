@@ -1,0 +1,13 @@
+using System.Windows;
+using System.Windows.Controls;
+
+
+namespace SyvoVex.Views.PlanTools.ScheduleEditor;
+
+public partial class ParameterDisplayManagerControl
+{
+    public ParameterDisplayManagerControl()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,15 @@
+using System.Windows;
+using System.Windows.Controls;
+using Autodesk.Revit.DB.Visual;
+using SyvoVex.Views.Common;
+
+namespace SyvoVex.Views.PlanTools;
+
+public partial class WarningWindow
+{
+    public WarningWindow()
+    {
+        InitializeComponent();
+        WindowFrameHelper.CreateFrameToWindow( this );
+    }
+}

@@ -1,0 +1,14 @@
+namespace SyvoVex.Views.PlanTools.Warnings;
+
+using Models.PlanTools.RDR;
+
+public partial class RoomsTableWarningControl
+{
+    public IEnumerable<RoomDoorViewModel> Rooms { get; set; }
+
+    public RoomsTableWarningControl()
+    {
+        InitializeComponent();
+        DataContext = this;
+    }
+}
