@@ -1,7 +1,7 @@
 using IdentityModel.Client;
 using Microsoft.IdentityModel.Tokens;
 using Newtonsoft.Json;
-using OvtPlugin.CommonComponents.AppControl;
+using ZenvatroPlugin.CommonComponents.AppControl;
 using SyvoVex.Auth.Auth0External;
 using System;
 using System.Collections.Generic;

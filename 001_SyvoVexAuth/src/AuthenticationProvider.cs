@@ -1,7 +1,7 @@
 using IdentityModel.Client;
 using Newtonsoft.Json;
-using OvtPlugin.Application.API.Abstract.Auth;
-using OvtPlugin.Application.API.Abstract.Services;
+using ZenvatroPlugin.Application.API.Abstract.Auth;
+using ZenvatroPlugin.Application.API.Abstract.Services;
 using SyvoVex.Auth.Auth0External;
 using SyvoVex.Auth.TokenService;
 using System;

@@ -1,4 +1,4 @@
-using OvtPlugin.CommonComponents;
+using ZenvatroPlugin.CommonComponents;
 using System;
 using System.IO;
 

@@ -1,8 +1,8 @@
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.UI;
 using Microsoft.Extensions.DependencyInjection;
-using OvtPlugin;
-using OvtPlugin.Application.API.Abstract.Services;
+using ZenvatroPlugin;
+using ZenvatroPlugin.Application.API.Abstract.Services;
 using SyvoVex.Services;
 using SyvoVex.Services.Abstract;
 using SyvoVex.Services.Cache;

@@ -1,5 +1,5 @@
 using System;
-using OvtPlugin.Application.API.Abstract.Services;
+using ZenvatroPlugin.Application.API.Abstract.Services;
 
 namespace SyvoVex.Menu;
 

@@ -1,5 +1,5 @@
-using OvtPlugin.Application.API.Abstract;
-using OvtPlugin.Application.API.Abstract.DB;
+using ZenvatroPlugin.Application.API.Abstract;
+using ZenvatroPlugin.Application.API.Abstract.DB;
 
 namespace SyvoVex.Services.Abstract
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using OvtPlugin.Application.API.Abstract;
-using OvtPlugin.Application.API.Abstract.DB;
+using ZenvatroPlugin.Application.API.Abstract;
+using ZenvatroPlugin.Application.API.Abstract.DB;
 using SyvoVex.Services.Models;
 
 namespace SyvoVex.Services.Abstract

@@ -1,4 +1,4 @@
-using OvtPlugin.Application.API.Abstract.Services;
+using ZenvatroPlugin.Application.API.Abstract.Services;
 using SyvoVex.Models;
 using SyvoVex.Services;
 using SyvoVex.Services.Abstract;

@@ -6,7 +6,7 @@ using System.Windows.Input;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Newtonsoft.Json;
-using OvtPlugin.Application.API.Abstract.Services;
+using ZenvatroPlugin.Application.API.Abstract.Services;
 using SyvoVex.Models;
 using SyvoVex.Models.AdvRetrieve;
 using SyvoVex.Models.StaticSchedule;

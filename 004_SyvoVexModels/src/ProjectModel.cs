@@ -3,7 +3,7 @@ using System.Windows.Input;
 
 namespace SyvoVex.Models
 {
-    public class ProjectViewModel
+    public class ProjectModel
     {
         public long Id { get; set; }
         public long LastSpecId { get; set; }

@@ -1,0 +1,5 @@
+namespace ZenvatroPlugin.Application.API.Abstract.DB;
+
+public interface ITransactionGroup
+{
+}
