@@ -4,5 +4,7 @@ public enum FileContentKind
 {
     None,
     Sheets,
-    Schedules
+    Schedules,
+    Sheet,
+    BimData
 }

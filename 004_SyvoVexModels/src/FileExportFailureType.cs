@@ -4,4 +4,5 @@ public enum FileExportFailureType
 {
     UndefinedError,
     InvalidFileType,
+    Blocked,
 }

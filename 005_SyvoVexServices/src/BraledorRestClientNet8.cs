@@ -24,9 +24,9 @@ public sealed class BraledorRestClientNet8 : IBraledorRestClient, IDisposable
         set => _restClient.Options.MaxTimeout = value;
     }
 
-    public void AddParameter(RestRequest request, string name, object value, ParameterType type, string? contentType = null)
+    public void AddParameter(RestRequest request, string name, object value, RestSharp.ParameterType type, string? contentType = null)
     {
-        if (type == ParameterType.RequestBody && contentType != null)
+        if (type == RestSharp.ParameterType.RequestBody && contentType != null)
         {
             request.AddHeader("Content-Type", contentType);
             request.AddBody(value, contentType);

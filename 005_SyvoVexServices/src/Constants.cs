@@ -21,6 +21,8 @@ namespace SyvoVex.Services
         public static readonly string? BraledorParametersConfig = AppConfigsDirectory is not null ? Path.Combine(AppConfigsDirectory, "BraledorParameters.txt") : null;
         public static readonly string? RDRRoomNamesConfig = AppConfigsDirectory is not null ? Path.Combine(AppConfigsDirectory, "RDRRoomNames.txt") : null;
 
+        public static readonly string? OutputDirectory = RegistryService.UserDataFolderPath;
+
         public static readonly string? UserConfigsDirectory = RegistryService.UserDataConfigFolderPath;
         public static readonly string? CaptureSurveyConfig = UserConfigsDirectory is not null ? Path.Combine(UserConfigsDirectory, "CaptureSurvey.json") : null;
         public static readonly string? ReminderConfig = UserConfigsDirectory is not null ? Path.Combine(UserConfigsDirectory, "reminder.config") : null;

@@ -5,7 +5,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using Autodesk.Revit.DB;
-using ZenvatroPlugin.Repacked;
 using SyvoVex.Services.Common;
 using SyvoVex.Services.Parameters;
 using SyvoVex.Services.Send;

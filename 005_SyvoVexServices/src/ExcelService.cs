@@ -1,9 +1,7 @@
+using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
-using ZenvatroPlugin.Logic;
 using SyvoVex.Models;
-using SyvoVex.Models.Extensions;
-using SyvoVex.Resources.I18n;
 using SyvoVex.Services.Send;
 using System;
 using System.Collections.Generic;
@@ -55,6 +53,7 @@ namespace SyvoVex.Services
                                 csvRow.Add(str);
                             }
                             else if (cell.CellValue is not null) csvRow.Add(cell.CellValue.Text);
+                            else if (cell.InlineString is not null) csvRow.Add(cell.InlineString.InnerText);
                         }
                         rows.Add(csvRow);
                     }

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Autodesk.Revit.DB;
-using ZenvatroPluginCommonHelpers.ExportUtils;
 using SyvoVex.Services.Parameters;
 
 namespace SyvoVex.Services

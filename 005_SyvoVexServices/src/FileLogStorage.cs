@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using ZenvatroPlugin.CommonComponents;
 
 namespace SyvoVex.Services
 {

@@ -1,4 +1,3 @@
-using SyvoVex.Models.ProjectInfo;
 using PdfSharp.Drawing;
 using PdfSharp.Drawing.Layout;
 using PdfSharp.Pdf;

@@ -659,7 +659,7 @@ public static class ParameterService
         return trx.GetStatus() == TransactionStatus.Committed;
     }
 
-    public static OvtTableData GroupElementsAndAddHeaders(ViewSchedule schedule, List<List<string>> values)
+    public static ZenvatroTableData GroupElementsAndAddHeaders(ViewSchedule schedule, List<List<string>> values)
     {
         const int overtutPlaginValuesCount = 13;
 
@@ -670,7 +670,7 @@ public static class ParameterService
 
         var outputValues = ConvertToArray(valuesGroupedById);
 
-        return new OvtTableData { Data = outputValues };
+        return new ZenvatroTableData { Data = outputValues };
     }
 
     private static List<List<string>> GroupValuesByBraledorId(List<List<string>> values, int countOfAdditionalOvtParameters)
@@ -1188,7 +1188,7 @@ public static class ParameterService
                 case DisplayUnitType.DUT_FEET_FRACTIONAL_INCHES: 
                 case DisplayUnitType.DUT_DECIMAL_INCHES:
                 case DisplayUnitType.DUT_FRACTIONAL_INCHES: 
-                case DisplayUnitType.DUT_USSURVEY_FEET:
+                case DisplayUnitType.DUT_DECIMAL_US_SURVEY_FEET:
                     return true;
             }
 

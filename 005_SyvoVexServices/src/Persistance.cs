@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ZenvatroPlugin.Repacked;
 using ZenvatroPlugin.Application.API.Abstract.DB.PersistantDataStorage;
 using SchemaModel = ZenvatroPlugin.Application.API.Abstract.DB.PersistantDataStorage.SchemaModel;
 

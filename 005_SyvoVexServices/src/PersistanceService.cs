@@ -9,7 +9,6 @@ using System.IO;
 using System.Text;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
-using Autodesk.Revit.DB.Mechanical;
 using System.Windows.Controls;
 using System.Reflection.Emit;
 using System.Windows.Documents;

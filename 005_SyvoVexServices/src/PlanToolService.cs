@@ -378,7 +378,7 @@ Vestibule
 
         public static string GetIncrementerValue(IncrementingType incrementingType, int incrementIndex)
         {
-            var incrementerValue = incrementingType == IncrementingType.Alphabetical ? "Alphabetical" : "Numerical";
+            var incrementerValue = incrementingType == IncrementingType.Alphabetic ? "Alphabetical" : "Numerical";
             return GetIncrementerValue(incrementerValue, incrementIndex - 1);
         }
 

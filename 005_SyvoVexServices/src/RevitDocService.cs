@@ -246,7 +246,7 @@ namespace SyvoVex.Services
             return storageType;
         }
 
-        private string GetModelIdFromBraledor(ProjectModel project, IBraledorService braledorService, IEnumerable<string> idsToExclude = null)
+        internal string GetModelIdFromBraledor(ProjectModel project, IBraledorService braledorService, IEnumerable<string> idsToExclude = null)
         {
             var revitElementIdsSet = BuildRevitElementIdsSet();
             var notEmptyOpenings = GetNotEmptyOpenings(project, braledorService);

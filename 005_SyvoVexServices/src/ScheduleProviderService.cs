@@ -3,6 +3,7 @@ using ZenvatroPlugin.Application.API.Abstract.DB;
 using SyvoVex.Services.Abstract;
 using SyvoVex.Services.Models;
 using System.Collections.Generic;
+using Autodesk.Revit.DB;
 
 namespace SyvoVex.Services
 {
@@ -74,6 +75,32 @@ namespace SyvoVex.Services
 		public IEnumerable<IViewSchedule> GetDoorSchedules()
 		{
 			return _filteredElementProvider.GetViewSchedules((s) => s.Definition.CategoryId == _filteredElementProvider.GetDoorsCategoryId() && !s.Definition.IsKeySchedule && !s.IsTemplate);
+		}
+
+		/// <summary>
+		/// Creates a schedule of the category in the current document and returns it as the plug-in sees it
+		/// </summary>
+		public IViewSchedule CreateSchedule(BuiltInCategory category)
+		{
+			var document = RevitService.CurrentDocument;
+			using var transaction = new Transaction(document, "Create schedule");
+			transaction.Start();
+			var schedule = ViewSchedule.CreateSchedule(document, new ElementId(category));
+			transaction.Commit();
+			return (IViewSchedule)_filteredElementProvider.GetElement((int)schedule.Id.Value);
+		}
+
+		public IScheduleField GetScheduleField(int scheduleId, IScheduleFieldId fieldId)
+		{
+			return ((IViewSchedule)_filteredElementProvider.GetElement(scheduleId)).Definition.GetField(fieldId);
+		}
+
+		public void HideScheduleField(IScheduleField field)
+		{
+			using ITransaction transaction = _application.ActiveDocument.Document.GetTransaction("Hide schedule field");
+			transaction.Start();
+			field.IsHidden = true;
+			transaction.Commit();
 		}
 
 		private Dictionary<int, IScheduleSheetInstance> GetSchedulesOnSheetsDictionary()

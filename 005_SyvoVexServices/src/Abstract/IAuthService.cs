@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ZenvatroPlugin.Application.API.Abstract;
 using ZenvatroPlugin.Application.API.Abstract.Auth;
-using SyvoVex.Auth;
 using SyvoVex.Models;
 using RestSharp;
 using System;

@@ -1,7 +1,4 @@
 using Microsoft.Win32;
-using ZenvatroPlugin.Common;
-using ZenvatroPlugin.Common.Interfaces;
-using SyvoVex.Dto.ApiResponse;
 using SyvoVex.Models;
 using RestSharp;
 

@@ -11,6 +11,6 @@ namespace SyvoVex.Services.Abstract
         /// <param name="document">Current document</param>
         /// <param name="handler">Failure preprocessor for transaction</param>
         /// <returns>True - if all is exists, False - if necessery parameter missed</returns>
-        bool CheckOvtParameterExists(IDocument document, PreprocessorHandler handler);
+        bool CheckZenvatroParameterExists(IDocument document, PreprocessorHandler handler);
     }
 }

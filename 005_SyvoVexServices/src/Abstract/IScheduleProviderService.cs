@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Autodesk.Revit.DB;
 using ZenvatroPlugin.Application.API.Abstract;
 using ZenvatroPlugin.Application.API.Abstract.DB;
 using SyvoVex.Services.Models;

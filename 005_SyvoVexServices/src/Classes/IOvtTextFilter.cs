@@ -1,6 +1,6 @@
 namespace SyvoVex.Services.Classes
 {
-    public interface IOvtTextFilter
+    public interface IZenvatroTextFilter
     {
         bool Passes(string value);
     }

@@ -1,6 +1,5 @@
 using System;
 using Autodesk.Revit.DB;
-using SyvoVex.Common.Extensions;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -67,7 +67,7 @@ public class SchedulesProcessor
 
         var modelIdProvider = new ModelIdProvider(this._braledorService, mainDocument, Project);
         var filesToSave = new List<FileViewModel>();
-        var dataSheets = new List<OvtTableDataSheet>();
+        var dataSheets = new List<ZenvatroTableDataSheet>();
         var revitLinkedModels = new HashSet<string>();
 
         foreach (var scheduleGroup in Schedules.Select(s => new ViewScheduleModel(s)).GroupBy(s => s.Schedule.Document))
@@ -241,7 +241,7 @@ public class SchedulesProcessor
 
                     SendCancellationLog.ThrowIfCanceled(cancellationToken,
                         $"schedules: before grouping openings of [{schedule.Name}]");
-                    dataSheets.Add(new OvtTableDataSheet
+                    dataSheets.Add(new ZenvatroTableDataSheet
                     {
                         Name = ExcelService.PrepareSheetName(dataSheets.Count() + 1, schedule.SanitizedScheduleName()),
                         TableData = ParameterService.GroupElementsAndAddHeaders(schedule, openingsList)
@@ -296,7 +296,7 @@ public class SchedulesProcessor
         if (Schedules.Any())
         {
             SendCancellationLog.ThrowIfCanceled(cancellationToken, "schedules: before collecting deleted doors");
-            dataSheets.Add(new OvtTableDataSheet()
+            dataSheets.Add(new ZenvatroTableDataSheet()
             {
                 Name = ExcelService.PrepareSheetName(dataSheets.Count() + 1, "BRALEDOR - DELETED DOORS"),
                 TableData = GetDeletedDoors(modelIdProvider)
@@ -365,7 +365,7 @@ public class SchedulesProcessor
         }
     }
 
-    private OvtTableData GetDeletedDoors(ModelIdProvider modelIdProvider)
+    private ZenvatroTableData GetDeletedDoors(ModelIdProvider modelIdProvider)
     {
         List<OpeningViewModel> deletedElements;
         try
@@ -505,7 +505,7 @@ public class SchedulesProcessor
         return deletedElements;
     }
 
-    private OvtTableData ConvertToTableData(List<OpeningViewModel> deletedElements)
+    private ZenvatroTableData ConvertToTableData(List<OpeningViewModel> deletedElements)
     {
         var table = new List<List<string>>(new List<string>[]
                             {
@@ -538,7 +538,7 @@ public class SchedulesProcessor
                 data[i, j] = table[i][j];
             }
         }
-        var resultTableData = new OvtTableData()
+        var resultTableData = new ZenvatroTableData()
         {
             Data = data,
         };

@@ -68,6 +68,9 @@ namespace Autodesk.Revit.DB
 
         public void Regenerate() { }
 
+        public StorageType get_TypeOfStorage(BuiltInParameter parameter)
+            => Elements.SelectMany(e => e.GetOrderedParameters()).FirstOrDefault(p => p.Id.Value == (long)parameter)?.StorageType ?? StorageType.None;
+
         /// <summary>Records how to undo a change; throws when no transaction is open.</summary>
         internal void Record(Action undo)
         {

@@ -33,6 +33,9 @@ namespace Autodesk.Revit.DB
         public ElementId DemolishedPhaseId { get; set; } = ElementId.InvalidElementId;
         public ElementId OwnerViewId { get; set; } = ElementId.InvalidElementId;
         public bool ViewSpecific => OwnerViewId != ElementId.InvalidElementId;
+        /// <summary>Stand-in only: the views in which the element is hidden.</summary>
+        public ICollection<ElementId> HiddenInViews { get; } = new List<ElementId>();
+        public bool IsHidden(View view) => HiddenInViews.Contains(view.Id);
         public ElementId DesignOptionId { get; set; } = ElementId.InvalidElementId;
 
         public ParameterSet Parameters
@@ -97,6 +100,9 @@ namespace Autodesk.Revit.DB
         public string Name { get; }
         public BuiltInCategory BuiltInCategory { get; }
         public bool AllowsBoundParameters { get; set; } = true;
+        public bool CanAddSubcategory { get; set; }
+        public bool HasMaterialQuantities { get; set; }
+        public bool IsCuttable { get; set; }
 
         /// <summary>The category of a built-in kind; its name is taken from the enumeration (OST_DoorTags: "Door Tags").</summary>
         public static Category GetCategory(Document document, BuiltInCategory builtInCategory)

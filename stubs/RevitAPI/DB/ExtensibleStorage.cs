@@ -38,6 +38,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         }
 
         public Guid GUID { get; }
+        public bool WriteAccessGranted() => true;
         public string SchemaName { get; }
         public string VendorId { get; }
         public AccessLevel ReadAccessLevel { get; }

@@ -64,6 +64,8 @@ namespace Autodesk.Revit.DB
         public FilteredElementCollector OfCategoryId(ElementId categoryId) => WherePasses(new ElementCategoryFilter(categoryId));
         public FilteredElementCollector WhereElementIsNotElementType() => WherePasses(new ElementIsElementTypeFilter(true));
         public FilteredElementCollector WhereElementIsElementType() => WherePasses(new ElementIsElementTypeFilter());
+        public FilteredElementCollector WhereElementIsViewIndependent() { _elements = _elements.Where(e => !e.ViewSpecific).ToList(); return this; }
+        public static bool IsViewValidForElementIteration(Document document, ElementId viewId) => document.GetElement(viewId) is View view && !view.IsTemplate;
         public FilteredElementCollector Excluding(ICollection<ElementId> ids) { _elements = _elements.Where(e => !ids.Contains(e.Id)).ToList(); return this; }
 
         public IList<Element> ToElements() => _elements.ToList();

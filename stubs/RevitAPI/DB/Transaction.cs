@@ -112,6 +112,9 @@ namespace Autodesk.Revit.DB
             return _status = keep ? TransactionStatus.Committed : TransactionStatus.RolledBack;
         }
 
+        public TransactionStatus Commit(FailureHandlingOptions options) { _options = options; return Commit(); }
+        public TransactionStatus RollBack(FailureHandlingOptions options) { _options = options; return RollBack(); }
+
         public TransactionStatus RollBack()
         {
             if (_status != TransactionStatus.Started) throw new Exceptions.InvalidOperationException("The transaction has not been started.");
@@ -124,6 +127,40 @@ namespace Autodesk.Revit.DB
         {
             _document.OpenTransactions--;
             _document.CloseScope(keep);
+        }
+
+        public void Dispose()
+        {
+            if (_status == TransactionStatus.Started) RollBack();
+        }
+    }
+
+    /// <summary>A nested scope inside an open transaction: its changes pass to the transaction or are undone.</summary>
+    public partial class SubTransaction : IDisposable
+    {
+        private readonly Document _document;
+        private TransactionStatus _status = TransactionStatus.Uninitialized;
+
+        public SubTransaction(Document document) { _document = document ?? throw new ArgumentNullException(nameof(document)); }
+
+        public bool HasStarted() => _status == TransactionStatus.Started;
+        public TransactionStatus GetStatus() => _status;
+
+        public TransactionStatus Start()
+        {
+            if (!_document.IsModifiable) throw new Exceptions.InvalidOperationException("A sub-transaction can only be started inside an open transaction.");
+            _document.OpenScope();
+            return _status = TransactionStatus.Started;
+        }
+
+        public TransactionStatus Commit() => End(true);
+        public TransactionStatus RollBack() => End(false);
+
+        private TransactionStatus End(bool keep)
+        {
+            if (_status != TransactionStatus.Started) throw new Exceptions.InvalidOperationException("The sub-transaction has not been started.");
+            _document.CloseScope(keep);
+            return _status = keep ? TransactionStatus.Committed : TransactionStatus.RolledBack;
         }
 
         public void Dispose()

@@ -2,9 +2,6 @@ using System.Linq;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
-using SyvoVex.Models.Classes.AdvRetrieve;
-using SyvoVex.Services.ApplicationData;
-using SyvoVex.Services.Services;
 
 namespace SyvoVex.Services.Classes.AdvRetrieve
 {

@@ -1,7 +1,6 @@
 using SyvoVex.Models;
 using System;
 using SyvoVex.Models.Retrieve;
-using SyvoVex.Models.Shared;
 using SyvoVex.Services;
 
 using System.Security.Cryptography;

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 namespace SyvoVex.Services.Classes.ScheduleEditor
 {
-    public class ScheduleParsedData
+    public class ScheduleParsedDataModel
     {
         private Dictionary<int, Dictionary<int, string>> _values = new Dictionary<int, Dictionary<int, string>>();
 
@@ -17,7 +17,7 @@ namespace SyvoVex.Services.Classes.ScheduleEditor
 
         public int CountOfRows => _lines.Length;
 
-        public ScheduleParsedData()
+        public ScheduleParsedDataModel()
         {
         }
 
@@ -46,9 +46,9 @@ namespace SyvoVex.Services.Classes.ScheduleEditor
             return _values[row][column];
         }
 
-        public static ScheduleParsedData GetParsedData(ScheduleDataFile dataFile)
+        public static ScheduleParsedDataModel GetParsedData(ScheduleDataFile dataFile)
         {
-            ScheduleParsedData scheduleParsedData = new ScheduleParsedData();
+            ScheduleParsedDataModel scheduleParsedData = new ScheduleParsedDataModel();
             scheduleParsedData._delimiter = dataFile.Delimiter;
             scheduleParsedData._lines = File.ReadAllLines(dataFile.Path);
             string[] array = scheduleParsedData._lines[0].Split(dataFile.Delimiter);

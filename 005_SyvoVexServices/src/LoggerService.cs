@@ -1,13 +1,12 @@
-using ZenvatroPlugin.CommonComponents;
 using System;
 using System.IO;
 
-namespace SyvoVex.Auth
+namespace SyvoVex.Services
 {
     public static class LoggerService
     {
         private const string _braledorLogsPrefix = "BraledorAuth";
-        private static IOvtLogStorage _logStorage;
+        private static IZenvatroLogStorage _logStorage;
         private static string _logFilePath;
 
         private static readonly object _lockObject = new object();
@@ -20,14 +19,14 @@ namespace SyvoVex.Auth
             }
         }
 
-        public static void Init()
+        public static void Init(string logsPrefix = null)
         {
 
             lock (_lockObject)
             {
                 try
                 {
-                    var logFileName = $"{_braledorLogsPrefix}_" + DateTime.Now.ToString("yyyyMMddHHmmssffff") + ".log";
+                    var logFileName = $"{logsPrefix ?? _braledorLogsPrefix}_" + DateTime.Now.ToString("yyyyMMddHHmmssffff") + ".log";
                     _logFilePath = Path.Combine(OutputDirectory, logFileName);
                     _logStorage = new FileLogStorage(_logFilePath);
                 }
@@ -80,42 +79,6 @@ namespace SyvoVex.Auth
                 message += $"{Environment.NewLine}Base Exception:{Environment.NewLine}{baseException.Message}{Environment.NewLine}{baseException.StackTrace}";
             }
             LogInfo(message);
-        }
-    }
-
-
-    internal class FileLogStorage : IOvtLogStorage
-    {
-        private string _logFileName;
-        public FileLogStorage(string filePath)
-        {
-            _logFileName = filePath;
-            //write to file
-            using (StreamWriter sw = new StreamWriter(_logFileName, true))
-            {
-                sw.WriteLine("Init.");
-            }
-        }
-
-        public string GetLog()
-        {
-            return File.ReadAllText(_logFileName);
-        }
-
-        public void AppendLine(string message)
-        {
-            try
-            {
-                using (StreamWriter sw = new StreamWriter(_logFileName, true))
-                {
-                    sw.WriteLine(message);
-                }
-            }
-            catch (Exception e)
-            {
-                LoggerService.Init();
-                LoggerService.LogException(e);
-            }
         }
     }
 

@@ -1,0 +1,10 @@
+namespace SyvoVex.Services;
+
+/// <summary>
+/// The unit system a length is shown in.
+/// </summary>
+public enum DisplayUnit
+{
+    IMPERIAL,
+    METRIC,
+}
