@@ -58,7 +58,7 @@ namespace SyvoVex
 
         protected virtual bool WarnIfRevitVersionNotSupported(string currentVersion, string supportedVersion)
         {
-            var model = new OvtMessageWindowViewModel
+            var model = new ZenvatroMessageWindowViewModel
             {
                 RightButtonText = "OK",
                 Header = "Not Supported",
@@ -69,11 +69,11 @@ namespace SyvoVex
             return WarnIfRevitVersionNotSupported(model, currentVersion, supportedVersion);
         }
 
-        protected bool WarnIfRevitVersionNotSupported(OvtMessageWindowViewModel model, string currentVersion, string supportedVersion)
+        protected bool WarnIfRevitVersionNotSupported(ZenvatroMessageWindowViewModel model, string currentVersion, string supportedVersion)
         {
             if (Version.Parse(currentVersion) < Version.Parse(supportedVersion))
             {
-                OvtMessageWindow.ShowDialog(model);
+                ZenvatroMessageWindow.ShowDialog(model);
                 return false;
             }
 
@@ -143,8 +143,8 @@ namespace SyvoVex
 
         private void ShowUpdateAvailableWarning()
         {
-            var commonWarning = new OvtMessageWindow();
-            var viewModel = new OvtMessageWindowViewModel();
+            var commonWarning = new ZenvatroMessageWindow();
+            var viewModel = new ZenvatroMessageWindowViewModel();
             viewModel.LeftButtonText = "CANCEL";
             viewModel.RightButtonText = "DOWNLOAD";
             viewModel.Message = "Download and install the latest version in order to proceed.";

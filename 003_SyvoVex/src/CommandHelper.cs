@@ -53,7 +53,7 @@ namespace SyvoVex
                 if (previousInstallations.Any())
                 {
                     LoggerService.LogInfo($"Older version of the Braledor4Revit plugin has been detected. Version: {previousInstallations.First().Version}");
-                    var messageWindow = new OvtMessageWindowViewModel
+                    var messageWindow = new ZenvatroMessageWindowViewModel
                     {
                         Header = $"Previous installation of"+Environment.NewLine+"Braledor detected", 
                         RightButtonText = "CANCEL", 
@@ -67,7 +67,7 @@ namespace SyvoVex
                         }
                     };
                     messageWindow.RightButtonCommand = messageWindow.CloseCommand;
-                    OvtMessageWindow.ShowDialog(messageWindow);
+                    ZenvatroMessageWindow.ShowDialog(messageWindow);
                 }
             }
             catch (Exception e)
@@ -91,14 +91,14 @@ namespace SyvoVex
                         if (reminderConfig.PremiumAcknowledgment)
                         {
                             var model = new PremiumActivatedViewModel { Acknowledged = true };
-                            var messageWindow = new OvtMessageWindowViewModel
+                            var messageWindow = new ZenvatroMessageWindowViewModel
                             {
                                 RightButtonText = "CONTINUE",
                                 Header = "Premium features\nactivated!",
                                 Content = new PremiumActivatedControl { DataContext = model },
                                 RightButtonCommand = new Command(objArg => (objArg as Window)?.Close())
                             };
-                            OvtMessageWindow.ShowDialog(messageWindow);
+                            ZenvatroMessageWindow.ShowDialog(messageWindow);
                         }
                     }
                 }

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using SyvoVex.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;

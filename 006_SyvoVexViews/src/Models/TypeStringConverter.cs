@@ -21,31 +21,31 @@ public class TypeStringConverter : IValueConverter
 
         switch (fieldType)
         {
-            case FieldType.ofElement: 
+            case FieldType.NoType: 
                 fieldTypeString = "Field Type";
                 break;
 
-            case FieldType.doorParameter:
+            case FieldType.DoorParameter:
                 fieldTypeString = "Door Parameter";
                 break;
 
-            case FieldType.projectParameter:
+            case FieldType.ProjectParameter:
                 fieldTypeString = "Project Parameter";
                 break;
 
-            case FieldType.roomParameter:
+            case FieldType.RoomParameter:
                 fieldTypeString = "Room Parameter";
                 break;
 
-            case FieldType.delimiter:
+            case FieldType.Delimiter:
                 fieldTypeString = "Delimiter";
                 break;
 
-            case FieldType.incrementer:
+            case FieldType.Incrementer:
                 fieldTypeString = "Incrementer";
                 break;
 
-            case FieldType.text:
+            case FieldType.Text:
                 fieldTypeString = "Text";
                 break;
         }

@@ -32,7 +32,14 @@ namespace Autodesk.Revit.DB
         internal string Description { get; }
         internal FailureSeverity Severity { get; }
         public string GetDescriptionText() => Description;
+        public FailureDefinitionId GetFailureDefinitionId() => new FailureDefinitionId(Description);
         public FailureSeverity GetSeverity() => Severity;
+    }
+
+    public partial class FailureDefinitionId
+    {
+        internal FailureDefinitionId(string description) { Guid = new Guid(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(description ?? ""))); }
+        public Guid Guid { get; }
     }
 
     public partial class FailuresAccessor

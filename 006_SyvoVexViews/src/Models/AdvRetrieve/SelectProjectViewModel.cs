@@ -186,7 +186,7 @@ internal class SelectProjectViewModel : IAdvRetrieveStepViewModel
     public void ShowAvailableWarnings(ProjectModel project, Window mainWindow)
     {
         if (project == null) return;
-        OvtMessageWindowViewModel vm = new OvtMessageWindowViewModel();
+        ZenvatroMessageWindowViewModel vm = new ZenvatroMessageWindowViewModel();
         vm.RightButtonText = "CLOSE";
         vm.RightButtonCommand = vm.CloseCommand;
         bool show = false;
@@ -210,7 +210,7 @@ internal class SelectProjectViewModel : IAdvRetrieveStepViewModel
             var u = new NotReadyYetControl();
             vm.Content = u;
         }
-        OvtMessageWindow.ShowDialog(vm, mainWindow);
+        ZenvatroMessageWindow.ShowDialog(vm, mainWindow);
     }
 
 

@@ -1,6 +1,5 @@
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
-using SyvoVex.Managers;
 using System.Windows.Forms;
 
 namespace SyvoVex.Views.Models.GuideTour

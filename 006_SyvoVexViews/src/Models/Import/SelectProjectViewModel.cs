@@ -264,7 +264,7 @@ namespace SyvoVex.Views.Models.Import
             }, null);
 
         /// <summary>
-        /// <para>Opens <see cref="OvtMessageWindow"/> window with additional information about available warnings.
+        /// <para>Opens <see cref="ZenvatroMessageWindow"/> window with additional information about available warnings.
         /// Command called by clicking on warning icon near the project name.</para>
         /// Possible warnings:
         /// <list type="bullet">
@@ -282,7 +282,7 @@ namespace SyvoVex.Views.Models.Import
             }, null);
 
         /// <summary>
-        /// <para>Opens <see cref="OvtMessageWindow"/> window with additional information about available warnings.
+        /// <para>Opens <see cref="ZenvatroMessageWindow"/> window with additional information about available warnings.
         /// Command called by clicking on 'How do I get added' link that appears with message 'You are not a collaborator on this project.'.</para>
         /// </summary>
         public void ShowAvailableWarnings(Window mainWindow = null)
@@ -291,7 +291,7 @@ namespace SyvoVex.Views.Models.Import
         }
 
         /// <summary>
-        /// <para>Opens <see cref="OvtMessageWindow"/> window with additional information about available warnings.
+        /// <para>Opens <see cref="ZenvatroMessageWindow"/> window with additional information about available warnings.
         /// Possible warnings:
         /// <list type="bullet">
         ///		<item>User is not a collaborator of the project</item>
@@ -304,7 +304,7 @@ namespace SyvoVex.Views.Models.Import
             if (project == null)
                 return;
 
-            var messageViewModel = new OvtMessageWindowViewModel();
+            var messageViewModel = new ZenvatroMessageWindowViewModel();
             messageViewModel.RightButtonText = "CLOSE";
             messageViewModel.RightButtonCommand = messageViewModel.CloseCommand;
 
@@ -328,30 +328,30 @@ namespace SyvoVex.Views.Models.Import
                 messageViewModel.Content = new NotReadyYetControl();
             }
 
-            OvtMessageWindow.ShowDialog(messageViewModel, mainWindow);
+            ZenvatroMessageWindow.ShowDialog(messageViewModel, mainWindow);
         }
 
         /// <summary>
-        /// <para>Opens <see cref="OvtMessageWindow"/> window with additional information.
+        /// <para>Opens <see cref="ZenvatroMessageWindow"/> window with additional information.
         /// Command called by clicking on 'Request here' link that appears with message 'You do not have access to some points of interest on this project' in <see cref="SelectHardwareSetViewModel"/> class.</para>
         /// </summary>
         public ICommand NotACollaboratorCommand => new Command(o =>
         {
             if (string.IsNullOrEmpty(_lastProject.ProjectOwnerEmail))
             {
-                var learnMoreMessageViewModel = new OvtMessageWindowViewModel
+                var learnMoreMessageViewModel = new ZenvatroMessageWindowViewModel
                 {
                     Message = "You are not currently listed as a\ncollaborator for the Braledor project\nselected." + Environment.NewLine + Environment.NewLine + "You can place a request to be added\nas a collaborator to this Braledor\nproject in order to continue to use the\nBraledor4Revit addin." + Environment.NewLine + Environment.NewLine + "A current team member or your\nHardware Consultant can add you as a\ncollaborator.",
                     RightButtonText = "CLOSE"
                 };
                 learnMoreMessageViewModel.RightButtonCommand = learnMoreMessageViewModel.CloseCommand;
                 learnMoreMessageViewModel.Header = "Not a Collaborator";
-                OvtMessageWindow.ShowDialog(learnMoreMessageViewModel, _mainWindow);
+                ZenvatroMessageWindow.ShowDialog(learnMoreMessageViewModel, _mainWindow);
 
                 return;
             }
 
-            var requestAccessMessageViewModel = new OvtMessageWindowViewModel
+            var requestAccessMessageViewModel = new ZenvatroMessageWindowViewModel
             {
                 RightButtonText = "REQUEST",
                 RightButtonCommand = new Command(obj =>
@@ -370,7 +370,7 @@ namespace SyvoVex.Views.Models.Import
                 ExternalHyperlink = "https://support.example/hc/en-us/articles/4415521988116-Braledor-for-Revit-Message-Not-a-Collaborator",
             };
             
-            OvtMessageWindow.ShowDialog(requestAccessMessageViewModel, _mainWindow);
+            ZenvatroMessageWindow.ShowDialog(requestAccessMessageViewModel, _mainWindow);
         }, null);
 
         public ICommand SaveSelectionCommand =>

@@ -234,7 +234,7 @@ namespace SyvoVex.Views.Models.StaticSchedule
         {
             if (string.IsNullOrEmpty(_lastProject.ProjectOwnerEmail))
             {
-                var noOwnerVM = new OvtMessageWindowViewModel();
+                var noOwnerVM = new ZenvatroMessageWindowViewModel();
 
                 noOwnerVM.Message = "You are not currently listed as a\ncollaborator for the Braledor project\nselected." + Environment.NewLine + Environment.NewLine +
                     "You can place a request to be added\nas a collaborator to this Braledor\nproject in order to continue to use the\nBraledor4Revit addin." + Environment.NewLine + Environment.NewLine +
@@ -243,11 +243,11 @@ namespace SyvoVex.Views.Models.StaticSchedule
                 noOwnerVM.RightButtonCommand = noOwnerVM.CloseCommand;
                 noOwnerVM.Header = "Not a Collaborator";
 
-                OvtMessageWindow.ShowDialog(noOwnerVM, o as Window);
+                ZenvatroMessageWindow.ShowDialog(noOwnerVM, o as Window);
                 return;
             }
             string notACollaboratorMessage = "You are not a collaborator on this\nproject.";
-            var notAcollaboratorMessageVm = new OvtMessageWindowViewModel()
+            var notAcollaboratorMessageVm = new ZenvatroMessageWindowViewModel()
             {
                 RightButtonText = "REQUEST",
                 RightButtonCommand = new Command(obj =>
@@ -263,7 +263,7 @@ namespace SyvoVex.Views.Models.StaticSchedule
                 Text = notACollaboratorMessage,
                 ExternalHyperlink = "https://support.vendor.example/hc/en-us/articles/4415521988116-Braledor-for-Revit-Message-Not-a-Collaborator",
             };
-            OvtMessageWindow.ShowDialog(notAcollaboratorMessageVm, o as Window);
+            ZenvatroMessageWindow.ShowDialog(notAcollaboratorMessageVm, o as Window);
         });
 
         public ICommand SaveSelectionCommand => new Command(

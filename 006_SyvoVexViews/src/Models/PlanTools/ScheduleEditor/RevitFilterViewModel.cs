@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-using SyvoVex.Services.Extensions;
+using SyvoVex.Services;
 using SyvoVex.Services;
 
 using Autodesk.Revit.DB;

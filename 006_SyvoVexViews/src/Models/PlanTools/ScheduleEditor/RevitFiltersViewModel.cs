@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Input;
 
 using SyvoVex.Services.Common;
-using SyvoVex.Services.Extensions;
+using SyvoVex.Services;
 using SyvoVex.Services;
 
 using Autodesk.Revit.DB;
