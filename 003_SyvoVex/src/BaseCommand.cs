@@ -41,14 +41,14 @@ namespace SyvoVex
 
         public BaseCommand()
         {
-            _braledorService = DependencyStorage.Instance.OvtPluginServiceProvider.GetService<IBraledorService>();
-            _configurationManager = DependencyStorage.Instance.OvtPluginServiceProvider.GetService<IConfigurationManager>();
-            _scheduleProviderService = DependencyStorage.Instance.OvtPluginServiceProvider.GetService<IScheduleProviderService>();
-            _persistanceStorageService = DependencyStorage.Instance.OvtPluginServiceProvider.GetService<IPersistanceStorageService>();
-            _processWrapper = DependencyStorage.Instance.OvtPluginServiceProvider.GetService<IProcessWrapper>();
-            _authService = DependencyStorage.Instance.OvtPluginServiceProvider.GetService<IAuthService>();
-            _braledorProjectsCache = DependencyStorage.Instance.OvtPluginServiceProvider.GetService<IBraledorProjectsCache>();
-            _userPreferencesPersistanceService = DependencyStorage.Instance.OvtPluginServiceProvider.GetService<IUserPreferencesPersistanceService>();
+            _braledorService = DependencyStorage.Instance.ZenvatroPluginServiceProvider.GetService<IBraledorService>();
+            _configurationManager = DependencyStorage.Instance.ZenvatroPluginServiceProvider.GetService<IConfigurationManager>();
+            _scheduleProviderService = DependencyStorage.Instance.ZenvatroPluginServiceProvider.GetService<IScheduleProviderService>();
+            _persistanceStorageService = DependencyStorage.Instance.ZenvatroPluginServiceProvider.GetService<IPersistanceStorageService>();
+            _processWrapper = DependencyStorage.Instance.ZenvatroPluginServiceProvider.GetService<IProcessWrapper>();
+            _authService = DependencyStorage.Instance.ZenvatroPluginServiceProvider.GetService<IAuthService>();
+            _braledorProjectsCache = DependencyStorage.Instance.ZenvatroPluginServiceProvider.GetService<IBraledorProjectsCache>();
+            _userPreferencesPersistanceService = DependencyStorage.Instance.ZenvatroPluginServiceProvider.GetService<IUserPreferencesPersistanceService>();
         }
 
         protected virtual bool RevitVersionSupported()
@@ -272,7 +272,7 @@ namespace SyvoVex
             LoggerService.LogException(e);
             try
             {
-                DependencyStorage.Instance.OvtPluginServiceProvider?.GetService<IBraledorService>()?.LogCommandFailureMetric("Command", e);
+                DependencyStorage.Instance.ZenvatroPluginServiceProvider?.GetService<IBraledorService>()?.LogCommandFailureMetric("Command", e);
             }
             catch (Exception metricsError)
             {
@@ -290,7 +290,7 @@ namespace SyvoVex
 
         public static void ShowReportWindow()
         {
-            var braledorService = DependencyStorage.Instance.OvtPluginServiceProvider.GetService<IBraledorService>();
+            var braledorService = DependencyStorage.Instance.ZenvatroPluginServiceProvider.GetService<IBraledorService>();
             new ErrorReportView()
             {
                 DataContext = new ErrorReportViewModel(braledorService)

@@ -11,11 +11,9 @@ using SyvoVex.Services.Classes;
 using SyvoVex.Views.Account;
 using SyvoVex.Views.Common;
 using SyvoVex.Views.Import.Children;
-using SyvoVex.Views.Import.Children.Import;
 using SyvoVex.Views.Models;
 using SyvoVex.Views.Models.Account;
 using SyvoVex.Views.Models.Common;
-using SyvoVex.Views.Models.Import;
 using System.Windows;
 using SyvoVex.Views.Models.Common.Commands;
 
@@ -80,7 +78,7 @@ namespace SyvoVex
         {
             try
             {
-                var braledorService = DependencyStorage.Instance.OvtPluginServiceProvider.GetService<IBraledorService>();
+                var braledorService = DependencyStorage.Instance.ZenvatroPluginServiceProvider.GetService<IBraledorService>();
 
                 if (braledorService.IsSignedIn())
                 {

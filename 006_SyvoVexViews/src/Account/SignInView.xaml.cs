@@ -4,7 +4,6 @@
  */
 using SyvoVex.Views.Common;
 using SyvoVex.Views.Models.Account;
-using SyvoVex.Services.Account;
 using System.Windows;
 using System.Windows.Controls;
 

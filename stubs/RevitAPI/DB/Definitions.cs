@@ -231,7 +231,7 @@ namespace Autodesk.Revit.ApplicationServices
     {
         public string SharedParametersFilename { get; set; } = "";
         public Creation.Application Create { get; } = new Creation.Application();
-        public string VersionNumber => "2024";
+        public string VersionNumber => "2025";
 
         /// <summary>Reads the shared-parameter file; null when there is none.</summary>
         public DB.DefinitionFile OpenSharedParameterFile()

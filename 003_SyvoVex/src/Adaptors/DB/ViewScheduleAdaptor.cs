@@ -19,8 +19,8 @@ namespace SyvoVex.Adaptors.DB
 
         public bool IsHeaderFrozen
         {
-            get => ViewSchedule.IsHeaderFrozen;
-            set => ViewSchedule.IsHeaderFrozen = value;
+            get => _viewSchedule.IsHeaderFrozen;
+            set => _viewSchedule.IsHeaderFrozen = value;
         }
 
 
