@@ -5,6 +5,7 @@
  * closes.
  */
 using System;
+using System.Linq;
 using System.Windows;
 
 namespace SyvoVex.Auth
@@ -31,8 +32,11 @@ namespace SyvoVex.Auth
         }
 
         [STAThread]
-        public static void Main()
+        public static void Main(string[] args)
         {
+            // As the add-in's AuthService starts it: "--silent" (stored refresh token only) or "--logout".
+            ExecuteSilently = args.Contains("--silent");
+            IsLogout = args.Contains("--logout");
             var win = new AuthWindow();
             var icon = SyvoVex.Auth.Properties.Resources.sydero;
             win.Icon = System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(icon.Handle, new Int32Rect(0, 0, icon.Width, icon.Height), System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());

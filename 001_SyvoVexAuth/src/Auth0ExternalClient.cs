@@ -3,6 +3,7 @@ using Microsoft.IdentityModel.Tokens;
 using Newtonsoft.Json;
 using ZenvatroPlugin.CommonComponents.AppControl;
 using SyvoVex.Auth.Auth0External;
+using SyvoVex.Services;
 using System;
 using System.Collections.Generic;
 using System.IdentityModel.Tokens.Jwt;
@@ -156,10 +157,8 @@ namespace SyvoVex.Auth
                 { "auth0Client","eyJuYW1lIjoib2lkYy1uZXQiLCJ2ZXJzaW9uIjoiMy4yLjAiLCJlbnYiOnsicGxhdGZvcm0iOiJ3cGYifX0%3D"}
             };
 
-            UriBuilder builder = new UriBuilder
+            UriBuilder builder = new UriBuilder($"https://{options.Domain}")
             {
-                Scheme = "https",
-                Host = options.Domain,
                 Path = "authorize"
             };
 

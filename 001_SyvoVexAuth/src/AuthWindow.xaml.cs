@@ -13,6 +13,10 @@ using System.Diagnostics;
 using System.Net;
 using System.IO;
 using System.Reflection;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using SyvoVex.Services;
+using ZenvatroPlugin.Application.API.Abstract.Auth;
 
 namespace SyvoVex.Auth
 {
@@ -30,6 +34,9 @@ namespace SyvoVex.Auth
 
         public static string TokenString => _token;
         public static bool OnInitializedFinished { get; private set; } = false;
+
+        private static AuthenticationProvider _authenticationProvider;
+        internal static AuthenticationProvider AuthenticationProvider => _authenticationProvider ??= new AuthenticationProvider(new XmlSettingsConfigurationManager());
 
         public AuthWindow()
         {
@@ -92,14 +99,23 @@ namespace SyvoVex.Auth
 
                 AuthBrowser.Set(this, Browser);
 
-                int port = AuthenticationProvider.GetAvailablePort();
-                if (AuthenticationProvider.LogoutMode)
+                int port = AuthenticationProvider.GetAvailablePort(App.ExecuteSilently);
+                if (App.IsLogout)
                 {
                     await AuthenticationProvider.Logout();
                 }
+                else if (App.ExecuteSilently)
+                {
+                    var loginResult = await AuthenticationProvider.LoginWithRefreshTokenOnly(port);
+                    _token = loginResult == null ? string.Empty : JsonConvert.SerializeObject(loginResult);
+                }
                 else
                 {
-                    var tokenString = await AuthenticationProvider.Login(port);
+                    // The token arrives through the callback once the browser has come back to the listener.
+                    var received = new TaskCompletionSource<LoginResult>();
+                    AuthenticationProvider.TokenReceivedCallback = result => received.TrySetResult(result);
+                    await AuthenticationProvider.Login(port);
+                    var tokenString = JsonConvert.SerializeObject(await received.Task);
                     _token = tokenString;
                 }
             }

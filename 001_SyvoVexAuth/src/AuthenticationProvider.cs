@@ -2,6 +2,8 @@ using IdentityModel.Client;
 using Newtonsoft.Json;
 using ZenvatroPlugin.Application.API.Abstract.Auth;
 using ZenvatroPlugin.Application.API.Abstract.Services;
+using ZenvatroPlugin.CommonComponents.AppControl;
+using SyvoVex.Services;
 using SyvoVex.Auth.Auth0External;
 using SyvoVex.Auth.TokenService;
 using System;
@@ -302,12 +304,7 @@ namespace SyvoVex.Auth
         public static void NavigateByUrl(string url)
         {
 
-            var psi = new System.Diagnostics.ProcessStartInfo
-            {
-                FileName = url,
-                UseShellExecute = true
-            };
-            System.Diagnostics.Process.Start(psi);
+            WebBrowserServiceLocator.GetWebBrowserHandler().NavigateToUrl(url);
         }
     }
 

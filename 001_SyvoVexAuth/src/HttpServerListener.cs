@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Net;
 using SyvoVex.Auth.Auth0External;
+using SyvoVex.Services;
 
 namespace SyvoVex.Auth
 {

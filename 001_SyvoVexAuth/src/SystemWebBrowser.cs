@@ -18,7 +18,7 @@ namespace SyvoVex.Auth
                 {
                     manualResetEvent?.Set();
                 };
-                if (options.EndUrl == AuthenticationProvider.LogoutReturnTo)
+                if (options.EndUrl == AuthWindow.AuthenticationProvider.LogoutReturnTo)
                 {
                     AuthBrowser.Browser.Navigating += delegate(object? _, System.Windows.Navigation.NavigatingCancelEventArgs args)
                     {

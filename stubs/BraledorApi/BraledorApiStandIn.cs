@@ -2,16 +2,25 @@
 // projects, their files (uploaded and downloaded through the SAS URLs it hands out), revit
 // parameters, openings, notes, and the metrics, logs, support tickets and version notices it is
 // sent. Everything is kept in memory and every answer comes from what it was sent; nothing is
-// checked about the caller. Start: dotnet run --project stubs/BraledorApi -- --urls http://127.0.0.1:5080
+// checked about the caller.
+// It also stands in for the sign-in service that the sign-in program SyvoVex.Auth calls over HTTPS
+// (authorize with PKCE, token, logout): see MapSignIn.
+// Start: dotnet run --project stubs/BraledorApi -- --urls "http://127.0.0.1:5080;https://127.0.0.1:5443"
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IdentityModel.Tokens.Jwt;
 using System.Linq;
+using System.Net;
+using System.Security.Claims;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
+using Microsoft.IdentityModel.Tokens;
 
 namespace BraledorApi
 {
@@ -144,10 +153,85 @@ namespace BraledorApi
                 app.MapPost("/" + name, (JsonElement sent) => { lock (projects) lists[name].Add(sent); return Results.Ok(); });
             }
 
+            MapSignIn(app);
             return app;
         }
 
+        /// <summary>
+        /// The sign-in service: whoever gives an email on its sign-in page (or as login_hint) is signed in, with the user
+        /// type and roles of the SignIn:UserType and SignIn:Roles settings. Codes and refresh tokens are kept in memory;
+        /// tokens are JWTs signed with a key made at start.
+        /// </summary>
+        private static void MapSignIn(WebApplication app)
+        {
+            var credentials = new SigningCredentials(new SymmetricSecurityKey(RandomNumberGenerator.GetBytes(32)), SecurityAlgorithms.HmacSha256);
+            var codes = new Dictionary<string, SignIn>();
+            var refreshTokens = new Dictionary<string, SignIn>();
+            var userIds = new Dictionary<string, int>();
+            string NewSecret() => Base64UrlEncoder.Encode(RandomNumberGenerator.GetBytes(32));
+
+            app.MapGet("/authorize", (HttpRequest request) =>
+            {
+                var q = request.Query;
+                if (string.IsNullOrEmpty(q["login_hint"]))
+                {
+                    var fields = string.Concat(q.Select(p => $"<input type='hidden' name='{WebUtility.HtmlEncode(p.Key)}' value='{WebUtility.HtmlEncode(p.Value)}'>"));
+                    return Results.Content($"<form>{fields}Email <input name='login_hint'> <button>Sign in</button></form>", "text/html");
+                }
+                var signIn = new SignIn { Email = q["login_hint"], ClientId = q["client_id"], RedirectUri = q["redirect_uri"], CodeChallenge = q["code_challenge"], Audience = q["audience"], Scope = q["scope"], Nonce = q["nonce"] };
+                var code = NewSecret();
+                lock (codes) codes[code] = signIn;
+                return Results.Redirect($"{signIn.RedirectUri}?code={code}&state={Uri.EscapeDataString(q["state"].ToString())}");
+            });
+
+            app.MapPost("/oauth/token", async (HttpRequest request) =>
+            {
+                var form = await request.ReadFormAsync();
+                SignIn signIn = null;
+                lock (codes)
+                {
+                    if (form["grant_type"] == "authorization_code" && codes.Remove(form["code"].ToString(), out var coded) && coded.ClientId == form["client_id"] && coded.RedirectUri == form["redirect_uri"]
+                        && Base64UrlEncoder.Encode(SHA256.HashData(Encoding.ASCII.GetBytes(form["code_verifier"].ToString()))) == coded.CodeChallenge)
+                    {
+                        signIn = coded;
+                        refreshTokens[signIn.RefreshToken = NewSecret()] = signIn;
+                        if (!userIds.ContainsKey(signIn.Email)) userIds[signIn.Email] = userIds.Count + 1;
+                    }
+                    else if (form["grant_type"] == "refresh_token" && refreshTokens.TryGetValue(form["refresh_token"].ToString(), out var refreshed) && refreshed.ClientId == form["client_id"])
+                    {
+                        signIn = refreshed;
+                    }
+                }
+                if (signIn == null)
+                {
+                    return Results.BadRequest(new { error = "invalid_grant" });
+                }
+
+                var claims = new List<Claim> { new("sub", $"auth0|{userIds[signIn.Email]}"), new("email", signIn.Email), new("name", signIn.Email), new("http://sydero.com/claims/user_id", userIds[signIn.Email].ToString()) };
+                if (app.Configuration["SignIn:UserType"] is { } userType) claims.Add(new("http://sydero.com/claims/user_type", userType));
+                if (app.Configuration["SignIn:Roles"] is { } roles) claims.Add(new("http://sydero.com/claims/roles", roles));
+                string Jwt(string audience, IEnumerable<Claim> tokenClaims) => new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(
+                    $"https://{request.Host}/", audience, tokenClaims, DateTime.UtcNow, DateTime.UtcNow.AddHours(1), credentials));
+                return Results.Json(new Dictionary<string, object>
+                {
+                    ["access_token"] = Jwt(signIn.Audience, claims),
+                    ["id_token"] = Jwt(signIn.ClientId, claims.Append(new Claim("nonce", signIn.Nonce ?? string.Empty))),
+                    ["refresh_token"] = signIn.RefreshToken,
+                    ["scope"] = signIn.Scope,
+                    ["token_type"] = "Bearer",
+                    ["expires_in"] = 3600,
+                });
+            });
+
+            app.MapGet("/logout", (string returnTo) => Results.Redirect(returnTo));
+        }
+
         private static string SasUrl(HttpRequest request, string key) => $"{request.Scheme}://{request.Host}/blobs/{key}";
+
+        private class SignIn
+        {
+            public string Email, ClientId, RedirectUri, CodeChallenge, Audience, Scope, Nonce, RefreshToken;
+        }
 
         public class Project
         {
