@@ -7,13 +7,13 @@ namespace SyvoVex
     public partial class Startup
     {
         /// <summary>
-        /// The first Revit version of the generation this build is made for (.NET 8).
+        /// Whether the Revit this runs in lies between the oldest and the newest supported versions (Constants).
         /// </summary>
-        private static readonly Version FirstSupportedRevitVersion = new Version(25, 0);
-
         public static bool IsCurrentRevitVersionSupported()
         {
-            return Version.TryParse(ServiceManager.RevitBuildVersion, out var revitVersion) && revitVersion >= FirstSupportedRevitVersion;
+            return Version.TryParse(ServiceManager.RevitBuildVersion, out var revitVersion)
+                && revitVersion >= Version.Parse(Constants.SupportedRevitVersionOldest)
+                && revitVersion.Major <= Version.Parse(Constants.SupportedRevitVersionNewest).Major;
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
-# Copies assemblies of Windows' WPF runtime pack into the test output as plain IL: their
-# precompiled Windows code and its tables are dropped, so the types load on Linux (WPF itself
-# still does not run). Usage: StripReadyToRun.py OUTDIR DLL...
+# Stand-in for what WPF lacks on Linux: copies assemblies of Windows' WPF runtime pack into an output
+# folder as plain IL, their precompiled Windows code and its tables dropped, so that WPF types load
+# (WPF itself still does not run). Usage: StripReadyToRun.py OUTDIR DLL...
 import struct, sys
 
 def strip(src, dst):
