@@ -33,7 +33,7 @@ internal class BraledorRibbonPanelBuilder : IBraledorMenuBuilder
         _isDarkMode = isDarkThemeEnabled;
     }
 
-    public BraledorRibbonPanelBuilder Build()
+    public IBraledorMenuBuilder Build()
     {
         _tabName = string.Empty;
         _panelName = string.Empty;
@@ -41,7 +41,7 @@ internal class BraledorRibbonPanelBuilder : IBraledorMenuBuilder
         return this;
     }
 
-    public BraledorRibbonPanelBuilder CreatePanel(string tabName, string panelName)
+    public IBraledorMenuBuilder CreatePanel(string tabName, string panelName)
     {
         _tabName = tabName;
         _panelName = panelName;
@@ -51,7 +51,7 @@ internal class BraledorRibbonPanelBuilder : IBraledorMenuBuilder
 
     #region Ribbon Button methods
 
-    public BraledorRibbonPanelBuilder AddSyderoButton()
+    public IBraledorMenuBuilder AddSyderoButton()
     {
         //sydero button
         var cmd = new PushButtonData("syderoButtonCommandButton", "Sydero",
@@ -64,7 +64,7 @@ internal class BraledorRibbonPanelBuilder : IBraledorMenuBuilder
         AddRibbonItemToCurrentPanel(cmd, "Sydero");
         return this;
     }
-    public BraledorRibbonPanelBuilder AddAccountButton(bool isSignedIn)
+    public IBraledorMenuBuilder AddAccountButton(bool isSignedIn)
     {
         if (isSignedIn)
         {
@@ -91,7 +91,7 @@ internal class BraledorRibbonPanelBuilder : IBraledorMenuBuilder
         return this;
     }
 
-    public BraledorRibbonPanelBuilder AddCreateButton(bool isSignedIn)
+    public IBraledorMenuBuilder AddCreateButton(bool isSignedIn)
     {
         var cmd = new PushButtonData("Create", "New" + Environment.NewLine + "Project",
                                     _defaultAssemblyName,
@@ -107,7 +107,7 @@ internal class BraledorRibbonPanelBuilder : IBraledorMenuBuilder
         return this;
     }
 
-    public BraledorRibbonPanelBuilder AddExportScheduleButton()
+    public IBraledorMenuBuilder AddExportScheduleButton()
     {
         //export button
         var cmd = new PushButtonData("ExportScheduleCommandButton", "Export",
@@ -121,7 +121,7 @@ internal class BraledorRibbonPanelBuilder : IBraledorMenuBuilder
         return this;
     }
 
-    public BraledorRibbonPanelBuilder AddFindAndReplaceButton()
+    public IBraledorMenuBuilder AddFindAndReplaceButton()
     {
         //find and replace button
         var cmd = new PushButtonData("FindAndReplaceCommand", "Find &" + Environment.NewLine + "Replace",
@@ -138,7 +138,7 @@ internal class BraledorRibbonPanelBuilder : IBraledorMenuBuilder
         return this;
     }
 
-    public BraledorRibbonPanelBuilder AddHelpButton()
+    public IBraledorMenuBuilder AddHelpButton()
     {
         var dd = new PulldownButtonData("Help", "   Help   ");
         dd.Image = _isDarkMode ? ImageService.IconToImageSource(help_dark_16) : ImageService.IconToImageSource(help);
@@ -178,7 +178,7 @@ internal class BraledorRibbonPanelBuilder : IBraledorMenuBuilder
         return this;
     }
 
-    public BraledorRibbonPanelBuilder AddIDigButton()
+    public IBraledorMenuBuilder AddIDigButton()
     {
         //idig button
         var cmd = new PushButtonData("iDigCommandButton", "iDig",
@@ -193,7 +193,7 @@ internal class BraledorRibbonPanelBuilder : IBraledorMenuBuilder
         return this;
     }
 
-    public BraledorRibbonPanelBuilder AddRDRButton()
+    public IBraledorMenuBuilder AddRDRButton()
     {
         //rdr button
         var cmd = new PushButtonData("RenumberDoorsCommandButton", "RDR",
@@ -210,7 +210,7 @@ internal class BraledorRibbonPanelBuilder : IBraledorMenuBuilder
         return this;
     }
 
-    public BraledorRibbonPanelBuilder AddRetrieveButton(bool isSignedIn)
+    public IBraledorMenuBuilder AddRetrieveButton(bool isSignedIn)
     {
         var splitButtonData = new SplitButtonData("Retrieve", "Retrieve");
         splitButtonData.Image = _isDarkMode ? ImageService.IconToImageSource(download_dark_16) : ImageService.IconToImageSource(download);
@@ -247,7 +247,7 @@ internal class BraledorRibbonPanelBuilder : IBraledorMenuBuilder
     }
 
 
-    public BraledorRibbonPanelBuilder AddScheduleEditorButton()
+    public IBraledorMenuBuilder AddScheduleEditorButton()
     {
         var scheduleEditor = new PushButtonData("ScheduleEditorCommandButton", "Editor",
                                             _defaultAssemblyName,
@@ -263,7 +263,7 @@ internal class BraledorRibbonPanelBuilder : IBraledorMenuBuilder
         return this;
     }
 
-    public BraledorRibbonPanelBuilder AddSendButtton(bool isSignedIn)
+    public IBraledorMenuBuilder AddSendButtton(bool isSignedIn)
     {
         //send button
         var sendButton = new PushButtonData("Send", "Send",
@@ -278,7 +278,7 @@ internal class BraledorRibbonPanelBuilder : IBraledorMenuBuilder
         return this;
     }
 
-    public BraledorRibbonPanelBuilder AddSettingsButton()
+    public IBraledorMenuBuilder AddSettingsButton()
     {
         //Settings button
         var cmd = new PushButtonData("Settings", "Settings",
@@ -292,7 +292,7 @@ internal class BraledorRibbonPanelBuilder : IBraledorMenuBuilder
         return this;
     }
 
-    public BraledorRibbonPanelBuilder AddSpellCheckButton()
+    public IBraledorMenuBuilder AddSpellCheckButton()
     {
         //spellcheck button
         var cmd = new PushButtonData("CheckSpellingCommand", "Spell" + Environment.NewLine + "Check",
@@ -309,7 +309,7 @@ internal class BraledorRibbonPanelBuilder : IBraledorMenuBuilder
         return this;
     }
 
-    public BraledorRibbonPanelBuilder AddWebButton()
+    public IBraledorMenuBuilder AddWebButton()
     {
         var splitButtonData = new SplitButtonData("Web", "Web");
         splitButtonData.Image = _isDarkMode ? ImageService.IconToImageSource(logo_dark_16) : ImageService.IconToImageSource(logo);

@@ -2,34 +2,36 @@ namespace SyvoVex.Menu
 {
     internal interface IBraledorMenuBuilder
     {
-        BraledorRibbonPanelBuilder CreatePanel(string tabName, string panelName);
+        IBraledorMenuBuilder Build();
 
-        BraledorRibbonPanelBuilder AddAccountButton(bool isSignedIn);
+        IBraledorMenuBuilder CreatePanel(string tabName, string panelName);
 
-        BraledorRibbonPanelBuilder AddSyderoButton();
+        IBraledorMenuBuilder AddAccountButton(bool isSignedIn);
 
-        BraledorRibbonPanelBuilder AddCreateButton(bool isSignedIn);
+        IBraledorMenuBuilder AddSyderoButton();
 
-        BraledorRibbonPanelBuilder AddExportScheduleButton();
+        IBraledorMenuBuilder AddCreateButton(bool isSignedIn);
 
-        BraledorRibbonPanelBuilder AddFindAndReplaceButton();
+        IBraledorMenuBuilder AddExportScheduleButton();
 
-        BraledorRibbonPanelBuilder AddHelpButton();
+        IBraledorMenuBuilder AddFindAndReplaceButton();
 
-        BraledorRibbonPanelBuilder AddIDigButton();
+        IBraledorMenuBuilder AddHelpButton();
 
-        BraledorRibbonPanelBuilder AddRDRButton();
+        IBraledorMenuBuilder AddIDigButton();
 
-        BraledorRibbonPanelBuilder AddRetrieveButton(bool isSignedIn);
+        IBraledorMenuBuilder AddRDRButton();
 
-        BraledorRibbonPanelBuilder AddScheduleEditorButton();
+        IBraledorMenuBuilder AddRetrieveButton(bool isSignedIn);
 
-        BraledorRibbonPanelBuilder AddSendButtton(bool isSignedIn);
+        IBraledorMenuBuilder AddScheduleEditorButton();
 
-        BraledorRibbonPanelBuilder AddSettingsButton();
+        IBraledorMenuBuilder AddSendButtton(bool isSignedIn);
 
-        BraledorRibbonPanelBuilder AddSpellCheckButton();
+        IBraledorMenuBuilder AddSettingsButton();
 
-        BraledorRibbonPanelBuilder AddWebButton();
+        IBraledorMenuBuilder AddSpellCheckButton();
+
+        IBraledorMenuBuilder AddWebButton();
     }
 }
