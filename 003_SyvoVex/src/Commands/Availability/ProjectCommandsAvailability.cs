@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace SyvoVex.Commands.Availability
 {
-    class ProjectCommandsAvailability : BaseCommand, IExternalCommandAvailability
+    public class ProjectCommandsAvailability : BaseCommand, IExternalCommandAvailability
     {
         public bool IsCommandAvailable(UIApplication applicationData, CategorySet selectedCategories)
         {

@@ -3,10 +3,11 @@ using SyvoVex.Models;
 using SyvoVex.Services;
 using SyvoVex.Services.Common;
 using System;
+using System.Diagnostics;
 
 namespace SyvoVex.Commands.Web
 {
-    class BaseWebCommand : BaseCommand
+    public class BaseWebCommand : BaseCommand
     {
         internal Autodesk.Revit.UI.Result GoToUrl(string url, string logMessage)
         {
@@ -15,7 +16,7 @@ namespace SyvoVex.Commands.Web
                 _braledorService.LogCommandStartExecutionMetric("Web");
 
                 LoggerService.LogInfo(logMessage);
-                ProcessHelper.NavigateByUrl(url);
+                _processWrapper.StartProcess(new ProcessStartInfo { FileName = url, UseShellExecute = true });
                 return Autodesk.Revit.UI.Result.Succeeded;
             }
             catch (Exception ex)

@@ -12,7 +12,7 @@ namespace SyvoVex.Commands.Web
     /// </summary>
     [Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.ReadOnly)]
     [Autodesk.Revit.Attributes.Regeneration(Autodesk.Revit.Attributes.RegenerationOption.Manual)]
-    class ProjectCommand : BaseWebCommand, Autodesk.Revit.UI.IExternalCommand
+    public class ProjectCommand : BaseWebCommand, Autodesk.Revit.UI.IExternalCommand
     {
         public Autodesk.Revit.UI.Result Execute(Autodesk.Revit.UI.ExternalCommandData commandData, ref string message,
                 Autodesk.Revit.DB.ElementSet elements)

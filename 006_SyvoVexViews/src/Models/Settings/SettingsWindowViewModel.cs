@@ -2,7 +2,6 @@ using SyvoVex.Views.Export.Children;
 using SyvoVex.Services;
 using SyvoVex.Services.Classes;
 using SyvoVex.Models;
-using SyvoVex.Models.DataExchangeModel;
 using SyvoVex.Views.ExternalEventProcessing;
 using SyvoVex.Views.Models;
 using SyvoVex.Views.Models.Common;

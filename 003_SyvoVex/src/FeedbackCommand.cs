@@ -1,0 +1,18 @@
+using SyvoVex.Commands.Web;
+
+namespace SyvoVex
+{
+    /// <summary>
+    /// Opens the feedback survey (the FeedbackUrl setting) in the browser.
+    /// </summary>
+    [Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.ReadOnly)]
+    [Autodesk.Revit.Attributes.Regeneration(Autodesk.Revit.Attributes.RegenerationOption.Manual)]
+    public class FeedbackCommand : BaseWebCommand, Autodesk.Revit.UI.IExternalCommand
+    {
+        public Autodesk.Revit.UI.Result Execute(Autodesk.Revit.UI.ExternalCommandData commandData, ref string message,
+                Autodesk.Revit.DB.ElementSet elements)
+        {
+            return GoToUrl(_configurationManager.GetSetting("FeedbackUrl"), "FEEDBACK: execution started");
+        }
+    }
+}
