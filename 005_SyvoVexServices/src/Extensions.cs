@@ -93,6 +93,24 @@ namespace SyvoVex.Services
 			}
 		}
 		
+		/// <summary>
+		/// A placed room with no area whose boundary Revit finds but another room already encloses.
+		/// </summary>
+		public static bool IsRedundant(this Autodesk.Revit.DB.Architecture.Room room)
+		{
+			return room != null && room.Area == 0 && room.Location != null
+				&& room.GetBoundarySegments(new SpatialElementBoundaryOptions()).Count > 0;
+		}
+
+		/// <summary>
+		/// A placed room with no area because no boundary encloses it.
+		/// </summary>
+		public static bool IsNotEnclosed(this Autodesk.Revit.DB.Architecture.Room room)
+		{
+			return room != null && room.Area == 0 && room.Location != null
+				&& room.GetBoundarySegments(new SpatialElementBoundaryOptions()).Count == 0;
+		}
+
 		public static Autodesk.Revit.DB.Parameter GetParameterByDefintion(this Element element, InternalDefinition defintion, Guid sharedParameterGuid)
 		{
 			return element.Parameters.Cast<Autodesk.Revit.DB.Parameter>()

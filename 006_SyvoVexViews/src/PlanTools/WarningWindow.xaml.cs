@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Autodesk.Revit.DB.Visual;
 using SyvoVex.Views.Common;
 
 namespace SyvoVex.Views.PlanTools;

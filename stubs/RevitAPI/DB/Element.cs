@@ -46,7 +46,8 @@ namespace Autodesk.Revit.DB
         public IList<Parameter> GetOrderedParameters() => _parameters.ToList();
         public IList<Parameter> GetParameters(string name) => _parameters.Where(p => p.Definition.Name == name).ToList();
         public Parameter LookupParameter(string name) => _parameters.FirstOrDefault(p => p.Definition.Name == name);
-        public Parameter get_Parameter(BuiltInParameter parameter) => _parameters.FirstOrDefault(p => p.Id.Value == (long)parameter);
+        public Parameter get_Parameter(BuiltInParameter parameter) => _parameters.FirstOrDefault(p => p.Id.Value == (long)parameter)
+            ?? (parameter == BuiltInParameter.DOOR_NUMBER ? get_Parameter(BuiltInParameter.ALL_MODEL_MARK) : null); // a door's number is its Mark
         public Parameter get_Parameter(Guid guid) => _parameters.FirstOrDefault(p => p.IsShared && p.GUID == guid);
         public Parameter get_Parameter(Definition definition) => _parameters.FirstOrDefault(p => p.Definition == definition || p.Definition.Name == definition?.Name);
 

@@ -73,6 +73,7 @@ namespace Autodesk.Revit.DB
             object old = _value;
             Element?.Document?.Record(() => _value = old);
             _value = value;
+            Element?.Document?.NoteParameterSet(this);
             return true;
         }
     }

@@ -70,6 +70,7 @@ namespace Autodesk.Revit.DB
         /// <summary>Hands the posted failures to the preprocessor; true when the transaction may commit.</summary>
         internal bool ProcessFailures(IFailuresPreprocessor preprocessor)
         {
+            PostDuplicateValueWarnings();
             if (_failures.Count == 0) return true;
             var accessor = new FailuresAccessor(this, _failures);
             var result = preprocessor?.PreprocessFailures(accessor) ?? FailureProcessingResult.Continue;

@@ -20,6 +20,7 @@ using SyvoVex.Views.Models.PlanTools.Commands;
 using SyvoVex.Views.Models.PlanTools.RDR;
 using SyvoVex.Views.Models.GuideTourSettings;
 using SyvoVex.Views.PlanTools;
+using ElementFilter = SyvoVex.Services.ElementFilter;
 
 namespace SyvoVex.Views.Models.PlanTools
 {

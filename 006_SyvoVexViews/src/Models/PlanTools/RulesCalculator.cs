@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using SyvoVex.Models;
 using SyvoVex.Services;
 using SyvoVex.Services.Common;
@@ -57,10 +59,10 @@ internal class RulesCalculator
                 for (var i = 0; i < ruleCount; i++)
                 {
                     var rule = _model.RulesConfig.Rules[i];
-                    var isFollowedByCounter = i + 1 < ruleCount && _model.RulesConfig.Rules[i + 1].Type == FieldType.Counter;
+                    var isFollowedByCounter = i + 1 < ruleCount && _model.RulesConfig.Rules[i + 1].Type == FieldType.Incrementer;
 
                     if (!(roomDoorsByArea.Doors.Count == 1 || isDoorBesidesBigRoomDoor)
-                        || (rule.Type != FieldType.Counter && !(rule.Type == FieldType.Separator && isFollowedByCounter))
+                        || (rule.Type != FieldType.Incrementer && !(rule.Type == FieldType.Delimiter && isFollowedByCounter))
                         || _model.Settings.ShowIncrementerForSingleDoor)
                         roomMarkedDoor.Rule +=
                             PlanToolService.GetRuleValueFor(rule, roomMarkedDoor.RvtDoorInstance, index,

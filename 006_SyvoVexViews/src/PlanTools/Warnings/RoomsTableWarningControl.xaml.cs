@@ -1,5 +1,6 @@
 namespace SyvoVex.Views.PlanTools.Warnings;
 
+using System.Collections.Generic;
 using Models.PlanTools.RDR;
 
 public partial class RoomsTableWarningControl

@@ -1,5 +1,5 @@
 using SyvoVex.Services;
-using SyvoVex.Views.Models.Helpers;
+using RDN;
 using SyvoVex.Views.Models.PlanTools;
 
 namespace SyvoVex.Views.Models.GuideTour.RDR
