@@ -28,8 +28,6 @@ namespace RDN
     public class RDNViewModel : INotifyPropertyChanged, IDisposable
     {
         private readonly UIApplication _app;
-        private readonly Window _window;
-        private readonly IConfigurationManager _configurationManager;
         private readonly IBraledorService _braledorService;
         private readonly List<IRDNStepViewModel> _steps = new List<IRDNStepViewModel>();
         private IRDNStepViewModel _stepViewModel;
@@ -40,8 +38,6 @@ namespace RDN
         public RDNViewModel(UIApplication app, Window window, IConfigurationManager configurationManager, bool isSignedIn, IBraledorService braledorService)
         {
             _app = app;
-            _window = window;
-            _configurationManager = configurationManager;
             _braledorService = braledorService;
             IsSignedIn = isSignedIn;
 
