@@ -8,6 +8,7 @@ using Newtonsoft.Json.Linq;
 using SyvoVex.Models;
 using SyvoVex.Services;
 using SyvoVex.Services.Classes.ScheduleEditor;
+using SyvoVex.Services.Common;
 using SyvoVex.Views;
 using SyvoVex.Views.Common;
 using SyvoVex.Views.Models;
@@ -30,7 +31,7 @@ using Point = System.Windows.Point;
 using Visibility = System.Windows.Visibility;
 using WindowInteropHelper = System.Windows.Interop.WindowInteropHelper;
 
-namespace SyvoVex;
+namespace SyvoVex.Commands;
 
 [Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.Manual)]
 [Autodesk.Revit.Attributes.Regeneration(RegenerationOption.Manual)]
@@ -56,7 +57,7 @@ public class ScheduleEditorCommand : BaseCommand, IExternalCommand
             commandData.Application.Application.DocumentSynchronizedWithCentral += documentSynchronizedWithCentralEventExecuted;
 
             // track command usage
-            BraledorService.LogCommandStartExecutionMetric("Schedule Editor");
+            _braledorService.LogCommandStartExecutionMetric("Schedule Editor");
 
             if (!Startup.IsCurrentRevitVersionSupported())
                 return Result.Cancelled;
@@ -71,6 +72,7 @@ public class ScheduleEditorCommand : BaseCommand, IExternalCommand
             ViewSchedule currentSchedule = null;
             IEnumerable<ViewSchedule> currentSchedules = null;
             ViewScheduleWrapper viewScheduleWrapper = null;
+            ScheduleEditorLayout selectedLayout = null;
             List<ViewScheduleWrapper> unusedScheduleWrappers = null;
             if (commandData.Application.ActiveUIDocument.ActiveView is ViewSchedule activeSchedule
                 && !activeSchedule.IsTemplate
@@ -94,7 +96,7 @@ public class ScheduleEditorCommand : BaseCommand, IExternalCommand
                 if (currentSchedule == null)
                 {
                     SelectScheduleView selectScheduleView = new SelectScheduleView();
-                    SelectScheduleViewModel selectScheduleModel = new SelectScheduleViewModel(commandData.Application);
+                    SelectScheduleViewModel selectScheduleModel = new SelectScheduleViewModel(commandData.Application, new ViewService());
                     selectScheduleView.DataContext = selectScheduleModel;
                     var helper = new WindowInteropHelper(selectScheduleView);
                     helper.Owner = Process.GetCurrentProcess().MainWindowHandle;
@@ -105,14 +107,15 @@ public class ScheduleEditorCommand : BaseCommand, IExternalCommand
 
                     if (selectScheduleModel.SelectedSchedules.Any()) currentSchedules = selectScheduleModel.SelectedSchedules;
                     if (selectScheduleModel.SelectedSchedule != null) currentSchedule = selectScheduleModel.SelectedSchedule;
+                    selectedLayout = selectScheduleModel.SelectedLayout;
                 }
 
                 if (currentSchedule != null)
                 {
                     foreach (var s in currentSchedules)
                     {
-                        ScheduleEditorChangesManager.Instance.OpenedScheduleIds.Add(s.Id.IntegerValue);
-                        scheduleIds.Add(s.Id.IntegerValue);
+                        ScheduleEditorChangesManager.Instance.OpenedScheduleIds.Add(s.Id.GetIntValue());
+                        scheduleIds.Add(s.Id.GetIntValue());
                     }
 
                     LoggerService.LogInfo($"ScheduleEditor: selected schedule {currentSchedule?.Name}");
@@ -147,6 +150,7 @@ public class ScheduleEditorCommand : BaseCommand, IExternalCommand
                     ScheduleEditorWindowViewModel editorWindowModel = new ScheduleEditorWindowViewModel(
                         viewScheduleWrapper, unusedScheduleWrappers, borrowedPreprocessor, new ViewService());
                     editorWindowModel.AssistancePopupViewModel.DoNotShowAgain = settings.DoNotShowAssistanceGuidanceAgain;
+                    editorWindowModel.EditorGridModel.ApplyLayout(selectedLayout);
 
                     if (!_doNotShowAgain)
                     {
@@ -374,9 +378,9 @@ public class ScheduleEditorCommand : BaseCommand, IExternalCommand
                         var file = ScheduleEditorChangesManager.Instance.PrepareReport(commandData.Application.ActiveUIDocument.Document);
                         if (file != null)
                         {
-                            if (SystemService.HasAssociatedProgram(file))
+                            if (SystemService.HasAssociatedProgram(Path.GetExtension(file)))
                             {
-                                Process.Start(file);
+                                ProcessHelper.StartProcess(file);
                             }
                             else
                             {
@@ -450,6 +454,7 @@ public class ScheduleEditorCommand : BaseCommand, IExternalCommand
                         }
                     }
 
+                    continueAfterClose |= editorWindowModel.ContinueAfterClose;
                     _doNotShowAgain = editorWindowModel.AssistancePopupViewModel.DoNotShowAgain;
 
                     settings = ScheduleEditorPersistanceSchema.Load(commandData.Application.ActiveUIDocument.Document);
@@ -519,7 +524,7 @@ public class ScheduleEditorCommand : BaseCommand, IExternalCommand
             };
             metric.MetricValue = JsonConvert.SerializeObject(new
             {
-                IsSignedIn = BraledorService.IsSignedIn(),
+                IsSignedIn = _braledorService.IsSignedIn(),
                 Username = Environment.UserDomainName,
                 RevitVersion = ServiceManager.RevitBuildVersion,
                 PluginVersion = ServiceManager.ZenvatroPluginVersion,
@@ -531,7 +536,7 @@ public class ScheduleEditorCommand : BaseCommand, IExternalCommand
                 ElapsedTime = analyticsStopWatch?.Elapsed.TotalSeconds ?? 0,
                 ReportAvailable = (reportPath != null && File.Exists(reportPath))
             });
-            BraledorService.LogMetric(metric);
+            _braledorService.LogMetric(metric);
         }
     }
 }

@@ -1,4 +1,3 @@
-using SyvoVex.Models.PlanTools.ScheduleEditor;
 using SyvoVex.Services;
 using SyvoVex.Services.Classes.ScheduleEditor;
 using SyvoVex.Views.Common;
@@ -6,6 +5,7 @@ using SyvoVex.Views.Extensions;
 using SyvoVex.Views.Models.Common;
 using SyvoVex.Views.Models.PlanTools.ScheduleEditor;
 using SyvoVex.Views.Models.PlanTools.ScheduleEditor.Warnings;
+using SyvoVex.Views.Utilities;
 
 using System;
 using System.Collections;

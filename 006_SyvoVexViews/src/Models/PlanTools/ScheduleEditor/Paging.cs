@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using ZenvatroPlugin.Repacked;
 using SyvoVex.Services;
 using SyvoVex.Views.Models.Common;
 using System;

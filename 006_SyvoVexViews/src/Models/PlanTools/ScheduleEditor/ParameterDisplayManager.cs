@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using SyvoVex.Services.Classes.Extensions;
-using SyvoVex.Services.Classes.Revit;
 using SyvoVex.Services;
 using SyvoVex.Views.Models.Common;
 using System.Collections.Generic;

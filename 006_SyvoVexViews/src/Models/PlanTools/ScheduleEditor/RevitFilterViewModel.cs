@@ -4,7 +4,6 @@ using SyvoVex.Services;
 using SyvoVex.Services;
 
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Structure;
 
 namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
 {

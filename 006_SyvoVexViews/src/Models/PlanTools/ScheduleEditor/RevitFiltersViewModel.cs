@@ -11,7 +11,6 @@ using SyvoVex.Services;
 using SyvoVex.Services;
 
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Structure;
 
 namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
 {

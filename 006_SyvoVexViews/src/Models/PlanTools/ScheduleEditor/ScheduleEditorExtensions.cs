@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Structure;
 
 namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
 {

@@ -301,6 +301,8 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
             }
         }
 
+        public ViewSchedule SelectedSchedule => SelectedSchedules.FirstOrDefault();
+
         public Visibility NextVisibility => Visibility.Visible;
 
         public Visibility CancelVisibility => Visibility.Visible;

@@ -8,9 +8,8 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 
 using SyvoVex.Services;
-using SyvoVex.Services.ScheduleEditor;
+using SyvoVex.Services.Classes.ScheduleEditor;
 using SyvoVex.Services.ScheduleEditor.ScheduleOperationsStrategies;
-using SyvoVex.Services.ScheduleEditor.ScheduleUiOperations;
 
 namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
 {

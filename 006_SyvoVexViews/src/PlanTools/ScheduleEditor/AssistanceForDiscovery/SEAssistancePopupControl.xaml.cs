@@ -1,3 +1,5 @@
+using System;
+
 namespace SyvoVex.Views.PlanTools.ScheduleEditor.AssistanceForDiscovery
 {
     using Models.PlanTools.ScheduleEditor.AssistanceForDiscovery;

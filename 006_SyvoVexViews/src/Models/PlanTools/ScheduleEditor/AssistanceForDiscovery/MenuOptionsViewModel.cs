@@ -1,4 +1,3 @@
-using SyvoVex.Services.AssistanceForDiscovery;
 using System.ComponentModel;
 using System.Windows;
 

@@ -9,7 +9,6 @@ using System.Windows;
 
 using SyvoVex.Models;
 using SyvoVex.Services;
-using SyvoVex.Services.ScheduleEditor.Commands;
 using SyvoVex.Views.Common;
 using SyvoVex.Views.Models.Common;
 

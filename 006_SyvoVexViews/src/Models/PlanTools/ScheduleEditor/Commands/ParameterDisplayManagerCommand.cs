@@ -12,7 +12,6 @@ using Autodesk.Revit.DB;
 using SyvoVex.Models;
 using SyvoVex.Services;
 using SyvoVex.Services.Common;
-using SyvoVex.Services.ScheduleEditor.Commands;
 using SyvoVex.Services.ScheduleEditor.ScheduleOperationsStrategies;
 using SyvoVex.Views.Common;
 using SyvoVex.Views.Models.Common;

@@ -7,7 +7,6 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 
-using SyvoVex.Services.ScheduleEditor.Commands;
 
 namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor.Commands
 {

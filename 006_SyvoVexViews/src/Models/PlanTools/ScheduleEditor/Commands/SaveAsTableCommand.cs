@@ -7,7 +7,6 @@ using System.Windows;
 
 using SyvoVex.Services;
 
-using SyvoVex.Services.ScheduleEditor.Commands;
 
 namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor.Commands
 {

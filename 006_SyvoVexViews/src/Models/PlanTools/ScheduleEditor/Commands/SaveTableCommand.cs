@@ -7,7 +7,6 @@ using System;
 using System.Windows;
 
 using SyvoVex.Services;
-using SyvoVex.Services.ScheduleEditor.Commands;
 using SyvoVex.Views.Common;
 using SyvoVex.Views.Models.Common;
 

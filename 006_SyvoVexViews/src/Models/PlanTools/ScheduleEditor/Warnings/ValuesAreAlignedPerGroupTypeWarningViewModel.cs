@@ -8,8 +8,6 @@ using SyvoVex.Views.Models.Common;
 using System.Windows;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using SyvoVex.Services.ScheduleEditor.Warnings;
-using SyvoVex.Services.ScheduleEditor.ScheduleUiOperations;
 using ScheduleOperationsCore = SyvoVex.Services.ScheduleEditor.ScheduleOperationsStrategies.ScheduleOperationsCore;
 
 namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor.Warnings
