@@ -456,7 +456,10 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
             }
 
             if (changed > 0)
+            {
+                MainWrapper.UnfilteredCopyDataModel = null;
                 ReloadPage();
+            }
             LoggerService.LogInfo($"ScheduleEditor: {changed} parameter values changed");
             return changed;
         }

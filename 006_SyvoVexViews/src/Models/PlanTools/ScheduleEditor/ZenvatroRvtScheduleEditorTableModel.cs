@@ -2,13 +2,14 @@
  * The editor's table for one schedule. Its rows are the element rows of the schedule's unfiltered
  * copy (filters cleared, headers and totals off), so every element of the schedule has a row; Rows
  * holds the rows shown now. Its columns are the schedule's fields (shown or hidden) followed by the
- * parameters the schedule does not hold. Cell values are read from the rows' elements and kept in
- * a cache until ResetRowsCache.
+ * parameters the schedule does not hold. Cell values are read from the rows' elements (calculated
+ * fields from the unfiltered copy exported as text) and kept in a cache until ResetRowsCache.
  */
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Autodesk.Revit.DB;
+using SyvoVex.Services.Classes.ScheduleEditor;
 using SyvoVex.Services.ScheduleEditor.ScheduleOperationsStrategies;
 using SyvoVex.Views.Models.Common;
 
@@ -83,8 +84,10 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
             {
                 int tableColumn = field.IsHidden ? -1 : _source.Definition.GetFieldOrder()
                     .Select(_source.Definition.GetField).Where(f => !f.IsHidden).ToList().IndexOf(field);
-                value = tableColumn < 0 ? string.Empty
-                    : _source.GetCellText(SectionType.Body, rowIndex + ScheduleOperationsCore.BodyRowsOffset, tableColumn);
+                if (tableColumn >= 0)
+                    ScheduleWrapper.UnfilteredCopyDataModel ??= ScheduleParsedDataModel.GetParsedData(new ScheduleEditorExporter().ExportToTxt(_source));
+                // The exported text holds the headings line, then one line per element row.
+                value = tableColumn < 0 ? string.Empty : ScheduleWrapper.UnfilteredCopyDataModel.GetValue(rowIndex + 1, tableColumn);
             }
             else
             {
