@@ -3,7 +3,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 using Newtonsoft.Json;
-using SyvoVex.Auth;
 using SyvoVex.Models;
 using SyvoVex.Models.FindAndReplace;
 using SyvoVex.Services;
@@ -65,6 +64,7 @@ public class FindAndReplaceCommand : BaseCommand, IExternalCommand
 																 };
 					selectCategoryViewModel.Categories = enumerable2.OrderByAlphaNumeric((CategoryViewModel m) => m.Name).ToList();
 					FindAndReplaceViewModel findAndReplaceViewModel = new FindAndReplaceViewModel(document);
+					findAndReplaceViewModel.SelectedElementIds = commandData.Application.ActiveUIDocument.Selection.GetElementIds();
 					findAndReplaceViewModel.FindAllCommand.MatchesFound += delegate(object _, IEnumerable<ParameterValueMatch> matches)
 					{
 						foreach (ParameterValueMatch item in matches)

@@ -1,5 +1,5 @@
 /*
- * Holds one spell-check result and uses a WPF TextBox as its checking engine: text is written into
+ * Holds one spell-check result and uses a checking surface (SpellCheckSurface, in place of WPF's TextBox) as its engine: text is written into
  * the box, spell checking is switched on, and every character index is asked for a SpellingError.
  * GetSuggestionsList drives this by preparing the text, loading it into the box and collecting
  * suggestions, while HasSpellingErrors and SpellingErrors read the box as it then stands. With
@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using System.Windows.Controls;
 using Autodesk.Revit.DB;
 
 namespace SyvoVex.Models.SpellCheck
@@ -21,7 +20,7 @@ namespace SyvoVex.Models.SpellCheck
         /// Shared checking surface; every suggestions read overwrites its Text, so the box holds
         /// whatever text was prepared last.
         /// </summary>
-        private TextBox _textBox;
+        private SpellCheckSurface _textBox;
         private string _editedText;
         private string _suggestionsText;
         private string _textToCheck;
@@ -32,7 +31,7 @@ namespace SyvoVex.Models.SpellCheck
 
         public SpellErrorWord Error { get; set; }
 
-        public SpellCheckResultItem(TextBox textBox)
+        public SpellCheckResultItem(SpellCheckSurface textBox)
         {
             _textBox = textBox;
         }
@@ -67,9 +66,7 @@ namespace SyvoVex.Models.SpellCheck
         {
             get
             {
-                // Switching spell checking on here lets GetSpellingError return results; the scan
-                // stops at the first character inside a misspelled word.
-                _textBox.SpellCheck.IsEnabled = true;
+                // The scan stops at the first character inside a misspelled word.
                 for (var i = 0; i < _textBox.Text.Length; i++)
                 {
                     if (_textBox.GetSpellingError(i) != null)
