@@ -26,7 +26,8 @@ namespace SyvoVex.Views.Models.OtherTools.FindAndReplace.Commands
         public void Execute(object parameter)
         {
             if (!CanExecute(parameter)) return;
-            MatchesFound?.Invoke(this, _find().ToList());
+            List<ParameterValueMatch> matches = _find().ToList();
+            MatchesFound?.Invoke(this, matches);
         }
 
         public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
