@@ -76,6 +76,9 @@ namespace SyvoVex.Tests.OtherTools
 
             vm.ReplaceAllCommand.Execute(null);
             Assert.Equal(new[] { "X-1 X-2", "X-3" }, Marks(doors));
+            vm.UndoCommand.Execute(null);
+            vm.RedoCommand.Execute(null);
+            Assert.Equal(new[] { "X-1 X-2", "X-3" }, Marks(doors));
         }
 
         [Fact]

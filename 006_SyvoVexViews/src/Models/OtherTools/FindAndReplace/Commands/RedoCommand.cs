@@ -43,13 +43,14 @@ namespace SyvoVex.Views.Models.OtherTools.FindAndReplace.Commands
             Args.UndoReplaceCommandLogs.Push(log);
 
             List<ParameterValueMatch> matches = new List<ParameterValueMatch>();
-            foreach (ParameterValueMatch match in log.Matches)
+            // A value may hold several matches (each shown once a view): each is replaced once, the last first, in the value as it stands.
+            foreach (ParameterValueMatch match in log.Matches.GroupBy(m => (m.ElementIdIntegerValue, m.ParameterIdIntegerValue, m.StartIndex)).Select(g => g.First()).OrderByDescending(m => m.StartIndex))
             {
                 Parameter p = ParameterService
                     .GetAllParameters(log.Doc, match.ElementIdIntegerValue)
                     .FirstOrDefault(x => RevitApiHelper.GetIntValue(x.Id) == match.ParameterIdIntegerValue);
 
-                string ctx = match.Context;
+                string ctx = p == null ? match.Context : p.AsString();
                 string before = ctx.Substring(0, match.StartIndex);
                 string after = ctx.Substring(match.StartIndex + match.Match.Length);
                 string value = before + log.ReplaceText + after;
