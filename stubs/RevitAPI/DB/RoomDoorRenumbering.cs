@@ -112,16 +112,8 @@ namespace Autodesk.Revit.UI
 {
     using Autodesk.Revit.DB;
 
-    public partial class Selection
-    {
-        private List<ElementId> _ids = new List<ElementId>();
-        public ICollection<ElementId> GetElementIds() => _ids.ToList();
-        public void SetElementIds(ICollection<ElementId> ids) => _ids = ids.ToList();
-    }
-
     public partial class UIDocument
     {
-        public Selection Selection { get; } = new Selection();
         public View ActiveGraphicalView => ActiveView is ViewSchedule ? null : ActiveView;
 
         /// <summary>Stand-in only: the elements last shown (zoomed to) in the active view.</summary>
