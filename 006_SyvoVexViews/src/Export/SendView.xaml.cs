@@ -201,7 +201,7 @@ namespace SyvoVex.Views.Export
         /// Returns a deferred query: each enumeration reruns the collector and builds fresh
         /// unchecked models, so checks set during one pass are lost on the next.
         /// </summary>
-        private IEnumerable<ViewSheetModel> GetViewSheets()
+        internal IEnumerable<ViewSheetModel> GetViewSheets()
         {
             var views = new FilteredElementCollector(RevitDocument.Document)
                 .OfClass(typeof(ViewSheet))
@@ -215,7 +215,7 @@ namespace SyvoVex.Views.Export
         /// Uses the same deferred pattern for every sheet set in the document, with no printability
         /// filter and every set unchecked.
         /// </summary>
-        private IEnumerable<ViewSheetSetModel> GetViewSheetSets()
+        internal IEnumerable<ViewSheetSetModel> GetViewSheetSets()
         {
             var viewSheetSets = new FilteredElementCollector(RevitDocument.Document)
                 .OfClass(typeof(ViewSheetSet))

@@ -4,7 +4,6 @@ using System.Windows.Input;
 
 using Autodesk.Revit.DB;
 
-using SyvoVex.Models.HostSpecific;
 using SyvoVex.Services;
 using SyvoVex.Views.Export;
 using SyvoVex.Views.Export.Children;

@@ -1,4 +1,3 @@
-using Microsoft.Xaml.Behaviors;
 using SyvoVex.Views.Extensions;
 using System.Windows;
 using System.Windows.Controls;
@@ -15,7 +14,6 @@ namespace SyvoVex.Views.Export.Children
         {
             InitializeComponent();
 
-            DefaultTriggerAttribute test = new DefaultTriggerAttribute(typeof(Trigger), typeof(Microsoft.Xaml.Behaviors.TriggerBase), null);
         }
         #endregion
 

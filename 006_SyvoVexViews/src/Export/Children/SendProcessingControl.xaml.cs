@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 
-using SyvoVex.Models.Export.Children;
 
 namespace SyvoVex.Views.Export.Children
 {

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Navigation;
 
 using SyvoVex.Services.Common;
-using SyvoVex.Services.Monitoring;
 using SyvoVex.Views.Extensions;
 
 namespace SyvoVex.Views.Export.Children
