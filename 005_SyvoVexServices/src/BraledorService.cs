@@ -75,7 +75,7 @@ namespace SyvoVex.Services
         /// </summary>
         public void AddFiles(long projectId, string projectName, IEnumerable<FileViewModel> files, CancellationToken cancellationToken = default(CancellationToken))
         {
-            foreach (var file in files.Where(f => f.IsExportSuccessful))
+            foreach (var file in files)
             {
                 if (cancellationToken.IsCancellationRequested)
                 {
@@ -93,9 +93,9 @@ namespace SyvoVex.Services
                     upload = _restClient.Execute(request);
                 }
 
-                if (upload?.IsSuccessful != true)
+                file.IsExportSuccessful = upload?.IsSuccessful == true;
+                if (!file.IsExportSuccessful)
                 {
-                    file.IsExportSuccessful = false;
                     file.ExportFailureType = (int)sasResponse.StatusCode switch
                     {
                         403 => FileExportFailureType.Blocked,

@@ -117,6 +117,12 @@ namespace SyvoVex.Services
         {
             get
             {
+                // Without the Windows registry there is no MSI install to name the folder: the temp folder holds the data.
+                if (!OperatingSystem.IsWindows())
+                {
+                    return Path.Combine(Path.GetTempPath(), "SyvoVex");
+                }
+
                 try
                 {
                     // If there is MSI then this folder is guaranteed to exist

@@ -51,8 +51,8 @@ namespace SyvoVex.Views.Models.Export
             OnPropertyChanged(nameof(Files));
         });
 
-        /// <summary>Adds the paths that are files not yet in the list; returns what was added and what was not.</summary>
-        internal FileFilteredCollection AddFiles(IEnumerable<string> paths)
+        /// <summary>Adds the paths that are files not yet in the list.</summary>
+        public void AddFiles(IEnumerable<string> paths)
         {
             var result = new FileFilteredCollection();
             foreach (var path in paths)
@@ -74,7 +74,6 @@ namespace SyvoVex.Views.Models.Export
             }
 
             OnPropertyChanged(nameof(Files));
-            return result;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -394,6 +394,7 @@ namespace SyvoVex.Views.Models.Export
                     sheetsProcessor.ProcessStatusChanged += log.Report;
                     sheetsProcessor.ProcessStatusChangedInvoke += log.Report;
                     var failures = summary.FailuresCount;
+                    sheetsProcessor.ErrorOccured += (_, _) => summary.FailuresCount++;
                     summary.PDFFilesGenerated = sheetsProcessor.Process(cancellationToken).ToList();
                     foreach (var (data, sheet) in summary.Sheets.Zip(Config.Sheets))
                     {
