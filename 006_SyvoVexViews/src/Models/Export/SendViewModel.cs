@@ -14,9 +14,14 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Input;
 using Autodesk.Revit.DB;
+using Newtonsoft.Json;
 using SyvoVex.Models;
+using SyvoVex.Models.Persistance;
+using SyvoVex.Models.Send;
 using SyvoVex.Services;
 using SyvoVex.Services.Abstract;
+using SyvoVex.Services.Common;
+using SyvoVex.Services.Common.Persistance;
 using SyvoVex.Services.Send;
 using SyvoVex.Views.Export;
 using SyvoVex.Views.Models.Common;
@@ -42,6 +47,7 @@ namespace SyvoVex.Views.Models.Export
     public class SendViewModel : INotifyPropertyChanged
     {
         private readonly IBraledorService _braledorService;
+        private readonly IUserPreferencesPersistanceService _preferences;
         private readonly Document _document;
         private readonly SendProcessingViewModel _processing;
         private CancellationTokenSource _cancellation;
@@ -50,10 +56,11 @@ namespace SyvoVex.Views.Models.Export
         private string _sheetFilter;
         private IExportDataSummary _summary;
 
-        public SendViewModel(ExportConfig config, IBraledorService braledorService)
+        public SendViewModel(ExportConfig config, IBraledorService braledorService, IUserPreferencesPersistanceService preferences = null)
         {
             Config = config;
             _braledorService = braledorService;
+            _preferences = preferences;
             _document = config.RevitDocument.Document;
             Config.Sheets ??= [];
             Config.Files ??= [];
@@ -101,10 +108,14 @@ namespace SyvoVex.Views.Models.Export
             set
             {
                 Config.Project = value;
+                ApplySavedPreferences();
                 OnPropertyChanged(nameof(SelectedProject));
                 OnStepChanged();
             }
         }
+
+        /// <summary>Whether the choices of this send are kept for the next send to the project.</summary>
+        public bool IsSaveUserPreferences { get; set; }
 
         public ICommand RefreshProjectsCommand => new Command(_ =>
         {
@@ -320,6 +331,61 @@ namespace SyvoVex.Views.Models.Export
             }
         }
 
+        #region user preferences
+        /// <summary>The choices saved for the chosen project (or offline) are checked again.</summary>
+        private void ApplySavedPreferences()
+        {
+            if (Config.Project == null)
+            {
+                return;
+            }
+
+            var key = PreferencesKey();
+            var saved = LoadPreferences().FirstOrDefault(p => p.Type == UserPreferencesType.Send && p.Key?.SameKey(key) == true);
+            if (saved?.SendPreferences == null)
+            {
+                return;
+            }
+
+            Config.ApplyUserPreferences(saved, SchedulesViewModel);
+            SchedulesViewModel.LoadScheduleTreeViewNodes();
+            CheckSelectedSheets();
+        }
+
+        /// <summary>Keeps the choices of this send in the model, in place of the ones saved for the same project.</summary>
+        private void SavePreferences()
+        {
+            var key = PreferencesKey();
+            var all = LoadPreferences();
+            all.RemoveAll(p => p.Type == UserPreferencesType.Send && p.Key?.SameKey(key) == true);
+            all.Add(new UserPreferencesPersistanceModel
+            {
+                Key = key,
+                Type = UserPreferencesType.Send,
+                SendPreferences = new SendPreferencesModel
+                {
+                    SelectedSchedules = Config.Schedules.Select(schedule => schedule.UniqueId).ToList(),
+                    SelectedSheetIds = Config.Sheets.Select(sheet => RevitApiHelper.GetIntValue(sheet.SheetId).ToString()).ToList(),
+                    SheetSetNames = Config.SheetSetNames ?? [],
+                    AddedFiles = Config.Files.ToList()
+                }
+            });
+            _preferences.Save(_document, JsonConvert.SerializeObject(all), Config.FailuresPreprocessor);
+        }
+
+        private List<UserPreferencesPersistanceModel> LoadPreferences()
+        {
+            var json = _preferences?.Load(_document);
+            return string.IsNullOrEmpty(json)
+                ? []
+                : JsonConvert.DeserializeObject<List<UserPreferencesPersistanceModel>>(json, new UserPreferenceKeyConverter()) ?? [];
+        }
+
+        private IUserPreferencePersistanceKey PreferencesKey() => Config.OnlineProcess
+            ? new OnlineUserPreferencePersistanceKey(_braledorService.UserId?.ToString(), Config.Project?.Id ?? 0)
+            : new OfflineUserPreferencePersistanceKey();
+        #endregion
+
         /// <summary>Runs the send from the processing step and then shows the summary.</summary>
         public void Send()
         {
@@ -355,6 +421,11 @@ namespace SyvoVex.Views.Models.Export
             if (Config.Models == null)
             {
                 UpdateLinkedModels();
+            }
+
+            if (IsSaveUserPreferences && _preferences != null)
+            {
+                SavePreferences();
             }
 
             SendCancellationLog.Reset();
