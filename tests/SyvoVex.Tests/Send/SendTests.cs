@@ -7,6 +7,7 @@ using BraledorApi;
 using Microsoft.AspNetCore.Builder;
 using SyvoVex.Services;
 using SyvoVex.Services.Abstract;
+using SyvoVex.Services.Common.Persistance;
 using SyvoVex.Views.Export;
 using SyvoVex.Views.Models.Export;
 using SyvoVex.Views.Models.Export.ProgressWindow;
@@ -21,6 +22,7 @@ namespace SyvoVex.Tests.Send
         private readonly WebApplication _api = BraledorApiStandIn.Start("http://127.0.0.1:0");
         private readonly Settings _settings;
         private readonly BraledorService _service;
+        private readonly UserPreferencesPersistanceService _preferences = new UserPreferencesPersistanceService();
 
         public SendTests()
         {
@@ -32,9 +34,9 @@ namespace SyvoVex.Tests.Send
         public void Dispose() => _api.DisposeAsync().AsTask().Wait();
 
         /// <summary>A model of three doors with two door schedules and one sheet, and the wizard over it.</summary>
-        private SendViewModel Wizard()
+        private SendViewModel Wizard(Document doc = null)
         {
-            var doc = new Document("Front Office");
+            doc ??= new Document("Front Office");
             var type = doc.Add(new FamilySymbol { Name = "Single" });
             foreach (var (mark, width) in new[] { ("D1", "800"), ("D2", "900"), ("D3", "1000") })
             {
@@ -58,7 +60,7 @@ namespace SyvoVex.Tests.Send
 
             _service.CreateProject();
             var config = new ExportConfig { RevitDocument = new UIDocument(doc), Project = _service.GetProjects().Last() };
-            var wizard = new SendViewModel(config, _service);
+            var wizard = new SendViewModel(config, _service, _preferences);
             foreach (var schedule in wizard.SchedulesViewModel.ScheduleTreeViewNodes.SelectMany(node => node.Schedules))
             {
                 schedule.IsChecked = true;
@@ -125,6 +127,23 @@ namespace SyvoVex.Tests.Send
             var stage = Assert.Single(wizard.Log.Records);
             Assert.Equal(ProgressLogState.Canceled, stage.State);
             Assert.Empty(_service.GetPublicFiles(wizard.Config.Project.Id));
+        }
+
+        [Fact]
+        public void SavedChoicesAreCheckedAgainForTheSameProject()
+        {
+            var first = Wizard();
+            first.IsSaveUserPreferences = true;
+            first.Send(CancellationToken.None);
+            var document = first.Config.RevitDocument.Document;
+
+            var second = new SendViewModel(new ExportConfig { RevitDocument = new UIDocument(document) }, _service, _preferences);
+            Assert.Empty(second.Config.Schedules);
+            second.SelectedProject = first.Config.Project;
+
+            Assert.Equal(first.Config.Schedules.Select(s => s.Name).OrderBy(n => n), second.Config.Schedules.Select(s => s.Name).OrderBy(n => n));
+            Assert.True(second.Sheets.Single().IsChecked);
+            Assert.All(second.SchedulesViewModel.ScheduleTreeViewNodes.SelectMany(n => n.Schedules), s => Assert.True(s.IsChecked));
         }
 
         [Fact]
