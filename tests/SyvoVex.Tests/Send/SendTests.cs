@@ -86,6 +86,11 @@ namespace SyvoVex.Tests.Send
             Assert.Equal(3, summary.TotalNumberOfDoors);
             Assert.Equal(new[] { "schedules", "sheets", "sending" }, wizard.Log.Records.Select(r => r.Caption));
             Assert.Equal(wizard.Config.Schedules.Select(s => s.UniqueId), wizard.Config.PreviouslySubmittedSchedules);
+
+            var report = System.IO.Path.Combine(System.IO.Path.GetTempPath(), $"Send_Report_{Guid.NewGuid():N}.xlsx");
+            ExcelService.SaveToExcel(summary, report);
+            Assert.Contains(ExcelService.ExcelToCSV(report).First().Value, row => row.SequenceEqual(new[] { "Total number of Doors", "3" }));
+            System.IO.File.Delete(report);
         }
 
         [Fact]
