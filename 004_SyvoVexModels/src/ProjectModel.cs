@@ -20,5 +20,6 @@ namespace SyvoVex.Models
         public bool ShowProjectWarning { get; set; }
         public bool IsDataReady { get; set; }
         public bool IsDataOutOfDate { get; set; }
+        public string ContactEmail { get; set; }
     }
 }

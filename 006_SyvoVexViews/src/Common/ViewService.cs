@@ -53,6 +53,12 @@ namespace SyvoVex.Views.Common
             }
         }
 
+        public static void ShowDialogWindow(Window dialogWindow, ResizeMode resizeMode, Window mainWindow)
+        {
+            dialogWindow.ResizeMode = resizeMode;
+            new ViewService().ShowDialogWindow(dialogWindow, mainWindow);
+        }
+
         public void CloseWindowByModel(object model)
         {
             Window window;

@@ -1,5 +1,6 @@
 #region
 
+using System;
 using System.Windows;
 using System.Windows.Threading;
 using SyvoVex.Views.Common;

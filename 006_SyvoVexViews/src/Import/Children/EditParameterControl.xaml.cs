@@ -1,5 +1,6 @@
 #region
 
+using System;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using SyvoVex.Views.Extensions;
+using SyvoVex.Views.Models.Export;
 using SyvoVex.Views.Models.Import;
 
 namespace SyvoVex.Views.Import.Children

@@ -181,7 +181,7 @@ namespace SyvoVex.Views.Models.Import
 
         private bool IsDataReady(long projId)
         {
-            return _braledorService.GetRevitRetrievalFiles(projId: projId).Any();
+            return _braledorService.GetRevitRetrievalFiles(projectId: projId).Any();
         }
 
         public void GetProjectsInBackground()
