@@ -109,6 +109,9 @@ namespace SyvoVex.Views.Models.Import
         public ICommand RetrieveCommand => new Command(o =>
         {
             Retrieve();
+            Config.ScheduleIds = Config.Schedules.Select(s => s.UniqueId).ToArray();
+            if (Config.IsSaveUserPreferences)
+                ProjectStep.SaveSelectionCommand.Execute(o);
             MoveTo(_stepIndex + 1, +1);
         });
 
