@@ -12,7 +12,14 @@ namespace SyvoVex.Models
         {
             DescriptiveDetail,
             FullDetail,
-            UserDefined
+            UserDefined,
+            // The names the Advanced Retrieve and Static Schedule view models give the same presets.
+            StructuralAnalysis = DescriptiveDetail,
+            Full = FullDetail,
+            Custom = UserDefined,
+            ScheduleAdvRetrieveDataOptionPreset = DescriptiveDetail,
+            FullDetailAdvRetrieveDataOptionPreset = FullDetail,
+            CustomDataOptionPreset = UserDefined
         }
 
         public const string DescriptiveDetail = "Descriptive Detail";

@@ -103,7 +103,17 @@ namespace SyvoVex.Models
             DHISequence,
             ProductElectrified,
             HWSetNumber,
-            HWSetOriginalId
+            HWSetOriginalId,
+            // The names the Advanced Retrieve view models give the same fields, in the same order.
+            Documents = Quantity, Materials = UnitOfMeasure, Sections = Description, Layers = CatalogNumber,
+            Properties = ManufactureFinish, Calculations = Manufacturer, Geometry = HardwareSetNotes,
+            Panels = OperationalDescription, Openings = Electrified,
+            // The names the Static Schedule view models give the same fields, in the same order.
+            Departure = Quantity, Arrival = UnitOfMeasure, ScheduleRun = Description, Destination = CatalogNumber,
+            HwSetName = ManufactureFinish, HwSetNumber = Manufacturer, HwSetId = HardwareSetNotes,
+            Revision = OperationalDescription, RevisionDate = Electrified, RevisionComment = ProductNotes,
+            Info = Category, Owner = DHISequence, Creator = ProductElectrified, LogDateCreated = HWSetNumber,
+            LogDateUpdated = HWSetOriginalId
         }
 
         /// <summary>

@@ -11,7 +11,10 @@ public class AdvRetrieveParameter
         Notes,
         Elec,
         HWSetNumber,
-        HWSetOriginalId
+        HWSetOriginalId,
+        // The names the Advanced Retrieve and Static Schedule view models give the group shown expanded.
+        Data = Products,
+        Basic = Products
     }
 
     public static AdvRetrieveParameter Get(EnumCode code)

@@ -4,5 +4,7 @@ public enum AdvRetrieveRetrievalOption
 {
     Existing,
     New,
-    Model
+    Model,
+    // The name AdvRetrieveConfig gives the default option.
+    NewDoorSchedule = New
 }

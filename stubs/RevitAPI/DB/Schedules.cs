@@ -214,7 +214,7 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The elements the schedule shows.</summary>
         internal IEnumerable<Element> Select(IEnumerable<Element> elements)
-            => elements.Where(e => !(e is ElementType) && e.Category?.Id == CategoryId && _filters.All(f => f.Passes(FieldParameter(e, GetField(f.FieldId)))));
+            => elements.Where(e => !(e is ElementType) && e.Category?.Id == CategoryId && Owns(e) && _filters.All(f => f.Passes(FieldParameter(e, GetField(f.FieldId)))));
 
         /// <summary>The body rows after the heading rows: elements grouped (when not itemized) and sorted by the sort/group fields.</summary>
         internal List<List<Element>> Rows()

@@ -7,6 +7,7 @@ using System.Windows.Input;
 using SyvoVex.Models;
 using SyvoVex.Models.AdvRetrieve;
 using SyvoVex.Models.StaticSchedule;
+using SyvoVex.Views.AdvRetrieve.Children;
 using SyvoVex.Views.Export.Children;
 using SyvoVex.Views.Manager;
 using SyvoVex.Views.Models;

@@ -23,10 +23,8 @@ using SyvoVex.Views.ExternalEventProcessing;
 using SyvoVex.Views.Import.Children;
 using SyvoVex.Views.Models.Common;
 using SyvoVex.Views.Models.Export;
-using SyvoVex.Views.Models.Export.ProgressWindow;
 using SyvoVex.Views.Models.Import;
 using Environment = System.Environment;
-using CommandBase = SyvoVex.Services.Common.CommandBase;
 using Command = SyvoVex.Views.Models.Common.Command;
 using Task = System.Threading.Tasks.Task;
 using System.Windows.Threading;
@@ -276,7 +274,7 @@ namespace SyvoVex.Views.Models.StaticSchedule
                     try
                     {
                         PersistanceService.Save(
-                            application.ActiveUIDocument.Document, _config.ProjectId, userName, exportModelGuids: null, exportNote: null, registerNow: true,
+                            application.ActiveUIDocument.Document, _config.ProjectId, userName, scheduleIds: null, hardwareSetParameterId: null, doNotShowIntroMessage: true,
                             new BorrowedPreprocessor(o as Window));
 
                         LastProjectPersistanceSchema.Save(application.ActiveUIDocument.Document, _config.Project.Id, _config.Project.Name, userName, null);

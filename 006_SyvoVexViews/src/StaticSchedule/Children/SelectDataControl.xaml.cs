@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace SyvoVex.Views.StaticSchedule.Children
+{
+    public partial class SelectDataControl : UserControl
+    {
+        public SelectDataControl()
+        {
+            InitializeComponent();
+        }
+    }
+}
