@@ -1,4 +1,3 @@
-using Braledor.IServices.Retrieval.DTOs;
 using Braledor.Services.AdvancedRetrieve.DTOs;
 using SyvoVex.Models;
 using SyvoVex.Services;

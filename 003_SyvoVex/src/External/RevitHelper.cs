@@ -6,7 +6,6 @@ using SyvoVex.External.Services;
 using SyvoVex.Services.Abstract;
 using SyvoVex.Services;
 using System.Collections.Generic;
-using SyvoVex.Auth;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

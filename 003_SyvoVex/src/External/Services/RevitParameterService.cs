@@ -49,8 +49,8 @@ namespace SyvoVex.External.Services
                 var parameters = ParameterService.GetAllDoorInstanceParameters(document);
                 return parameters.Select(p => new RevitParameter
                 {
-                    Id = p.paramElement.UniqueId,
-                    Name = p.text
+                    Id = p.Element.UniqueId,
+                    Name = p.Name
                 }).ToList();
             }
             catch (Exception ex)

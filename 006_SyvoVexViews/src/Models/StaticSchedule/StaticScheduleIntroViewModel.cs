@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using SyvoVex.Views.Models.Common;
-using MessageBox = SyvoVex.Views.Common.MessageBox;
 
 namespace SyvoVex.Views.Models.StaticSchedule
 {

@@ -1,6 +1,6 @@
 /*
  * Wraps a parsed CSV sheet, given as a list of rows whose first row is the header, and exposes
- * each later row as an OvtDoor. Each OvtDoor reads its values by finding column positions in that
+ * each later row as an ZenvatroDoor. Each ZenvatroDoor reads its values by finding column positions in that
  * header. The constructor stores the rows and builds the door sequence at once, but only when the
  * header has the braledorId column and at least one of the two hardware-set columns. Otherwise
  * Doors stays null and IsDataValid returns false. The door getters turn the [BLANK] placeholder,
@@ -20,7 +20,7 @@ namespace SyvoVex.Views.Models
         /// with IndexOf, an exact match on the header text, and reads the cell at that position in
         /// the row.
         /// </summary>
-        public class OvtDoor
+        public class ZenvatroDoor
         {
             private List<string> _data;
             private List<string> _fields;
@@ -134,14 +134,14 @@ namespace SyvoVex.Views.Models
                 }
             }
 
-            public OvtDoor(List<string> data, List<string> fields)
+            public ZenvatroDoor(List<string> data, List<string> fields)
             {
                 _data = data;
                 _fields = fields;
             }
         }
         private List<List<string>> _csv;
-        private IEnumerable<OvtDoor> _doors;
+        private IEnumerable<ZenvatroDoor> _doors;
 
         public BraledorScheduleModel(string sheetName, List<List<string>> csv)
         {
@@ -160,7 +160,7 @@ namespace SyvoVex.Views.Models
         /// </summary>
         public List<string> Fields => _csv.FirstOrDefault();
         public IEnumerable<List<string>> DataRows => _csv.Skip(1);
-        public IEnumerable<OvtDoor> Doors => _doors;
+        public IEnumerable<ZenvatroDoor> Doors => _doors;
 
         private void CreateDoorsList()
         {
@@ -170,9 +170,9 @@ namespace SyvoVex.Views.Models
                 return;
             if (!(Fields.Contains(FieldConstants.HardwareSetField) || Fields.Contains(FieldConstants.HardwareSetFieldV2)))
                 return;
-            // A deferred LINQ query, so new OvtDoor objects are created on every enumeration of
+            // A deferred LINQ query, so new ZenvatroDoor objects are created on every enumeration of
             // Doors. All of them share the same header list instance.
-            _doors = DataRows.Select(row => new OvtDoor(row, Fields));
+            _doors = DataRows.Select(row => new ZenvatroDoor(row, Fields));
         }
 
         public bool IsDataValid()

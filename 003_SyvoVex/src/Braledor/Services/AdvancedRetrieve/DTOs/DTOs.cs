@@ -1,6 +1,3 @@
-using ZenvatroPlugin.Service.Dtos.Request;
-using ZenvatroPlugin.Service.Dtos;
-using ZenvatroPlugin.Service.Dtos.Enums;
 using System;
 using System.Collections.Generic;
 
