@@ -66,7 +66,7 @@ namespace Autodesk.Revit.DB
                 var parameterDefinition = parameterElement.GetDefinition();
                 var storage = parameterDefinition.DataType == SpecTypeId.String.Text ? StorageType.String
                     : parameterDefinition.DataType == SpecTypeId.Length || parameterDefinition.DataType == SpecTypeId.Number ? StorageType.Double : StorageType.Integer;
-                key.AddParameter(parameterDefinition, storage, parameterElement.Id);
+                key.BindParameter(new Parameter(key, parameterDefinition, storage, parameterElement.Id, false, (parameterElement as SharedParameterElement)?.GuidValue));
             }
         }
     }

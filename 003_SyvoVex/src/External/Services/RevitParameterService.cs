@@ -95,7 +95,7 @@ namespace SyvoVex.External.Services
                 
                 try
                 {
-                    application.SharedParametersFilename = Constants.BraledorParametersConfig;
+                    application.SharedParametersFilename = ParameterService.BraledorParametersConfig;
                     DefinitionFile definitionFile = application.OpenSharedParameterFile();
 
                     definition = definitionFile.Groups.First().Definitions
@@ -148,7 +148,7 @@ namespace SyvoVex.External.Services
                 
                 try
                 {
-                    application.SharedParametersFilename = Constants.BraledorParametersConfig;
+                    application.SharedParametersFilename = ParameterService.BraledorParametersConfig;
                     DefinitionFile definitionFile = application.OpenSharedParameterFile();
 
                     definition = definitionFile.Groups.First().Definitions
@@ -383,7 +383,7 @@ namespace SyvoVex.External.Services
                             
                             try
                             {
-                                application.SharedParametersFilename = Constants.BraledorParametersConfig;
+                                application.SharedParametersFilename = ParameterService.BraledorParametersConfig;
                                 DefinitionFile definitionFile = application.OpenSharedParameterFile();
                                 definition = definitionFile.Groups.First().Definitions
                                     .LastOrDefault(d => d.Name.Contains(paramName));

@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Json;
+using System.Threading;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using BraledorApi;
+using Braledor.Services.AdvancedRetrieve.DTOs;
+using Microsoft.AspNetCore.Builder;
+using Newtonsoft.Json;
+using SyvoVex.External.IPC;
+using SyvoVex.Models;
+using SyvoVex.Models.StaticSchedule;
+using StaticScheduleConfig = SyvoVex.Models.StaticSchedule.StaticScheduleConfig;
+using SyvoVex.Services;
+using SyvoVex.Services.Abstract;
+using SyvoVex.Views.ExternalEventProcessing;
+using SyvoVex.Views.Models.StaticSchedule.Commands;
+using Xunit;
+using ZenvatroPlugin.Application.API.Abstract.Auth;
+using ZenvatroPlugin.Application.API.Abstract.Services;
+
+namespace SyvoVex.Tests.Retrieve
+{
+    public class AdvancedRetrieveTests : IDisposable
+    {
+        private readonly WebApplication _api = BraledorApiStandIn.Start("http://127.0.0.1:0");
+        private readonly Settings _settings;
+        private readonly BraledorService _service;
+        private readonly Document _doc = new Document("Tower");
+        private readonly UIApplication _uiApp;
+        private readonly FamilyInstance[] _doors;
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), $"adv_{Guid.NewGuid():N}");
+        private readonly string _previousParametersFile;
+
+        public AdvancedRetrieveTests()
+        {
+            LoggerService.Init();
+            _previousParametersFile = ParameterService.BraledorParametersConfig;
+            Directory.CreateDirectory(_dir);
+            _settings = new Settings(_api.Urls.First() + "/");
+            _service = new BraledorService(new BraledorRestClientNet8(), new NoAuth(), _settings);
+            // The shared parameters file the installer puts beside the add-in.
+            ParameterService.BraledorParametersConfig = Path.Combine(_dir, "BraledorParameters.txt");
+            File.WriteAllLines(ParameterService.BraledorParametersConfig, new[]
+            {
+                "*META\tVERSION\tMINVERSION", "META\t2\t1", "*GROUP\tID\tNAME", "GROUP\t1\tDOORS",
+                "*PARAM\tGUID\tNAME\tDATATYPE\tDATACATEGORY\tGROUP\tVISIBLE\tDESCRIPTION\tUSERMODIFIABLE\tHIDEWHENNOVALUE",
+                "PARAM\t1b6f1a0e-5a3c-4c55-9f3e-0a9d3f1c0001\tZENVATRO Hardware Set\tTEXT\t\t1\t1\t\t1\t0",
+                "PARAM\t1b6f1a0e-5a3c-4c55-9f3e-0a9d3f1c0002\tZENVATRO Hardware Original Id\tTEXT\t\t1\t1\t\t1\t0",
+                "PARAM\t1b6f1a0e-5a3c-4c55-9f3e-0a9d3f1c0003\tZENVATRO Hardware Products\tTEXT\t\t1\t1\t\t1\t0",
+                "PARAM\t1b6f1a0e-5a3c-4c55-9f3e-0a9d3f1c0004\tZENVATRO Hardware Notes\tTEXT\t\t1\t1\t\t1\t0",
+                "PARAM\t1b6f1a0e-5a3c-4c55-9f3e-0a9d3f1c0005\tZENVATRO Hardware Elec\tYESNO\t\t1\t1\t\t1\t0",
+            });
+            var doorCategory = Category.GetCategory(_doc, BuiltInCategory.OST_Doors);
+            _doors = new[] { "101", "102" }.Select(mark =>
+            {
+                var door = _doc.Add(new FamilyInstance { Category = doorCategory });
+                door.AddParameter(BuiltInParameter.ALL_MODEL_MARK, "Mark", StorageType.String, mark);
+                return door;
+            }).ToArray();
+            using (var t = new Transaction(_doc, "Door schedule"))
+            {
+                t.Start();
+                ViewSchedule.CreateSchedule(_doc, new ElementId(BuiltInCategory.OST_Doors)).Name = "Door Schedule";
+                t.Commit();
+            }
+            _uiApp = new UIApplication(_doc.Application) { ActiveUIDocument = new UIDocument(_doc) };
+        }
+
+        public void Dispose()
+        {
+            ParameterService.BraledorParametersConfig = _previousParametersFile;
+            _api.DisposeAsync().AsTask().Wait();
+            Directory.Delete(_dir, true);
+        }
+
+        // A project whose retrieval workbook holds one sheet of the given rows.
+        private ProjectModel ProjectWithWorkbook(params string[][] rows)
+        {
+            _service.CreateProject();
+            var project = _service.GetProjects().Single();
+            var data = new string[rows.Length, rows[0].Length];
+            for (int r = 0; r < rows.Length; r++)
+                for (int c = 0; c < rows[0].Length; c++)
+                    data[r, c] = rows[r][c];
+            var path = Path.Combine(_dir, "Retrieval.xlsx");
+            ExcelService.SaveToExcel(new[] { new ZenvatroTableDataSheet { Name = "Data", TableData = new ZenvatroTableData { Data = data } } }, path);
+            using var http = new HttpClient();
+            var sas = http.PostAsJsonAsync(_api.Urls.First() + $"/projects/{project.Id}/files/sas", new { FileName = "Retrieval.xlsx", Kind = "retrieval" })
+                .Result.Content.ReadFromJsonAsync<FileSasResponseModel>().Result;
+            http.PutAsync(sas.SasUrl, new ByteArrayContent(File.ReadAllBytes(path))).Result.EnsureSuccessStatusCode();
+            return project;
+        }
+
+        private static AdvRetrieveDataOptionsSelectionModel FullDetail() => new AdvRetrieveDataOptionsSelectionModel
+        {
+            DetailLevel = AdvRetrieveDataOptionPreset.FullDetail,
+            DataOptionsBySets = new Dictionary<string, List<KeyValuePair<string, bool>>>
+            {
+                { AdvRetrieveDataOptionPreset.FullDetail, AdvRetrieveField.All.Select(f => new KeyValuePair<string, bool>(f.Name, true)).ToList() }
+            }
+        };
+
+        [Fact]
+        public void StaticScheduleCreatesAKeyScheduleWithARowPerHardwareSet()
+        {
+            var project = ProjectWithWorkbook(
+                new[] { "hardwareSetId", "hardwareSetNumber", "products", "electrified", "hardwareSetRemarks", "hardwareSetOperationalDescription" },
+                new[] { "hs-1", "HW-1", "[{\"quantity\":\"3\",\"description\":\"Hinges\"}]", "No", "Keep closed", "Free egress" },
+                new[] { "hs-2", "HW-2", "[]", "Yes", "[BLANK]", "Card access" });
+            var config = new StaticScheduleConfig
+            {
+                ProjectId = project.Id,
+                Project = project,
+                ScheduleCreationOptions = new KeyScheduleCreationOptions { ScheduleName = "Hardware Sets", ParameterName = "Hardware Set Key" },
+                DataOptionsSelection = FullDetail()
+            };
+            var command = new StaticScheduleRetrieveCommand(config, _service, new RevitEventHandler(), _settings);
+
+            command.Execute(null);
+            ExternalEvent.RunPending(_uiApp);
+
+            Assert.True(config.IsReportReady);
+            Assert.Equal(0, config.Failures);
+            Assert.Equal((2, 1), (config.HWSetsCount, config.SchedulesCreated));
+            var schedule = new FilteredElementCollector(_doc).OfClass(typeof(ViewSchedule)).Cast<ViewSchedule>().Single(s => s.Definition.IsKeySchedule);
+            Assert.Equal(("Hardware Sets", "Hardware Set Key"), (schedule.Name, schedule.KeyScheduleParameterName));
+            var rows = new FilteredElementCollector(_doc, schedule.Id).ToElements();
+            string Value(Element row, string name) => row.LookupParameter(name).AsString();
+            Assert.Equal(new[] { "HW-1", "HW-2" }, rows.Select(r => Value(r, "ZENVATRO Hardware Set")));
+            Assert.Equal(new[] { "hs-1", "hs-2" }, rows.Select(r => Value(r, "ZENVATRO Hardware Original Id")));
+            Assert.Contains("Hinges", Value(rows[0], "ZENVATRO Hardware Products"));
+            Assert.Equal(1, rows[1].LookupParameter("ZENVATRO Hardware Elec").AsInteger());
+            var doorSchedule = new FilteredElementCollector(_doc).OfClass(typeof(ViewSchedule)).Single(s => s.Name == "Door Schedule");
+            Assert.All(new FilteredElementCollector(_doc, doorSchedule.Id).ToElements(), e => Assert.IsType<FamilyInstance>(e));
+        }
+
+        [Fact]
+        public void StaticScheduleWithoutAHardwareSetsSheetCreatesNothing()
+        {
+            var project = ProjectWithWorkbook(new[] { "braledorId", "hardwareSet" }, new[] { "b:x", "HW-1" });
+            var config = new StaticScheduleConfig { ProjectId = project.Id, Project = project, ScheduleCreationOptions = new KeyScheduleCreationOptions(), DataOptionsSelection = FullDetail() };
+
+            new StaticScheduleRetrieveCommand(config, _service, new RevitEventHandler(), _settings).Execute(null);
+            ExternalEvent.RunPending(_uiApp);
+
+            Assert.True(config.IsReportReady);
+            Assert.Equal(0, config.SchedulesCreated);
+            Assert.DoesNotContain(new FilteredElementCollector(_doc).OfClass(typeof(ViewSchedule)).Cast<ViewSchedule>(), s => s.Definition.IsKeySchedule);
+        }
+
+        // Writes a request file, runs Revit's pending external events until the response file appears, and reads it.
+        private T Ask<T>(IpcHandler handler, string type, object payload = null)
+        {
+            var id = Guid.NewGuid().ToString("N");
+            var staging = Path.Combine(_dir, id + ".json");
+            File.WriteAllText(staging, JsonConvert.SerializeObject(new { RequestId = id, RequestType = type, Payload = payload }));
+            File.Move(staging, Path.Combine(_dir, "ipc", "Requests", id + ".json"));
+            var response = Path.Combine(_dir, "ipc", "Responses", $"{type}_{id}_response.json");
+            for (int i = 0; i < 200 && !File.Exists(response); i++)
+            {
+                ExternalEvent.RunPending(_uiApp);
+                Thread.Sleep(50);
+            }
+            Thread.Sleep(100);
+            return JsonConvert.DeserializeObject<T>(File.ReadAllText(response));
+        }
+
+        [Fact]
+        public void IpcGetSchedulesIsAnsweredWithTheModelsDoorSchedules()
+        {
+            using var handler = new IpcHandler(_service, new RevitEventHandler(), Path.Combine(_dir, "ipc"));
+            handler.Start();
+
+            var response = Ask<GetSchedulesResponse>(handler, "GetSchedules");
+
+            Assert.True(response.Success);
+            Assert.Equal(new[] { "Door Schedule" }, response.ScheduleGroups.SelectMany(g => g.Schedules).Select(s => s.Name));
+            handler.Stop();
+        }
+
+        [Fact]
+        public void IpcRetrieveWithNoParameterChosenFails()
+        {
+            var project = ProjectWithWorkbook(new[] { "braledorId", "hardwareSet" }, new[] { "b:" + _doors[0].UniqueId, "HW-1" });
+            using var handler = new IpcHandler(_service, new RevitEventHandler(), Path.Combine(_dir, "ipc"));
+            handler.Start();
+            var config = new AdvancedRetrieveConfig { BraledorProjectId = project.Id.ToString(), Options = new RetrieveOptions { SingleRetrieve = true } };
+
+            var response = Ask<RetrieveResponse>(handler, "Retrieve", new RetrieveRequest { Config = config });
+
+            Assert.False(response.Success);
+            Assert.Contains("No parameter selected for Single Retrieve.", response.Result.Failures);
+            Assert.Null(_doors[0].LookupParameter("ZENVATRO Hardware Set"));
+        }
+
+        private sealed class Settings : IConfigurationManager
+        {
+            private readonly string _apiUrl;
+            public Settings(string apiUrl) => _apiUrl = apiUrl;
+            public string GetSetting(string name) => name == "BraledorApiUrl" ? _apiUrl : string.Empty;
+        }
+
+        private sealed class NoAuth : IAuthService
+        {
+            public Action LogoutCallback { get; set; }
+            public TokenReceivedCallback LoginCallback { get; set; }
+            public void StartLogin(bool executeSilently) { }
+            public LoginResult LoginWithRefreshToken() => null;
+            public bool Logout() => true;
+        }
+    }
+}
