@@ -13,6 +13,9 @@ using Microsoft.AspNetCore.Builder;
 using Newtonsoft.Json;
 using SyvoVex.External.IPC;
 using SyvoVex.Models;
+using SyvoVex.Models.AdvRetrieve;
+using SyvoVex.Views.AdvRetrieve;
+using SyvoVex.Views.Models.AdvRetrieve;
 using SyvoVex.Models.StaticSchedule;
 using StaticScheduleConfig = SyvoVex.Models.StaticSchedule.StaticScheduleConfig;
 using SyvoVex.Services;
@@ -151,6 +154,56 @@ namespace SyvoVex.Tests.Retrieve
             Assert.True(config.IsReportReady);
             Assert.Equal(0, config.SchedulesCreated);
             Assert.DoesNotContain(new FilteredElementCollector(_doc).OfClass(typeof(ViewSchedule)).Cast<ViewSchedule>(), s => s.Definition.IsKeySchedule);
+        }
+
+        private (AdvRetrieveWindowViewModel Wizard, AdvRetrieveConfig Config) AdvancedRetrieveWizard(ProjectModel project, AdvRetrieveRetrievalOption option)
+        {
+            _doc.Add(new Phase { Name = "New Construction" });
+            _doc.Add(new PhaseFilter { Name = "Show All" });
+            var config = new AdvRetrieveConfig { Project = project, ProjectId = project.Id };
+            var wizard = new AdvRetrieveWindowViewModel(config, _doc, _service, _settings);
+            config.RetrievalOption = option;
+            config.NewScheduleName = "Braledor Doors";
+            config.DataOptionsSelection = FullDetail();
+            return (wizard, config);
+        }
+
+        [Fact]
+        public void AdvancedRetrieveFillsTheDoorsAndANewDoorSchedule()
+        {
+            var project = ProjectWithWorkbook(
+                new[] { "braledorId", "hardwareSet", "doorNumber", "hardwareSetId", "hardwareSetNumber", "products", "electrified", "hardwareSetRemarks", "hardwareSetOperationalDescription" },
+                new[] { "b:" + _doors[0].UniqueId, "HW-1", "101", "hs-1", "HW-1", "[{\"quantity\":\"3\",\"description\":\"Hinges\"}]", "Yes", "Keep closed", "Free egress" },
+                new[] { "b:" + _doors[1].UniqueId, "HW-2", "102", "hs-2", "HW-2", "[]", "No", "", "" },
+                new[] { "b:gone", "HW-2", "103", "", "", "", "", "", "" });
+            var (wizard, config) = AdvancedRetrieveWizard(project, AdvRetrieveRetrievalOption.New);
+
+            var report = wizard.Retrieve();
+
+            var schedule = new FilteredElementCollector(_doc).OfClass(typeof(ViewSchedule)).Cast<ViewSchedule>().Single(s => s.Name == "Braledor Doors");
+            var headings = schedule.Definition.GetFieldOrder().Select(id => schedule.Definition.GetField(id).ColumnHeading).ToList();
+            Assert.Contains("ZENVATRO Hardware Set", headings);
+            Assert.Contains("ZENVATRO Hardware Products", headings);
+            Assert.Equal(new[] { "HW-1", "HW-2" }, _doors.Select(d => d.LookupParameter("ZENVATRO Hardware Set").AsString()));
+            Assert.Equal("hs-1", _doors[0].LookupParameter("ZENVATRO Hardware Original Id").AsString());
+            Assert.Contains("Hinges", _doors[0].LookupParameter("ZENVATRO Hardware Products").AsString());
+            Assert.Equal(new[] { 1, 0 }, _doors.Select(d => d.LookupParameter("ZENVATRO Hardware Elec").AsInteger()));
+            Assert.Equal(("2", "1"), (report.UpdatedNumber, report.NotLocatedNumber));
+            Assert.Equal(new[] { "Braledor Doors" }, report.SchedulesSelected);
+            Assert.Equal(2, wizard.ReportStep.ReportOpeningTreeViewNodes[0].Openings.Count);
+        }
+
+        [Fact]
+        public void AdvancedRetrieveIntoTheModelOnlyMakesNoSchedule()
+        {
+            var project = ProjectWithWorkbook(new[] { "braledorId", "hardwareSet" }, new[] { "b:" + _doors[0].UniqueId, "HW-7" });
+            var (wizard, _) = AdvancedRetrieveWizard(project, AdvRetrieveRetrievalOption.Model);
+
+            var report = wizard.Retrieve();
+
+            Assert.Empty(report.SchedulesSelected);
+            Assert.Single(new FilteredElementCollector(_doc).OfClass(typeof(ViewSchedule)));
+            Assert.Equal("HW-7", _doors[0].LookupParameter("ZENVATRO Hardware Set").AsString());
         }
 
         // Writes a request file, runs Revit's pending external events until the response file appears, and reads it.
