@@ -13,7 +13,7 @@ using SyvoVex.Views.Models.Common;
 
 namespace SyvoVex.Views.Models.Export
 {
-    public class SelectSchedulesViewModel : INotifyPropertyChanged
+    public class SelectSchedulesViewModel : IStepViewModel, INotifyPropertyChanged
     {
         private readonly Document _document;
         private List<ScheduleModelNode> _scheduleTreeViewNodes = new List<ScheduleModelNode>();
