@@ -155,21 +155,21 @@ internal class BraledorRibbonPanelBuilder : IBraledorMenuBuilder
         var feedback = new PushButtonData("Feedback", "Feedback",
                                             _defaultAssemblyName,
                                             typeof(FeedbackCommand).FullName);
-        feedback.Image = _isDarkMode ? ImageService.IconToImageSource(feedback_dark_16) : ImageService.IconToImageSource(feedback);
+        feedback.Image = _isDarkMode ? ImageService.IconToImageSource(feedback_dark_16) : ImageService.IconToImageSource(AppData.feedback);
         feedback.LargeImage = _isDarkMode ? ImageService.IconToImageSource(feedback_dark_32) : ImageService.IconToImageSource(feedback_32);
         feedback.ToolTip = "Provide feedback to the Braledore team via a\nsurvey or email.";
 
         var support = new PushButtonData("Support", "Support",
                                             _defaultAssemblyName,
                                             typeof(HelpCommand).FullName);
-        support.Image = _isDarkMode ? ImageService.IconToImageSource(support_dark_16) : ImageService.IconToImageSource(support);
+        support.Image = _isDarkMode ? ImageService.IconToImageSource(support_dark_16) : ImageService.IconToImageSource(AppData.support);
         support.LargeImage = _isDarkMode ? ImageService.IconToImageSource(support_dark_32) : ImageService.IconToImageSource(support_32);
         support.ToolTip = "Request Assistance or visit the Resource\nCenter.";
 
         var videos = new PushButtonData("Videos", "Videos",
                                             _defaultAssemblyName,
                                             typeof(VideosCommand).FullName);
-        videos.Image = _isDarkMode ? ImageService.IconToImageSource(videos_dark_16) : ImageService.IconToImageSource(videos);
+        videos.Image = _isDarkMode ? ImageService.IconToImageSource(videos_dark_16) : ImageService.IconToImageSource(AppData.videos);
         videos.LargeImage = _isDarkMode ? ImageService.IconToImageSource(videos_dark_32) : ImageService.IconToImageSource(videos_32);
         videos.ToolTip = "View links to helpful videos for Send,\nRetrieve, and RDR.";
 
