@@ -97,7 +97,7 @@ namespace SyvoVex.Tests.Web
         {
             private readonly string _apiUrl;
             public Settings(string apiUrl) => _apiUrl = apiUrl;
-            public string GetSetting(string name) => name == "BraledorApiUrl" ? _apiUrl : name == "BraledorUrl" ? WebApp : string.Empty;
+            public string GetSetting(string name) => name == "BraledorApiUrl" ? _apiUrl : name == "BraledorUrl" ? WebApp : name == "TrackChangesPath" ? "track-changes" : string.Empty;
         }
 
         private sealed class Recorder : IProcessWrapper

@@ -10,7 +10,7 @@ namespace SyvoVex.Commands.Web
         public Autodesk.Revit.UI.Result Execute(Autodesk.Revit.UI.ExternalCommandData commandData, ref string message,
                 Autodesk.Revit.DB.ElementSet elements)
         {
-            return ExecuteWebCommand(commandData, "track-changes", "Track Changes");
+            return ExecuteWebCommand(commandData, _configurationManager.GetSetting("TrackChangesPath"), "Track Changes");
         }
     }
 }
