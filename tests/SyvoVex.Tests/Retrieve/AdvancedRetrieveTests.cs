@@ -28,6 +28,9 @@ using ZenvatroPlugin.Application.API.Abstract.Services;
 
 namespace SyvoVex.Tests.Retrieve
 {
+    // Revit runs every raised external event at once, and the shared-parameter file is one per session:
+    // the classes that raise events or change that file take turns.
+    [Collection("Revit session")]
     public class AdvancedRetrieveTests : IDisposable
     {
         private readonly WebApplication _api = BraledorApiStandIn.Start("http://127.0.0.1:0");

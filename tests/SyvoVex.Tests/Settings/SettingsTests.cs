@@ -12,6 +12,9 @@ using Xunit;
 
 namespace SyvoVex.Tests.Settings
 {
+    // Revit runs every raised external event at once, and the shared-parameter file is one per session:
+    // the classes that raise events or change that file take turns.
+    [Collection("Revit session")]
     public class SettingsTests
     {
         public SettingsTests() => LoggerService.Init();

@@ -11,6 +11,9 @@ using Xunit;
 
 namespace SyvoVex.Tests.Views
 {
+    // Revit runs every raised external event at once, and the shared-parameter file is one per session:
+    // the classes that raise events or change that file take turns.
+    [Collection("Revit session")]
     public class SharedPiecesTests
     {
         [Fact]
