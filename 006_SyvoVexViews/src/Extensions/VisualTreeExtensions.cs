@@ -6,6 +6,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using SyvoVex.Services;
+using SyvoVex.Views.Common;
+using SyvoVex.Views.Common.Extensions;
 
 namespace SyvoVex.Views.Extensions
 {
@@ -16,30 +18,19 @@ namespace SyvoVex.Views.Extensions
     {
         public static T FindAncestor<T>(this DependencyObject element) where T : DependencyObject
         {
-            for (var current = element; current != null; current = VisualTreeHelper.GetParent(current))
-                if (current is T found)
-                    return found;
-            return null;
+            return element as T ?? element?.GetFirstParentByType<T>();
         }
 
         public static List<T> GetVisualChildCollection<T>(this DependencyObject parent) where T : Visual
         {
-            var children = new List<T>();
-            for (var i = 0; parent != null && i < VisualTreeHelper.GetChildrenCount(parent); i++)
-            {
-                var child = VisualTreeHelper.GetChild(parent, i);
-                if (child is T found)
-                    children.Add(found);
-                children.AddRange(child.GetVisualChildCollection<T>());
-            }
-            return children;
+            return parent.FindVisualChildren<T>().ToList();
         }
 
         public static DataGridColumnHeader GetColumnHeaderFromColumn(this DataGridColumn column, DataGrid dataGrid)
         {
             return dataGrid.GetVisualChildCollection<DataGridColumnHeader>().FirstOrDefault(header => header.Column == column);
         }
-    
+
         /// <summary>
         /// Fits the texts of a retrieve tree view's items to its width, less the padding and each text's indent,
         /// so that long names end with an ellipsis instead of widening the tree.
