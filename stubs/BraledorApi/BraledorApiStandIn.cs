@@ -1,8 +1,9 @@
 // Stand-in for the Braledor web service behind the add-in's BraledorService (IBraledorService):
 // projects, their files (uploaded and downloaded through the SAS URLs it hands out), revit
 // parameters, openings, notes, and the metrics, logs, support tickets and version notices it is
-// sent. Everything is kept in memory and every answer comes from what it was sent; nothing is
-// checked about the caller.
+// sent. Everything is kept in memory and every answer comes from what it was sent. The caller is
+// whoever the bearer token's email claim names (its signature is not checked): a project belongs to
+// the user who created it, who alone is its collaborator.
 // It also stands in for the sign-in service that the sign-in program SyvoVex.Auth calls over HTTPS
 // (authorize with PKCE, token, logout): see MapSignIn.
 // Start: dotnet run --project stubs/BraledorApi -- --urls "http://127.0.0.1:5080;https://127.0.0.1:5443"
@@ -54,13 +55,17 @@ namespace BraledorApi
                 }
             }
 
-            app.MapGet("/projects", () => { lock (projects) return Results.Ok(projects.Values.ToList()); });
-            app.MapPost("/projects", (Project sent) =>
+            app.MapGet("/projects", (HttpRequest request) =>
+            {
+                var caller = Caller(request);
+                lock (projects) return Results.Ok(projects.Values.Select(p => p with { IsCollaborator = caller != null && caller == p.ContactEmail }).ToList());
+            });
+            app.MapPost("/projects", (Project sent, HttpRequest request) =>
             {
                 lock (projects)
                 {
                     var id = nextId++;
-                    var project = new Project { Id = id, Name = sent.Name ?? $"Project {id}", CreatedOn = DateTime.UtcNow, ModifiedOn = DateTime.UtcNow };
+                    var project = new Project { Id = id, Name = sent.Name ?? $"Project {id}", CreatedOn = DateTime.UtcNow, ModifiedOn = DateTime.UtcNow, ContactEmail = Caller(request), OwnerName = Caller(request) };
                     projects[id] = project;
                     return Results.Ok(project);
                 }
@@ -226,6 +231,11 @@ namespace BraledorApi
             app.MapGet("/logout", (string returnTo) => Results.Redirect(returnTo));
         }
 
+        private static string Caller(HttpRequest request) =>
+            request.Headers.Authorization.ToString() is { } header && header.StartsWith("Bearer ")
+                ? new JwtSecurityTokenHandler().ReadJwtToken(header.Substring("Bearer ".Length)).Claims.FirstOrDefault(c => c.Type == "email")?.Value
+                : null;
+
         private static string SasUrl(HttpRequest request, string key) => $"{request.Scheme}://{request.Host}/blobs/{key}";
 
         private class SignIn
@@ -233,8 +243,11 @@ namespace BraledorApi
             public string Email, ClientId, RedirectUri, CodeChallenge, Audience, Scope, Nonce, RefreshToken;
         }
 
-        public class Project
+        public record Project
         {
+            public string OwnerName { get; set; }
+            public string ContactEmail { get; set; }
+            public bool IsCollaborator { get; set; }
             public long Id { get; set; }
             public string Name { get; set; }
             public long LastSpecId { get; set; }

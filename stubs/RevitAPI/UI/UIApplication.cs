@@ -13,5 +13,7 @@ namespace Autodesk.Revit.UI
         public ApplicationServices.Application Application { get; }
         /// <summary>Stand-in only: the document in front, or null.</summary>
         public UIDocument ActiveUIDocument { get; set; }
+        /// <summary>The handle of Revit's main window: a host with no main window has none.</summary>
+        public System.IntPtr MainWindowHandle => System.IntPtr.Zero;
     }
 }

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IdentityModel.Tokens.Jwt;
 using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Json;
+using System.Threading;
 using System.Reflection;
 using System.Security.Claims;
 using Autodesk.Revit.DB;
@@ -16,6 +19,11 @@ using SyvoVex.Services;
 using SyvoVex.Services.Abstract;
 using SyvoVex.Services.Cache;
 using SyvoVex.Services.Wrappers;
+using SyvoVex.Views.AdvRetrieve;
+using SyvoVex.Views.Import;
+using SyvoVex.Views.Models;
+using SyvoVex.Views.Models.AdvRetrieve;
+using SyvoVex.Views.Models.Import;
 using Xunit;
 using ZenvatroPlugin.Application.API.Abstract.Auth;
 using ZenvatroPlugin.Application.API.Abstract.Services;
@@ -52,10 +60,10 @@ namespace SyvoVex.Tests.Web
 
         public void Dispose() => _api.DisposeAsync().AsTask().Wait();
 
-        private Result Run(IExternalCommand command)
+        private Result Run(IExternalCommand command, View activeView = null)
         {
             string message = null;
-            var data = new ExternalCommandData { Application = new UIApplication(new Autodesk.Revit.ApplicationServices.Application()) { ActiveUIDocument = new UIDocument(_doc) } };
+            var data = new ExternalCommandData { Application = new UIApplication(new Autodesk.Revit.ApplicationServices.Application()) { ActiveUIDocument = new UIDocument(_doc) { ActiveView = activeView } } };
             return command.Execute(data, ref message, new ElementSet());
         }
 
@@ -91,6 +99,53 @@ namespace SyvoVex.Tests.Web
             Assert.True(_service.IsSignedIn());
             Assert.Single(_service.GetProjects());
             Assert.Equal(WebApp + "projects", Assert.Single(_opened).FileName);
+        }
+
+        // WPF does not run here: a command that gets as far as its first window fails there, and reports that failure.
+        [Theory]
+        [InlineData(typeof(SendCommand))]
+        [InlineData(typeof(RetrieveCommand))]
+        [InlineData(typeof(AdvRetrieveCommand))]
+        [InlineData(typeof(StaticScheduleCommand))]
+        [InlineData(typeof(SyvoVex.Commands.RenumberDoorsCommand))]
+        [InlineData(typeof(CheckSpellingCommand))]
+        [InlineData(typeof(ExportScheduleCommand))]
+        [InlineData(typeof(SyvoVex.Commands.ScheduleEditorCommand))]
+        public void EachCommandRunsToItsWindow(Type command)
+        {
+            var plan = _doc.Add(new ViewPlan { Name = "Level 1" });
+            _doc.Add(new FamilyInstance { Category = Category.GetCategory(_doc, BuiltInCategory.OST_Doors) });
+
+            Assert.ThrowsAny<Exception>(() => Run((IExternalCommand)Activator.CreateInstance(command), plan));
+
+            var failures = new HttpClient().GetStringAsync(_api.Urls.First() + "/metrics").Result;
+            // (RDR turns Windows' ghosting of windows off, through user32, just before its window.)
+            Assert.Matches("System.Windows.Window|user32", failures);
+        }
+
+        [Fact]
+        public void OnlyTheUsersOwnProjectsCanBeChosenInTheProjectSteps()
+        {
+            _doc.Add(new Phase { Name = "New Construction" });
+            _doc.Add(new PhaseFilter { Name = "Show All" });
+            _service.LoginWithRefreshTokenOnly();
+            _service.CreateProject();
+            new HttpClient().PostAsJsonAsync(_api.Urls.First() + "/projects", new { Name = "Not shared" }).Result.EnsureSuccessStatusCode();
+            var retrieve = new ImportWindowViewModel(new UIApplication(_doc.Application) { ActiveUIDocument = new UIDocument(_doc) },
+                new RetrieveConfig(), _service, new BraledorProjectsCache(), new Settings(_api.Urls.First() + "/"), null, null);
+            var advancedRetrieve = new AdvRetrieveWindowViewModel(new AdvRetrieveConfig(), _doc, _service, new Settings(_api.Urls.First() + "/"));
+
+            foreach (var (step, canNext) in new (IStepViewModel, Func<bool>)[] { (retrieve.CurrentStep, () => retrieve.CanNext), (advancedRetrieve.CurrentStep, () => advancedRetrieve.NextCommand.CanExecute(null)) })
+            {
+                // The step loads the projects in the background; the user picks one from its list.
+                IEnumerable<ProjectModel> Projects() => (IEnumerable<ProjectModel>)step.GetType().GetProperty("Projects").GetValue(step);
+                SpinWait.SpinUntil(() => Projects()?.Count() == 2, 5000);
+                var chosen = step.GetType().GetProperty("CurrentProject");
+                chosen.SetValue(step, Projects().Single(p => p.Name != "Not shared"));
+                Assert.True(canNext());
+                chosen.SetValue(step, Projects().Single(p => p.Name == "Not shared"));
+                Assert.False(canNext());
+            }
         }
 
         private sealed class Settings : IConfigurationManager
