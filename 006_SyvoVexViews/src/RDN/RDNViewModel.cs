@@ -53,9 +53,10 @@ namespace RDN
             RoomDoorSelection = new RoomDoorSelectionViewModel(app, Settings) { RvtChanges = RvtChanges, ChangeExcludeStep = ChangeExcludeStep };
             RulesSelection = new RulesSelectionViewModel(app, RoomDoorSelection.IncludedRoomDoors.FirstOrDefault(room => room.RvtRoom != null && room.Doors.Any()))
             {
-                RulesConfig = LoadProjectRules(document),
+                RulesConfig = LoadProjectRules(document, out var ruleName),
                 ShowSettingsCommand = RoomDoorSelection.ShowSettingsCommand
             };
+            RulesSelection.RuleName = ruleName ?? RulesSelection.RuleName;
             Summary = new SummaryChangeReportViewModel { RvtChanges = RvtChanges };
             SummaryReportCommand = new SummaryReportCommand { RvtDocument = document, ReportSummaryModel = Summary };
 
@@ -179,16 +180,20 @@ namespace RDN
         }
 
         /// <summary>
-        /// The rules last used in the project, else the user's default rules.
+        /// The rules last used in the project with the name they were stored under, else the user's default rules (no name).
         /// </summary>
-        private static RulesConfigModel LoadProjectRules(Document document)
+        private static RulesConfigModel LoadProjectRules(Document document, out string ruleName)
         {
             var persisted = RenumberingToolPersistanceSchema.Load(document);
+            ruleName = null;
             if (!string.IsNullOrEmpty(persisted.RenumberingToolRulesConfig))
             {
                 var rules = PlanToolService.LoadRules(persisted.RenumberingToolRulesConfig.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries), document);
                 if (rules.IsValid())
+                {
+                    ruleName = Path.GetFileNameWithoutExtension(persisted.RenumberingToolConfigFileName);
                     return rules;
+                }
             }
 
             return PlanToolService.GetDefaultRules(document);

@@ -85,6 +85,17 @@ namespace SyvoVex.Tests.RDR
         }
 
         [Fact]
+        public void TheProjectsRulesComeBackUnderTheirStoredNameAndKeepIt()
+        {
+            RenumberingToolPersistanceSchema.Save(_doc, "riverside-rdr", string.Join(Environment.NewLine, "3;Number", "4;.", "5;Alphabetical"));
+            using var rdr = new RDNViewModel(_app, null, null, true, null);
+
+            Assert.Equal("riverside-rdr", rdr.RulesSelection.RuleName);
+            rdr.MoveNext();
+            Assert.Equal("riverside-rdr", RenumberingToolPersistanceSchema.Load(_doc).RenumberingToolConfigFileName);
+        }
+
+        [Fact]
         public void CheckedDoorsOfTheShownRoomPreviewAnAlphabeticCounterAfterAPeriod()
         {
             var selection = new RoomDoorSelectionViewModel(_app, RDRSettings.GetDefaults()) { RvtChanges = new RvtChanges() };
