@@ -1,5 +1,5 @@
 using System;
-using System.Diagnostics;
+using SyvoVex.Services.Common;
 using System.IO;
 using System.Linq;
 using System.Net.Mail;
@@ -75,7 +75,7 @@ namespace SyvoVex.Views.Update
                     writer.WriteLine(line);
                 }
             }
-            Process.Start(mailPath);
+            ProcessHelper.StartProcess(mailPath);
             Clipboard.SetDataObject(DirectLink);
             Close();
         }
