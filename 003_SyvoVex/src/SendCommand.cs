@@ -57,11 +57,6 @@ public class SendCommand : BaseCommand, IExternalCommand
                 return Result.Cancelled;
             }
 
-            if (config.Project != null)
-            {
-                LastProjectPersistanceSchema.Save(document, config.Project.Id, config.Project.Name, lastProject.ProjectOwnerEmail, null);
-            }
-
             LoggerService.LogInfo("Send: finished");
             return Result.Succeeded;
         }

@@ -83,7 +83,7 @@ namespace SyvoVex.Services
                 {
                     Path = filePaths[i],
                     IsExportSuccessful = sheetsRange.Count == 0 || sheetsRange.Any(s => s.IsExportSuccessful),
-                    ContentKind = FileContentKind.Sheet,
+                    ContentKind = FileContentKind.Sheets,
                     ContentNames = sheetsRange.Select(s => s.Name).ToList(),
                     ContentBreakdown = GetViewTypeBreakdown(sheetsRange),
                     PartNumber = filePaths.Count > 1 ? i + 1 : 0,

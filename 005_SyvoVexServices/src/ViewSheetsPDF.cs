@@ -379,6 +379,7 @@ namespace SyvoVex.Services
 			{
 				LoggerService.LogInfo($"CreatePDFs: Exception during DWFX export: {ex}");
 				ErrorWhileSheetCreationOccured = true;
+				_sheets.ForEach(sheet => sheet.IsExportSuccessful = false);
 				return string.Empty;
 			}
 
@@ -386,6 +387,7 @@ namespace SyvoVex.Services
 			{
 				LoggerService.LogInfo($"CreatePDFs: DWFX file '{dwfxFileName}' does not exist or is inaccessible after waiting.");
 				ErrorWhileSheetCreationOccured = true;
+				_sheets.ForEach(sheet => sheet.IsExportSuccessful = false);
 				return string.Empty;
 			}
 			return dwfxFileName;
@@ -424,6 +426,7 @@ namespace SyvoVex.Services
 				{
 					LoggerService.LogInfo($"CreatePDFs: Exception during PDF generation: {ex}");
 					ErrorWhileSheetCreationOccured = true;
+					_sheets.ForEach(sheet => sheet.IsExportSuccessful = false);
 				}
 				finally
 				{

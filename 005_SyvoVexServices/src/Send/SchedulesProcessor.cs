@@ -312,7 +312,7 @@ public class SchedulesProcessor
             {
                 Path = System.IO.Path.Combine(RegistryService.UserDataFolderPath, excelFileName),
                 ContentNames = Summary.Schedules.Select(s => s.ScheduleName).ToList(),
-                ContentKind = FileContentKind.BimData
+                ContentKind = FileContentKind.Schedules
             });
             Summary.ScheduleDataFile = filesToSave.Last();
 

@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BraledorApi;
 using Microsoft.AspNetCore.Builder;
+using SyvoVex.Models;
 using SyvoVex.Services;
 using SyvoVex.Services.Abstract;
 using SyvoVex.Services.Common.Persistance;
@@ -86,11 +87,34 @@ namespace SyvoVex.Tests.Send
             Assert.Equal(3, summary.TotalNumberOfDoors);
             Assert.Equal(new[] { "schedules", "sheets", "sending" }, wizard.Log.Records.Select(r => r.Caption));
             Assert.Equal(wizard.Config.Schedules.Select(s => s.UniqueId), wizard.Config.PreviouslySubmittedSchedules);
+            Assert.Equal("Front Office - 2 schedules", summary.ScheduleDataFile.Description);
+            // No PDF is made here (the PDF step fails off Windows): the sheets stage fails, the sending stage does not.
+            Assert.Empty(summary.PDFFilesGenerated);
+            Assert.Equal(new[] { ProgressLogState.Failed, ProgressLogState.Done }, wizard.Log.Records.Skip(1).Select(r => r.State));
 
             var report = System.IO.Path.Combine(System.IO.Path.GetTempPath(), $"Send_Report_{Guid.NewGuid():N}.xlsx");
             ExcelService.SaveToExcel(summary, report);
             Assert.Contains(ExcelService.ExcelToCSV(report).First().Value, row => row.SequenceEqual(new[] { "Total number of Doors", "3" }));
+            Assert.Contains(ExcelService.ExcelToCSV(report).SelectMany(sheet => sheet.Value), row => row.Contains("Sheet: A101 - Level 1") && row.Contains("Fail"));
             System.IO.File.Delete(report);
+        }
+
+        [Fact]
+        public void TheOwnersEmailIsKeptOnlyWhileSendingToTheModelsLastProject()
+        {
+            var wizard = Wizard();
+            var document = wizard.Config.RevitDocument.Document;
+            LastProjectPersistanceSchema.Save(document, wizard.Config.Project.Id, wizard.Config.Project.Name, "ann@example.com", null);
+            wizard.Send(CancellationToken.None);
+            Assert.Equal("ann@example.com", LastProjectPersistanceSchema.Load(document).ProjectOwnerEmail);
+
+            _service.CreateProject();
+            wizard.Config.Project = _service.GetProjects().Last();
+            wizard.Send(CancellationToken.None);
+
+            var last = LastProjectPersistanceSchema.Load(document);
+            Assert.Equal(wizard.Config.Project.Id, last.ProjectId);
+            Assert.Equal(wizard.Config.Project.ContactEmail ?? string.Empty, last.ProjectOwnerEmail);
         }
 
         [Fact]

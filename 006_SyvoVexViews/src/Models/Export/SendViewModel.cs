@@ -405,7 +405,8 @@ namespace SyvoVex.Views.Models.Export
 
         /// <summary>
         /// Sends the schedules as one workbook, the sheets as PDFs and the checked extra files to the
-        /// chosen project, and returns the summary. A cancel stops it between stages and is logged.
+        /// chosen project, keeps that project as the model's last one (its owner's email only when it was
+        /// the last one already) and returns the summary. A cancel stops it between stages and is logged.
         /// </summary>
         public IExportDataSummary Send(CancellationToken cancellationToken)
         {
@@ -479,6 +480,7 @@ namespace SyvoVex.Views.Models.Export
 
                 stage.Restart();
                 log.Start("sending");
+                var earlierFailures = summary.FailuresCount;
                 var exporter = new SendExporter(_braledorService)
                 {
                     Document = _document,
@@ -493,8 +495,8 @@ namespace SyvoVex.Views.Models.Export
                 exporter.Export(cancellationToken);
                 summary.SendingTimeElapsed = stage.Elapsed;
                 cancellationToken.ThrowIfCancellationRequested();
-                log.Finish(summary.FailuresCount + summary.BlockedFilesCount > 0 ? ProgressLogState.Failed : ProgressLogState.Done,
-                    $"{summary.FailuresCount} failures, {summary.BlockedFilesCount} blocked files");
+                log.Finish(summary.FailuresCount - earlierFailures + summary.BlockedFilesCount > 0 ? ProgressLogState.Failed : ProgressLogState.Done,
+                    $"{summary.FailuresCount - earlierFailures} failures, {summary.BlockedFilesCount} blocked files");
 
                 if (Config.OnlineProcess && files.Any(file => file.IsExportSuccessful))
                 {
@@ -511,6 +513,13 @@ namespace SyvoVex.Views.Models.Export
                 LoggerService.LogException(e);
                 summary.FailuresCount++;
                 log.Finish(ProgressLogState.Failed, e.Message);
+            }
+
+            if (Config.Project != null)
+            {
+                var lastProject = LastProjectPersistanceSchema.Load(_document);
+                LastProjectPersistanceSchema.Save(_document, Config.Project.Id, Config.Project.Name,
+                    Config.Project.Id == lastProject.ProjectId ? lastProject.ProjectOwnerEmail : Config.Project.ContactEmail, null);
             }
 
             summary.TimeElapsed = total.Elapsed;
