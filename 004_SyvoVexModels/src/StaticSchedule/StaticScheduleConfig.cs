@@ -4,9 +4,11 @@
  * data options. It then holds counts of sets, products, failures, and schedules and parameters
  * created or updated, plus a ready flag, the creation date as a string and the user name.
  */
+using System.ComponentModel;
+
 namespace SyvoVex.Models.StaticSchedule
 {
-    public class StaticScheduleConfig
+    public class StaticScheduleConfig : INotifyPropertyChanged
     {
         // Config inputs
         public long ProjectId { get; set; }
@@ -32,5 +34,10 @@ namespace SyvoVex.Models.StaticSchedule
         public bool IsReportReady { get; set; }
         public string ReportCreationDate { get; set; }
         public string UserName { get; set; }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>Tells the report that its data changed: every binding on the config reads it again.</summary>
+        public void OnReportUpdated() => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));
     }
 }

@@ -38,7 +38,7 @@ namespace SyvoVex.Views.Manager
                 new ReviewViewModel(config)
             };
             RetrieveStaticScheduleCommand = new StaticScheduleRetrieveCommand(config, braledorService, revitEventHandler, configuration);
-            RetrieveStaticScheduleCommand.ConfigUpdated += (o, e) => OnPropertyChanged(nameof(Config));
+            RetrieveStaticScheduleCommand.ConfigUpdated += (o, e) => config.OnReportUpdated();
         }
 
         public StaticScheduleConfig Config { get; }

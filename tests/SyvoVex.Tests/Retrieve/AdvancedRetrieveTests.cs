@@ -49,18 +49,9 @@ namespace SyvoVex.Tests.Retrieve
             Directory.CreateDirectory(_dir);
             _settings = new Settings(_api.Urls.First() + "/");
             _service = new BraledorService(new BraledorRestClientNet8(), new NoAuth(), _settings);
-            // The shared parameters file the installer puts beside the add-in.
+            // The shared parameters file shipped beside settings.config (the build copies it beside the tests).
             ParameterService.BraledorParametersConfig = Path.Combine(_dir, "BraledorParameters.txt");
-            File.WriteAllLines(ParameterService.BraledorParametersConfig, new[]
-            {
-                "*META\tVERSION\tMINVERSION", "META\t2\t1", "*GROUP\tID\tNAME", "GROUP\t1\tDOORS",
-                "*PARAM\tGUID\tNAME\tDATATYPE\tDATACATEGORY\tGROUP\tVISIBLE\tDESCRIPTION\tUSERMODIFIABLE\tHIDEWHENNOVALUE",
-                "PARAM\t1b6f1a0e-5a3c-4c55-9f3e-0a9d3f1c0001\tZENVATRO Hardware Set\tTEXT\t\t1\t1\t\t1\t0",
-                "PARAM\t1b6f1a0e-5a3c-4c55-9f3e-0a9d3f1c0002\tZENVATRO Hardware Original Id\tTEXT\t\t1\t1\t\t1\t0",
-                "PARAM\t1b6f1a0e-5a3c-4c55-9f3e-0a9d3f1c0003\tZENVATRO Hardware Products\tTEXT\t\t1\t1\t\t1\t0",
-                "PARAM\t1b6f1a0e-5a3c-4c55-9f3e-0a9d3f1c0004\tZENVATRO Hardware Notes\tTEXT\t\t1\t1\t\t1\t0",
-                "PARAM\t1b6f1a0e-5a3c-4c55-9f3e-0a9d3f1c0005\tZENVATRO Hardware Elec\tYESNO\t\t1\t1\t\t1\t0",
-            });
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "BraledorParameters.txt"), ParameterService.BraledorParametersConfig);
             var doorCategory = Category.GetCategory(_doc, BuiltInCategory.OST_Doors);
             _doors = new[] { "101", "102" }.Select(mark =>
             {
@@ -194,6 +185,8 @@ namespace SyvoVex.Tests.Retrieve
             Assert.Equal(("2", "1"), (report.UpdatedNumber, report.NotLocatedNumber));
             Assert.Equal(new[] { "Braledor Doors" }, report.SchedulesSelected);
             Assert.Equal(2, wizard.ReportStep.ReportOpeningTreeViewNodes[0].Openings.Count);
+            var updatedSheet = ExcelService.ExcelToCSV(wizard.SaveReport(_dir)).Single(s => s.Key == "Updated").Value;
+            Assert.Contains(updatedSheet, row => row.Contains("HW-2") && row.Contains("102"));
         }
 
         [Fact]

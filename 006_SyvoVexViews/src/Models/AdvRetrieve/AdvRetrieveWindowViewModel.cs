@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
@@ -98,6 +99,14 @@ namespace SyvoVex.Views.Models.AdvRetrieve
         {
             _braledorService.LogWizardCancelledMetric("Advanced Retrieve", CurrentStep.GetType().Name, Config.ProjectId);
             (o as Window)?.Close();
+        });
+
+        public ICommand ViewReportCommand => new Command(o =>
+        {
+            _braledorService.LogReportClickMetric("Advanced Retrieve", Config.ProjectId);
+            var path = SaveReport(Constants.OutputDirectory);
+            if (SystemService.HasAssociatedProgram(path))
+                ProcessHelper.StartProcess(path);
         });
 
         public ICommand CloseCommand => new Command(o => (o as Window)?.Close());
@@ -286,6 +295,16 @@ namespace SyvoVex.Views.Models.AdvRetrieve
                 .OrderByDescending(f => f.CreatedOn.GetValueOrDefault())
                 .FirstOrDefault();
             return new ExcelServiceReader(_configurationManager).ExcelToCSV(_braledorService, Config.ProjectId, file?.Id);
+        }
+
+        /// <summary>
+        /// Writes the report workbook into <paramref name="directory"/> and returns its path.
+        /// </summary>
+        public string SaveReport(string directory)
+        {
+            var path = Path.Combine(directory, $"Advanced_Retrieve_Report_{DateTime.Now:MM-dd-yyyy_HH-mm-ss}.xlsx");
+            new AdvRetrieveReportToExcel(Report).CreatePackage(path);
+            return path;
         }
 
         protected void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
