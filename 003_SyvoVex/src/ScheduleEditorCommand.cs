@@ -467,30 +467,7 @@ public class ScheduleEditorCommand : BaseCommand, IExternalCommand
 
                     commandData.Application.ActiveUIDocument.ActiveView = currentSchedule;
 
-                    using Transaction deleteCopy = new Transaction(
-                        commandData.Application.ActiveUIDocument.Document,
-                        "Delete temporary schedule copies"
-                    );
-                    deleteCopy.Start();
-
-                    commandData.Application.ActiveUIDocument.Document.Delete(copy.Id);
-                    unusedScheduleWrappers.Remove(viewScheduleWrapper);
-                    if (viewScheduleWrapper.UnfilteredCopy != null)
-                    {
-                        commandData.Application.ActiveUIDocument.Document.Delete(viewScheduleWrapper.UnfilteredCopy.Id);
-                    }
-
-                    foreach (var unusedScheduleWrapper in unusedScheduleWrappers)
-                    {
-                        if (unusedScheduleWrapper.UnfilteredCopy is not null)
-                        {
-                            commandData.Application.ActiveUIDocument.Document.Delete(unusedScheduleWrapper.UnfilteredCopy.Id);
-                        }
-
-                        commandData.Application.ActiveUIDocument.Document.Delete(unusedScheduleWrapper.Copy.Id);
-                    }
-
-                    deleteCopy.Commit();
+                    DeleteTemporaryCopies(commandData.Application.ActiveUIDocument.Document, viewScheduleWrapper, unusedScheduleWrappers);
 
                     columnsMadeVisibleCount += editorWindowModel.ColumnsMadeVisibleCount;
                 }
@@ -538,5 +515,34 @@ public class ScheduleEditorCommand : BaseCommand, IExternalCommand
             });
             _braledorService.LogMetric(metric);
         }
+    }
+
+    /// <summary>Deletes the working copy and the unfiltered copy of each schedule the editor was opened with.</summary>
+    internal static void DeleteTemporaryCopies(Document document, ViewScheduleWrapper viewScheduleWrapper, List<ViewScheduleWrapper> unusedScheduleWrappers)
+    {
+        using Transaction deleteCopy = new Transaction(
+            document,
+            "Delete temporary schedule copies"
+        );
+        deleteCopy.Start();
+
+        document.Delete(viewScheduleWrapper.Copy.Id);
+        unusedScheduleWrappers.Remove(viewScheduleWrapper);
+        if (viewScheduleWrapper.UnfilteredCopy != null)
+        {
+            document.Delete(viewScheduleWrapper.UnfilteredCopy.Id);
+        }
+
+        foreach (var unusedScheduleWrapper in unusedScheduleWrappers)
+        {
+            if (unusedScheduleWrapper.UnfilteredCopy is not null)
+            {
+                document.Delete(unusedScheduleWrapper.UnfilteredCopy.Id);
+            }
+
+            document.Delete(unusedScheduleWrapper.Copy.Id);
+        }
+
+        deleteCopy.Commit();
     }
 }

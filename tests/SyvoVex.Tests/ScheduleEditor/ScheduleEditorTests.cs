@@ -17,13 +17,32 @@ namespace SyvoVex.Tests.ScheduleEditor
 {
     public class ScheduleEditorTests
     {
-        // The editor as the command opens it: the schedule's working copy in the window's view model.
-        private static ScheduleEditorGridViewModel OpenEditor(ViewSchedule schedule)
+        private static ScheduleEditorGridViewModel OpenEditor(ViewSchedule schedule, params ViewSchedule[] others) => OpenEditor(out _, schedule, others);
+
+        // The editor as the command opens it: a working copy of each chosen schedule in the window's view model; the
+        // first schedule is the main one, the list holds the others and then it.
+        private static ScheduleEditorGridViewModel OpenEditor(out List<ViewScheduleWrapper> wrappers, ViewSchedule schedule, params ViewSchedule[] others)
         {
             LoggerService.Init();
             ScheduleEditorChangesManager.Reset();
-            var wrapper = new ViewScheduleWrapper { OriginalSchedule = schedule, Copy = ScheduleService.CopySchedule(schedule) };
-            return new ScheduleEditorWindowViewModel(wrapper, new List<ViewScheduleWrapper> { wrapper }, null, new ViewService()).EditorGridModel;
+            ViewScheduleWrapper Wrap(ViewSchedule s) => new ViewScheduleWrapper { OriginalSchedule = s, Copy = ScheduleService.CopySchedule(s) };
+            var wrapper = Wrap(schedule);
+            wrappers = others.Select(Wrap).Append(wrapper).ToList();
+            return new ScheduleEditorWindowViewModel(wrapper, wrappers, null, new ViewService()).EditorGridModel;
+        }
+
+        // Another schedule of the doors: their marks and widths, showing the doors of one width.
+        private static ViewSchedule DoorScheduleOfWidth(Document doc, string width)
+        {
+            using var t = new Transaction(doc, "Door schedule");
+            t.Start();
+            var schedule = ViewSchedule.CreateSchedule(doc, new ElementId(BuiltInCategory.OST_Doors));
+            schedule.Name = $"Doors {width}";
+            schedule.Definition.AddField(ScheduleFieldType.Instance, new ElementId(BuiltInParameter.ALL_MODEL_MARK));
+            var widthField = schedule.Definition.AddField(ScheduleFieldType.Instance, new ElementId(BuiltInParameter.DOOR_WIDTH));
+            schedule.Definition.AddFilter(new ScheduleFilter(widthField.FieldId, ScheduleFilterType.Equal, width));
+            t.Commit();
+            return schedule;
         }
 
         private static string Mark(Element door) => door.get_Parameter(BuiltInParameter.ALL_MODEL_MARK).AsString();
@@ -54,6 +73,26 @@ namespace SyvoVex.Tests.ScheduleEditor
             var report = grid.Changes.ChangesAsTableData().Data.Cast<string>().ToList();
             Assert.Contains("D30 (was D3)", report);
             Assert.Contains("850 (was 800)", report);
+        }
+
+        [Fact]
+        public void WithTwoSchedulesTheRowsOfBothAreEditedAndClosingDeletesTheCopiesAndMakesTheReport()
+        {
+            var doc = ScheduleRulesTests.DoorSchedule().Document;
+            int schedules = new FilteredElementCollector(doc).OfClass(typeof(ViewSchedule)).GetElementCount();
+            var grid = OpenEditor(out var wrappers, DoorScheduleOfWidth(doc, "800"), DoorScheduleOfWidth(doc, "900"));
+            foreach (var wrapper in wrappers)
+                ScheduleEditorChangesManager.Instance.OpenedScheduleIds.Add(wrapper.OriginalSchedule.Id.GetIntValue());
+            Assert.Equal(new[] { "D1", "D2", "D3" }, ShownMarks(grid));
+
+            grid.OnUpdateCellValue(null, new ScheduleEditorGridCellUpdateEventArgs(Tuple.Create(1, 2, (object)"D30")));
+            Assert.Equal("D30", Mark(Door(doc, "D30")));
+
+            Commands.ScheduleEditorCommand.DeleteTemporaryCopies(doc, grid.MainWrapper, wrappers);
+            Assert.Equal(schedules + 2, new FilteredElementCollector(doc).OfClass(typeof(ViewSchedule)).GetElementCount());
+            using var report = DocumentFormat.OpenXml.Packaging.SpreadsheetDocument.Open(ScheduleEditorChangesManager.Instance.PrepareReport(doc), false);
+            Assert.Equal(new[] { "Doors 900", "Doors 800", "Edit Summary", "All edits", "Not in schedule edits" },
+                report.WorkbookPart.Workbook.Sheets.Cast<DocumentFormat.OpenXml.Spreadsheet.Sheet>().Select(sheet => sheet.Name.Value));
         }
 
         [Fact]
@@ -91,6 +130,18 @@ namespace SyvoVex.Tests.ScheduleEditor
             grid.ClearFilters();
             grid.RefreshFilters(new List<RevitFilterViewModel>());
             Assert.Equal(new[] { "D3", "D1", "D2" }, ShownMarks(grid));
+        }
+
+        [Fact]
+        public void EachChosenScheduleKeepsItsOwnRevitFilters()
+        {
+            var doc = ScheduleRulesTests.DoorSchedule().Document;
+            var grid = OpenEditor(DoorScheduleOfWidth(doc, "800"), DoorScheduleOfWidth(doc, "900"));
+
+            // The other schedule's filter unchecked: it shows every door, the main one still those of 800.
+            grid.RefreshFilters(new RevitFiltersViewModel(new[] { grid.MainWrapper.OriginalSchedule }).FilterViewModels.ToList());
+
+            Assert.Equal(new[] { "D1", "D2", "D1", "D2", "D3" }, ShownMarks(grid));
         }
 
         [Fact]

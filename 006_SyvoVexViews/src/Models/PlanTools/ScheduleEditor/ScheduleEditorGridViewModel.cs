@@ -1,6 +1,6 @@
 /*
- * The editor's grid: the rows of the main schedule's table in pages, the visible columns, the
- * column filters and the schedule's Revit filters that choose the shown rows, the row check boxes,
+ * The editor's grid: the rows of the chosen schedules' table in pages, the visible columns, the
+ * column filters and each schedule's Revit filters that choose the shown rows, the row check boxes,
  * sorting of the page, the editing of values (written to the elements in a transaction and kept in
  * Changes and in ScheduleEditorChangesManager) and the saved table layouts.
  */
@@ -63,7 +63,7 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
         private DataView _pageViewData;
         private bool _anyMultiEditInput;
         private IList<ZenvatroRvtScheduleEditorRow> _pageRows = new List<ZenvatroRvtScheduleEditorRow>();
-        private HashSet<ElementId> _shownElementIds;
+        private Dictionary<ViewScheduleWrapper, HashSet<ElementId>> _shownElementIds;
 
         public ScheduleEditorGridViewModel(ViewScheduleWrapper mainWrapper, IList<ViewScheduleWrapper> wrappers, IFailuresPreprocessor failuresPreprocessor = null)
         {
@@ -71,7 +71,7 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
             _wrappers = wrappers ?? new List<ViewScheduleWrapper> { mainWrapper };
             FailuresPreprocessor = failuresPreprocessor;
             Settings = ScheduleEditorPersistanceSchema.Load(Document);
-            TableModel = new ZenvatroRvtScheduleEditorTableModel(mainWrapper);
+            TableModel = new ZenvatroRvtScheduleEditorTableModel(mainWrapper, _wrappers);
             Changes = new ScheduleEditorChanges(mainWrapper.OriginalSchedule.Name);
             Paging = new Paging(TableModel);
             PagingViewModel = new PagingViewModel(Paging, null);
@@ -131,7 +131,7 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
 
         public IEnumerable<int> SourceScheduleIds => _wrappers.Select(w => w.OriginalSchedule.Id.GetIntValue()).Distinct();
 
-        /// <summary>Number of element rows of the schedule.</summary>
+        /// <summary>Number of element rows of the chosen schedules.</summary>
         public int GrandTotal => TableModel.AllRows.Count;
 
         public DataView PageViewData
@@ -243,11 +243,11 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
             ReloadRows();
         }
 
-        /// <summary>Applies the checked Revit filters of the main schedule to its working copy.</summary>
+        /// <summary>Applies the checked Revit filters of each chosen schedule to its working copy.</summary>
         public void RefreshFilters(List<RevitFilterViewModel> filters)
         {
-            var mainFilters = filters.Where(f => f.Schedule.Id == MainWrapper.OriginalSchedule.Id).Select(f => f.Filter);
-            new RevitFilters(null).ApplyRvtFilters(MainWrapper.Copy, mainFilters);
+            foreach (var wrapper in _wrappers)
+                new RevitFilters(null).ApplyRvtFilters(wrapper.Copy, filters.Where(f => f.Schedule.Id == wrapper.OriginalSchedule.Id).Select(f => f.Filter));
             _shownElementIds = null;
             ReloadRows();
         }
@@ -325,22 +325,24 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
 
         private void ApplySavedRevitFilters()
         {
-            if (!Settings.Filters.ContainsKey(MainWrapper.OriginalSchedule.Id.GetIntValue()))
-                return;
-            var filters = new RevitFiltersViewModel(new[] { MainWrapper.OriginalSchedule }, Settings.Filters);
-            new RevitFilters(null).ApplyRvtFilters(MainWrapper.Copy, filters.FilterViewModels.Where(f => f.IsChecked).Select(f => f.Filter));
+            foreach (var wrapper in _wrappers.Where(w => Settings.Filters.ContainsKey(w.OriginalSchedule.Id.GetIntValue())))
+            {
+                var filters = new RevitFiltersViewModel(new[] { wrapper.OriginalSchedule }, Settings.Filters);
+                new RevitFilters(null).ApplyRvtFilters(wrapper.Copy, filters.FilterViewModels.Where(f => f.IsChecked).Select(f => f.Filter));
+            }
         }
 
-        /// <summary>Chooses the shown rows: rows whose elements the working copy shows and whose values pass the column filters.</summary>
+        /// <summary>Chooses the shown rows: rows whose elements their schedule's working copy shows and whose values pass the column filters.</summary>
         private void ReloadRows()
         {
             BeforeDataReload?.Invoke(this, EventArgs.Empty);
             VisibleColumnsCache = GetVisibleColumns().ToArray();
-            _shownElementIds ??= new HashSet<ElementId>(new FilteredElementCollector(Document, MainWrapper.Copy.Id).ToElementIds());
+            _shownElementIds ??= TableModel.AllRows.Select(row => row.ScheduleWrapper).Distinct()
+                .ToDictionary(w => w, w => new HashSet<ElementId>(new FilteredElementCollector(Document, w.Copy.Id).ToElementIds()));
 
             var filtered = Columns.Where(c => c.Filter != null).ToList();
             var rowIds = TableModel.AllRows
-                .Where(row => TableModel.GetElements(row.Index).Any(e => _shownElementIds.Contains(e.Id)))
+                .Where(row => TableModel.GetElements(row.Index).Any(e => _shownElementIds[row.ScheduleWrapper].Contains(e.Id)))
                 .Where(row => filtered.All(c => c.Filter.Passes(TableModel.GetValue(row.Index, c))))
                 .Select(row => row.Index)
                 .ToList();
@@ -412,7 +414,6 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
         public int ApplyValues(IList<ZenvatroRvtScheduleEditorRow> rows, IList<Tuple<ZenvatroRvtScheduleEditorColumn, object>> values)
         {
             int changed = 0;
-            int scheduleId = MainWrapper.OriginalSchedule.Id.GetIntValue();
             using (var transaction = new Transaction(Document, "Schedule Editor: edit values"))
             {
                 if (FailuresPreprocessor != null)
@@ -435,7 +436,7 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
                             if (!ScheduleOperationsCore.SetValueFromText(parameter, value))
                                 continue;
                             string newValue = ScheduleOperationsCore.GetValueAsText(parameter);
-                            ScheduleEditorChangesManager.Instance?.AddChange(scheduleId, element.Id.GetIntValue(), parameter.Id.GetIntValue(), oldValue, newValue);
+                            ScheduleEditorChangesManager.Instance?.AddChange(row.ScheduleWrapper.OriginalSchedule.Id.GetIntValue(), element.Id.GetIntValue(), parameter.Id.GetIntValue(), oldValue, newValue);
                             rowChanged = true;
                             changed++;
                         }

@@ -1,9 +1,10 @@
 /*
- * The editor's table for one schedule. Its rows are the element rows of the schedule's unfiltered
- * copy (filters cleared, headers and totals off), so every element of the schedule has a row; Rows
- * holds the rows shown now. Its columns are the schedule's fields (shown or hidden) followed by the
- * parameters the schedule does not hold. Cell values are read from the rows' elements (calculated
- * fields from the unfiltered copy exported as text) and kept in a cache until ResetRowsCache.
+ * The editor's table for the main schedule. Its rows are the element rows of the unfiltered copies
+ * (filters cleared, headers and totals off) of the main schedule and then of each other chosen
+ * schedule, each row with its schedule's wrapper, so every element of each schedule has a row; Rows
+ * holds the rows shown now. Its columns are the main schedule's fields (shown or hidden) followed by
+ * the parameters it does not hold. Cell values are read from the rows' elements (calculated fields
+ * from the main unfiltered copy exported as text) and kept in a cache until ResetRowsCache.
  */
 using System.Collections.Generic;
 using System.Data;
@@ -18,18 +19,23 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
     public class ZenvatroRvtScheduleEditorTableModel
     {
         private readonly ViewSchedule _source;
-        private readonly List<List<Element>> _rowsElements;
+        private readonly List<List<Element>> _rowsElements = new List<List<Element>>();
         private readonly Dictionary<int, Dictionary<ZenvatroRvtScheduleEditorColumn, string>> _cache = new Dictionary<int, Dictionary<ZenvatroRvtScheduleEditorColumn, string>>();
 
-        public ZenvatroRvtScheduleEditorTableModel(ViewScheduleWrapper wrapper)
+        public ZenvatroRvtScheduleEditorTableModel(ViewScheduleWrapper wrapper, IEnumerable<ViewScheduleWrapper> wrappers = null)
         {
             ScheduleWrapper = wrapper;
             Schedule = wrapper.Copy;
             _source = wrapper.UnfilteredCopy ?? wrapper.Copy;
-            _rowsElements = ScheduleOperationsCore.GetRowsElements(_source);
-            AllRows = Enumerable.Range(0, _rowsElements.Count)
-                .Select(index => new ZenvatroRvtScheduleEditorRow(Schedule, index) { ScheduleWrapper = wrapper })
-                .ToList();
+            AllRows = new List<ZenvatroRvtScheduleEditorRow>();
+            foreach (var rowsWrapper in new[] { wrapper }.Concat(wrappers ?? Enumerable.Empty<ViewScheduleWrapper>()).Distinct())
+            {
+                foreach (var elements in ScheduleOperationsCore.GetRowsElements(rowsWrapper.UnfilteredCopy ?? rowsWrapper.Copy))
+                {
+                    AllRows.Add(new ZenvatroRvtScheduleEditorRow(rowsWrapper.Copy, _rowsElements.Count) { ScheduleWrapper = rowsWrapper });
+                    _rowsElements.Add(elements);
+                }
+            }
             Rows = AllRows.ToList();
             Columns = CreateColumns();
         }
@@ -87,7 +93,8 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
                 if (tableColumn >= 0)
                     ScheduleWrapper.UnfilteredCopyDataModel ??= ScheduleParsedDataModel.GetParsedData(new ScheduleEditorExporter().ExportToTxt(_source));
                 // The exported text holds the headings line, then one line per element row.
-                value = tableColumn < 0 ? string.Empty : ScheduleWrapper.UnfilteredCopyDataModel.GetValue(rowIndex + 1, tableColumn);
+                // Rows of the other chosen schedules are not in that text.
+                value = tableColumn < 0 || AllRows[rowIndex].ScheduleWrapper != ScheduleWrapper ? string.Empty : ScheduleWrapper.UnfilteredCopyDataModel.GetValue(rowIndex + 1, tableColumn);
             }
             else
             {
