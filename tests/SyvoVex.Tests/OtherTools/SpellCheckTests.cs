@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -76,6 +77,47 @@ namespace SyvoVex.Tests.OtherTools
             Assert.Null(vm.CurrentSpellCheckItem);
             Assert.Equal(new[] { "Braledor" }, File.ReadAllLines(_customDictionary));
             Assert.Empty(Run().SpellCheckItems);
+        }
+
+        [Fact]
+        public void EachWordGetsItsOwnSuggestionsAndTheRestOfTheValueIsCheckedAfterIgnoreOrAdd()
+        {
+            Door("Hinge adjusment and lever handel");
+            Door("Zentrix hindge kit");
+
+            var vm = Run();
+
+            Assert.Contains("adjustment", vm.Suggestions);
+            Assert.DoesNotContain("handle", vm.Suggestions);
+            vm.IgnoreCommand.Execute(null);
+            Assert.Equal("handel", vm.CurrentSpellCheckItem.SpellErrorWord.Word);
+            vm.IgnoreCommand.Execute(null);
+            vm.AddCommand.Execute(null);
+            Assert.Equal("hindge", vm.CurrentSpellCheckItem.SpellErrorWord.Word);
+        }
+
+        [Fact]
+        public void AfterUndoOfChangeAllNoResultBuiltOnTheUndoneChangeIsUsed()
+        {
+            var hinge = Door("Hinge adjusment and lever handel");
+            var strike = Door("Strike adjusment, latch bolt stif");
+
+            var vm = Run();
+            vm.SelectedSuggestion = "adjustment";
+            vm.ChangeAllCommand.Execute(null);
+            vm.UndoCommand.Execute(null);
+            vm.RedoCommand.Execute(null);
+            Assert.Equal("Hinge adjustment and lever handel", vm.CurrentSpellCheckItem.Text);
+            vm.UndoCommand.Execute(null);
+
+            vm.IgnoreAllCommand.Execute(null);
+            var fixes = new Dictionary<string, string> { { "handel", "handle" }, { "stif", "stiff" } };
+            while (vm.CurrentSpellCheckItem != null)
+            {
+                vm.SelectedSuggestion = fixes[vm.CurrentSpellCheckItem.SpellErrorWord.Word];
+                vm.ChangeCommand.Execute(null);
+            }
+            Assert.Equal(new[] { "Hinge adjusment and lever handle", "Strike adjusment, latch bolt stiff" }, new[] { hinge.AsString(), strike.AsString() });
         }
     }
 }

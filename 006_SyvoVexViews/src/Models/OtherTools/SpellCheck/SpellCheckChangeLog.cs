@@ -11,4 +11,8 @@ public class SpellCheckChangeLog {
         get;
         set;
     }
+    public List<SpellCheckResultItem> FollowUps {
+        get;
+        set;
+    }
 }

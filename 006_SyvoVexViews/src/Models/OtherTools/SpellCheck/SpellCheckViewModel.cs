@@ -42,7 +42,7 @@ public class SpellCheckViewModel : INotifyPropertyChanged
         _dictionary = dictionary;
         _surface = new SpellCheckSurface(dictionary);
         RunCommand = new Command(_ => Run());
-        IgnoreCommand = new Command(_ => { CurrentSpellCheckItem.Ignored = true; MoveNext(); }, _ => CurrentSpellCheckItem != null);
+        IgnoreCommand = new Command(_ => Ignore(new List<SpellCheckResultItem> { CurrentSpellCheckItem }), _ => CurrentSpellCheckItem != null);
         IgnoreAllCommand = new Command(_ => IgnoreWord(CurrentSpellCheckItem.SpellErrorWord.Word), _ => CurrentSpellCheckItem != null);
         AddCommand = new Command(_ =>
         {
@@ -74,8 +74,12 @@ public class SpellCheckViewModel : INotifyPropertyChanged
     public SpellCheckResultItem CurrentSpellCheckItem
     {
         get => _currentSpellCheckItem;
-        set { _currentSpellCheckItem = value; _selectedSuggestion = null; OnPropertyChanged(nameof(CurrentSpellCheckItem)); }
+        set { _currentSpellCheckItem = value; _selectedSuggestion = null; OnPropertyChanged(nameof(CurrentSpellCheckItem)); OnPropertyChanged(nameof(Suggestions)); }
     }
+
+    /// <summary>The suggestions for the current result's misspelled word.</summary>
+    public List<string> Suggestions => CurrentSpellCheckItem == null ? new List<string>()
+        : new SpellCheckResultItem(_surface) { Text = CurrentSpellCheckItem.SpellErrorWord.Word, IgnoreUpperCase = true }.Suggestions;
 
     /// <summary>A suggestion picked: the value with the misspelled word replaced by it becomes the text to change to.</summary>
     public string SelectedSuggestion
@@ -126,12 +130,12 @@ public class SpellCheckViewModel : INotifyPropertyChanged
         CurrentSpellCheckItem = items.FirstOrDefault();
     }
 
-    /// <summary>A result for the value when it holds a word neither known nor ignored, else null.</summary>
-    private SpellCheckResultItem Check(Parameter parameter, string text)
+    /// <summary>A result for the value when it holds a word neither known nor ignored (from index from on), else null.</summary>
+    private SpellCheckResultItem Check(Parameter parameter, string text, int from = 0)
     {
         var item = new SpellCheckResultItem(_surface) { Text = text, TextToCheck = text, EditedText = text, ParameterToEdit = parameter, IgnoreUpperCase = true };
         if (!item.Suggestions.Any() && !item.HasSpellingErrors) return null;
-        var (word, start, length) = item.SpellingErrors.FirstOrDefault(e => !_ignoredWords.Contains(e.Item1));
+        var (word, start, length) = item.SpellingErrors.FirstOrDefault(e => e.Item2 >= from && !_ignoredWords.Contains(e.Item1));
         if (word == null) return null;
         item.SpellErrorWord = item.Error = new SpellErrorWord { Word = text.Substring(start, length), StartIndex = start, Length = length };
         return item;
@@ -145,8 +149,20 @@ public class SpellCheckViewModel : INotifyPropertyChanged
     private void IgnoreWord(string word)
     {
         _ignoredWords.Add(word);
-        foreach (var item in SpellCheckItems.Where(i => i.IsChangeEnabled && string.Equals(i.SpellErrorWord.Word, word, StringComparison.OrdinalIgnoreCase)))
-            item.Ignored = true;
+        Ignore(SpellCheckItems.Where(i => i.IsChangeEnabled && string.Equals(i.SpellErrorWord.Word, word, StringComparison.OrdinalIgnoreCase)).ToList());
+    }
+
+    /// <summary>Ignores the results' words; the rest of each value is checked next.</summary>
+    private void Ignore(List<SpellCheckResultItem> items)
+    {
+        items.ForEach(i => i.Ignored = true);
+        CheckNext(items.Select(i => Check(i.ParameterToEdit, i.Text, i.SpellErrorWord.StartIndex + i.SpellErrorWord.Length)));
+    }
+
+    /// <summary>Values dealt with may still hold other misspelled words: they are checked next.</summary>
+    private void CheckNext(IEnumerable<SpellCheckResultItem> results)
+    {
+        SpellCheckItems.InsertRange(SpellCheckItems.IndexOf(CurrentSpellCheckItem) + 1, results.Where(i => i != null).ToList());
         MoveNext();
     }
 
@@ -172,12 +188,7 @@ public class SpellCheckViewModel : INotifyPropertyChanged
         }
         _undo.Push(new SpellCheckChangeLog { ElementIndex = SpellCheckItems.IndexOf(current), Changes = changes });
         _redo.Clear();
-
-        // A corrected value may still hold other misspelled words: they are checked next.
-        var index = SpellCheckItems.IndexOf(current);
-        foreach (var item in changes.Select(i => Check(i.ParameterToEdit, i.EditedText)).Where(i => i != null).Reverse())
-            SpellCheckItems.Insert(index + 1, item);
-        MoveNext();
+        CheckNext(changes.Select(i => Check(i.ParameterToEdit, i.EditedText)));
     }
 
     private void Undo()
@@ -185,6 +196,9 @@ public class SpellCheckViewModel : INotifyPropertyChanged
         var log = _undo.Pop();
         foreach (var item in log.Changes.Where(i => SetValue(i, i.PreviousText)))
             item.Changed = false;
+        // The results built on the undone values are taken out until Redo.
+        log.FollowUps = SpellCheckItems.Where(i => !log.Changes.Contains(i) && log.Changes.Any(c => c.ParameterToEdit == i.ParameterToEdit && c.EditedText == i.Text)).ToList();
+        SpellCheckItems.RemoveAll(log.FollowUps.Contains);
         _redo.Push(log);
         CurrentSpellCheckItem = SpellCheckItems[log.ElementIndex];
     }
@@ -195,6 +209,7 @@ public class SpellCheckViewModel : INotifyPropertyChanged
         foreach (var item in log.Changes.Where(i => SetValue(i, i.EditedText)))
             item.Changed = true;
         _undo.Push(log);
+        SpellCheckItems.InsertRange(log.ElementIndex + 1, log.FollowUps);
         MoveNext();
     }
 
