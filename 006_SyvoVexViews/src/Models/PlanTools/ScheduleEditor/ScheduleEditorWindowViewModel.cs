@@ -1,5 +1,5 @@
 /*
- * The schedule editor window: the grid of the main schedule, the menu commands, the assistance
+ * The schedule editor window: the grid of the chosen schedules, the menu commands, the assistance
  * tour and the title-bar state. Report asks the command to write the changes report; the command
  * sets OpenScheduleCommand.
  */
