@@ -36,7 +36,11 @@ public class RetrieveCommand : BaseCommand, IExternalCommand
             Document document = commandData.Application.ActiveUIDocument.Document;
             var viewService = new ViewService();
 
-            var optionViewModel = new RetrieveOptionViewModel(_configurationManager, viewService, _braledorService);
+            var optionViewModel = new RetrieveOptionViewModel(_configurationManager, viewService, _braledorService)
+            {
+                // The window checks the sign-in every second, so Save to cloud opens once the browser sign-in is done.
+                LoginCommand = new SyvoVex.Views.Models.Common.Command(_ => _braledorService.Login())
+            };
             if (!optionViewModel.DoShowDataExchangeOptions)
             {
                 var optionWindow = new RetrieveOptionWindow { DataContext = optionViewModel };
