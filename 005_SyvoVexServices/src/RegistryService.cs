@@ -87,6 +87,12 @@ namespace SyvoVex.Services
         {
             get
             {
+                // Without the Windows registry there is no MSI install: the add-in's own folder, where the build puts settings.config, holds the config.
+                if (!OperatingSystem.IsWindows())
+                {
+                    return Path.GetDirectoryName(typeof(RegistryService).Assembly.Location);
+                }
+
                 try
                 {
                     // If there is MSI then this folder is guaranteed to exist
@@ -117,10 +123,10 @@ namespace SyvoVex.Services
         {
             get
             {
-                // Without the Windows registry there is no MSI install to name the folder: the temp folder holds the data.
+                // Without the Windows registry there is no MSI install to name and make the folder: the temp folder holds the data.
                 if (!OperatingSystem.IsWindows())
                 {
-                    return Path.Combine(Path.GetTempPath(), "SyvoVex");
+                    return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "SyvoVex")).FullName;
                 }
 
                 try
@@ -150,6 +156,12 @@ namespace SyvoVex.Services
         {
             get
             {
+                // Without the Windows registry the config folder is made inside the user-data folder, as the MSI makes it.
+                if (!OperatingSystem.IsWindows())
+                {
+                    return Directory.CreateDirectory(Path.Combine(UserDataFolderPath, ".config")).FullName;
+                }
+
                 try
                 {
                     // If there is MSI then this folder is guaranteed to exist

@@ -40,18 +40,13 @@ namespace SyvoVex.Tests.Retrieve
         private readonly UIApplication _uiApp;
         private readonly FamilyInstance[] _doors;
         private readonly string _dir = Path.Combine(Path.GetTempPath(), $"adv_{Guid.NewGuid():N}");
-        private readonly string _previousParametersFile;
 
         public AdvancedRetrieveTests()
         {
             LoggerService.Init();
-            _previousParametersFile = ParameterService.BraledorParametersConfig;
             Directory.CreateDirectory(_dir);
             _settings = new Settings(_api.Urls.First() + "/");
             _service = new BraledorService(new BraledorRestClientNet8(), new NoAuth(), _settings);
-            // The shared parameters file shipped beside settings.config (the build copies it beside the tests).
-            ParameterService.BraledorParametersConfig = Path.Combine(_dir, "BraledorParameters.txt");
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "BraledorParameters.txt"), ParameterService.BraledorParametersConfig);
             var doorCategory = Category.GetCategory(_doc, BuiltInCategory.OST_Doors);
             _doors = new[] { "101", "102" }.Select(mark =>
             {
@@ -70,7 +65,6 @@ namespace SyvoVex.Tests.Retrieve
 
         public void Dispose()
         {
-            ParameterService.BraledorParametersConfig = _previousParametersFile;
             _api.DisposeAsync().AsTask().Wait();
             Directory.Delete(_dir, true);
         }
@@ -245,6 +239,28 @@ namespace SyvoVex.Tests.Retrieve
             Assert.False(response.Success);
             Assert.Contains("No parameter selected for Single Retrieve.", response.Result.Failures);
             Assert.Null(_doors[0].LookupParameter("ZENVATRO Hardware Set"));
+        }
+
+        [Fact]
+        public void IpcRetrieveFillsTheChosenParameterOfTheDoorsFromTheAddInsOwnSettingsAndParameters()
+        {
+            var project = ProjectWithWorkbook(new[] { "braledorId", "hardwareSet" },
+                new[] { "b:" + _doors[0].UniqueId, "HW-1" }, new[] { "b:" + _doors[1].UniqueId, "HW-2" });
+            using var handler = new IpcHandler(_service, new RevitEventHandler(), Path.Combine(_dir, "ipc"));
+            handler.Start();
+            var parameter = Ask<CreateBraledorParameterResponse>(handler, "CreateBraledorParameter").CreatedParameter;
+            var config = new AdvancedRetrieveConfig
+            {
+                BraledorProjectId = project.Id.ToString(),
+                Options = new RetrieveOptions { SingleRetrieve = true },
+                SingleRetrieveData = new SingleRetrieveDataConfig { SelectedParameter = parameter }
+            };
+
+            var response = Ask<RetrieveResponse>(handler, "Retrieve", new RetrieveRequest { Config = config });
+
+            Assert.True(response.Success, response.ErrorMessage);
+            Assert.Equal(new[] { "HW-1", "HW-2" }, _doors.Select(d => d.LookupParameter("ZENVATRO Hardware Set").AsString()));
+            handler.Stop();
         }
 
         private sealed class Settings : IConfigurationManager
