@@ -249,19 +249,49 @@ namespace SyvoVex.Tests.Retrieve
             using var handler = new IpcHandler(_service, new RevitEventHandler(), Path.Combine(_dir, "ipc"));
             handler.Start();
             var parameter = Ask<CreateBraledorParameterResponse>(handler, "CreateBraledorParameter").CreatedParameter;
-            var config = new AdvancedRetrieveConfig
-            {
-                BraledorProjectId = project.Id.ToString(),
-                Options = new RetrieveOptions { SingleRetrieve = true },
-                SingleRetrieveData = new SingleRetrieveDataConfig { SelectedParameter = parameter }
-            };
 
-            var response = Ask<RetrieveResponse>(handler, "Retrieve", new RetrieveRequest { Config = config });
+            var response = SingleRetrieve(handler, project, parameter);
 
             Assert.True(response.Success, response.ErrorMessage);
             Assert.Equal(new[] { "HW-1", "HW-2" }, _doors.Select(d => d.LookupParameter("ZENVATRO Hardware Set").AsString()));
             handler.Stop();
         }
+
+        [Fact]
+        public void IpcRetrieveFillsTheModelsOwnParameterWithNoBraledorParametersInTheModel()
+        {
+            var project = ProjectWithWorkbook(new[] { "braledorId", "hardwareSet" },
+                new[] { "b:" + _doors[0].UniqueId, "HS-12" }, new[] { "b:" + _doors[1].UniqueId, "HS-07A" });
+            using (var t = new Transaction(_doc, "Project parameter"))
+            {
+                t.Start();
+                var categories = new CategorySet();
+                categories.Insert(Category.GetCategory(_doc, BuiltInCategory.OST_Doors));
+                _doc.ParameterBindings.Insert(new InternalDefinition("Door HW Group") { DataType = SpecTypeId.String.Text }, new InstanceBinding(categories), GroupTypeId.Data);
+                t.Commit();
+            }
+            using var handler = new IpcHandler(_service, new RevitEventHandler(), Path.Combine(_dir, "ipc"));
+            handler.Start();
+            var parameter = Ask<GetAllParametersResponse>(handler, "GetAllParameters").Parameters.Single(p => p.Name == "Door HW Group");
+
+            var response = SingleRetrieve(handler, project, parameter);
+
+            Assert.True(response.Success, response.ErrorMessage);
+            Assert.Equal(new[] { "HS-12", "HS-07A" }, _doors.Select(d => d.LookupParameter("Door HW Group").AsString()));
+            handler.Stop();
+        }
+
+        // An IPC Retrieve of the project's workbook into the one chosen parameter.
+        private RetrieveResponse SingleRetrieve(IpcHandler handler, ProjectModel project, RevitParameter parameter)
+            => Ask<RetrieveResponse>(handler, "Retrieve", new RetrieveRequest
+            {
+                Config = new AdvancedRetrieveConfig
+                {
+                    BraledorProjectId = project.Id.ToString(),
+                    Options = new RetrieveOptions { SingleRetrieve = true },
+                    SingleRetrieveData = new SingleRetrieveDataConfig { SelectedParameter = parameter }
+                }
+            });
 
         private sealed class Settings : IConfigurationManager
         {

@@ -705,7 +705,7 @@ namespace SyvoVex.External.Services
 
                 var zenvatroDoors = zenvatroDoorsModels?.Where(model => model.Doors != null).SelectMany(model => model.Doors).ToList() ?? new List<BraledorScheduleModel.ZenvatroDoor>();
 
-                var definition = _parameterService.GetBraledorParameterElement(app, doc, "ZENVATRO Hardware Set").GetDefinition();
+                var definition = _parameterService.GetBraledorParameterElement(app, doc, "ZENVATRO Hardware Set")?.GetDefinition();
                 Dictionary<string, Element> mappings = keySchedule?.Select(e => new { Element = e, Param = e.get_Parameter(definition) })
                                                                                    .Where(x => x.Param != null && x.Param.HasValue && !string.IsNullOrEmpty(x.Param.AsString()))
                                                                                    .ToDictionary(x => x.Param.AsString(), x => x.Element) ?? new Dictionary<string, Element>();
