@@ -292,21 +292,5 @@ namespace SyvoVex.Tests.Retrieve
                     SingleRetrieveData = new SingleRetrieveDataConfig { SelectedParameter = parameter }
                 }
             });
-
-        private sealed class Settings : IConfigurationManager
-        {
-            private readonly string _apiUrl;
-            public Settings(string apiUrl) => _apiUrl = apiUrl;
-            public string GetSetting(string name) => name == "BraledorApiUrl" ? _apiUrl : string.Empty;
-        }
-
-        private sealed class NoAuth : IAuthService
-        {
-            public Action LogoutCallback { get; set; }
-            public TokenReceivedCallback LoginCallback { get; set; }
-            public void StartLogin(bool executeSilently) { }
-            public LoginResult LoginWithRefreshToken() => null;
-            public bool Logout() => true;
-        }
     }
 }

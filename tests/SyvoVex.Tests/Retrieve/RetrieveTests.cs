@@ -170,21 +170,22 @@ namespace SyvoVex.Tests.Retrieve
 
             Assert.Equal(ParameterWarning.NotShared, wizard.CheckSelectedParameter());
         }
+    }
 
-        private sealed class Settings : IConfigurationManager
-        {
-            private readonly string _apiUrl;
-            public Settings(string apiUrl) => _apiUrl = apiUrl;
-            public string GetSetting(string name) => name == "BraledorApiUrl" ? _apiUrl : string.Empty;
-        }
+    // The web service's address, the one setting the retrieve tests read.
+    internal sealed class Settings : IConfigurationManager
+    {
+        private readonly string _apiUrl;
+        public Settings(string apiUrl) => _apiUrl = apiUrl;
+        public string GetSetting(string name) => name == "BraledorApiUrl" ? _apiUrl : string.Empty;
+    }
 
-        private sealed class NoAuth : IAuthService
-        {
-            public Action LogoutCallback { get; set; }
-            public TokenReceivedCallback LoginCallback { get; set; }
-            public void StartLogin(bool executeSilently) { }
-            public LoginResult LoginWithRefreshToken() => null;
-            public bool Logout() => true;
-        }
+    internal sealed class NoAuth : IAuthService
+    {
+        public Action LogoutCallback { get; set; }
+        public TokenReceivedCallback LoginCallback { get; set; }
+        public void StartLogin(bool executeSilently) { }
+        public LoginResult LoginWithRefreshToken() => null;
+        public bool Logout() => true;
     }
 }
