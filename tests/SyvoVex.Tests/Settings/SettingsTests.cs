@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using SyvoVex.Models;
@@ -6,6 +8,7 @@ using SyvoVex.Services;
 using SyvoVex.Services.Classes;
 using SyvoVex.Services.Common.Persistance;
 using SyvoVex.Views.ExternalEventProcessing;
+using SyvoVex.Views.Models;
 using SyvoVex.Views.Models.Settings;
 using SyvoVex.Views.Models.Settings.Commands;
 using Xunit;
@@ -23,19 +26,37 @@ namespace SyvoVex.Tests.Settings
         public void OptionsChangedInTheSettingsManagerAreSavedInTheModelAndReadBack()
         {
             var doc = new Document();
-            var config = SettingsManager.Get(doc);
-            config.BaseFeaturesGuidanceSettings = new BaseFeaturesGuidanceConfigModel();
+            var app = new UIApplication(new Autodesk.Revit.ApplicationServices.Application()) { ActiveUIDocument = new UIDocument(doc) };
+            // APPLY also writes the user's own reminder choices; they are put back as they were.
+            var userReminders = File.Exists(Constants.ReminderConfig) ? File.ReadAllText(Constants.ReminderConfig) : null;
+            try
+            {
+                var window = new SettingsWindowViewModel(SettingsManager.Get(doc), false, new RevitEventHandler());
+                // The window saves once as it opens; Revit runs that before the user changes anything.
+                ExternalEvent.RunPending(app);
+                IEnumerable<TreeViewNode> Options(IEnumerable<TreeViewNode> nodes) =>
+                    nodes.SelectMany(n => n is SettingsManagerTreeViewNode parent ? Options(parent.DataOptionsViewModels) : new[] { n });
+                var options = Options(window.SettingsNodes).ToList();
 
-            new SyncToCentralOptionViewModel(config).IsChecked = false;
-            new ShowSurveyPromptOptionViewModel(config).IsChecked = true;
-            new ShowRdrGuidanceOptionViewModel(config).IsChecked = false;
-            new SettingsManagerModelPersistanceSchema().Save(doc, config);
+                options.OfType<SyncToCentralOptionViewModel>().Single().IsChecked = false;
+                options.OfType<ShowSurveyPromptOptionViewModel>().Single().IsChecked = true;
+                options.OfType<ShowRdrGuidanceOptionViewModel>().Single().IsChecked = false;
+                window.ApplyCommand.Execute(null);
+                ExternalEvent.RunPending(app);
 
-            var loaded = SettingsManager.Get(doc);
-            Assert.False(loaded.ReminderSettings.ShowSyncReminder);
-            Assert.True(loaded.ReminderSettings.ShowSurveyPrompt);
-            Assert.False(loaded.BaseFeaturesGuidanceSettings.ShowRdrGuidance);
-            Assert.True(loaded.BaseFeaturesGuidanceSettings.ShowSendGuidance);
+                var loaded = SettingsManager.Get(doc);
+                Assert.False(loaded.ReminderSettings.ShowSyncReminder);
+                Assert.True(loaded.ReminderSettings.ShowSurveyPrompt);
+                Assert.False(loaded.BaseFeaturesGuidanceSettings.ShowRdrGuidance);
+                Assert.True(loaded.BaseFeaturesGuidanceSettings.ShowSendGuidance);
+            }
+            finally
+            {
+                if (userReminders != null)
+                    File.WriteAllText(Constants.ReminderConfig, userReminders);
+                else
+                    File.Delete(Constants.ReminderConfig);
+            }
         }
 
         [Fact]
