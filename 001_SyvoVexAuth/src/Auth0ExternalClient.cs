@@ -169,8 +169,8 @@ namespace SyvoVex.Auth
         {
             var numberOfBytes = 32;
             var randomBytes = new byte[numberOfBytes];
-            var rng = new RNGCryptoServiceProvider();
-            rng.GetBytes(randomBytes, 0, numberOfBytes);
+            using (var rng = new RNGCryptoServiceProvider())
+                rng.GetBytes(randomBytes, 0, numberOfBytes);
             var encoded = Base64UrlEncoder.Encode(randomBytes);
             return encoded;
         }
@@ -179,8 +179,8 @@ namespace SyvoVex.Auth
         {
             var numberOfBytes = 22;
             var randomBytes = new byte[numberOfBytes];
-            var rng = new RNGCryptoServiceProvider();
-            rng.GetBytes(randomBytes, 0, numberOfBytes);
+            using (var rng = new RNGCryptoServiceProvider())
+                rng.GetBytes(randomBytes, 0, numberOfBytes);
             
             var encoded = Base64UrlEncoder.Encode(randomBytes);
             return encoded;
@@ -190,8 +190,8 @@ namespace SyvoVex.Auth
         {
             var numberOfBytes = 22;
             var randomBytes = new byte[numberOfBytes];
-            var rng = new RNGCryptoServiceProvider();
-            rng.GetBytes(randomBytes, 0, numberOfBytes);
+            using (var rng = new RNGCryptoServiceProvider())
+                rng.GetBytes(randomBytes, 0, numberOfBytes);
             
             var encoded = Base64UrlEncoder.Encode(randomBytes).Substring(0, 22); ;
             return encoded;
