@@ -106,9 +106,18 @@ namespace SyvoVex.Auth
 
         private async void LoginCallback(LoginWithTokenResult loginWithTokenResult)
         {
-            LoggerService.LogInfo($"{nameof(LoginCallback)}: Login callback start.");
-            LoginResult result = await Persist(loginWithTokenResult.AccessToken, loginWithTokenResult.IdentityToken, loginWithTokenResult.RefreshToken, loginWithTokenResult.Claims).ConfigureAwait(continueOnCapturedContext: false);
-            _tokenReceivedCallback(result);
+            try
+            {
+                LoggerService.LogInfo($"{nameof(LoginCallback)}: Login callback start.");
+                LoginResult result = await Persist(loginWithTokenResult.AccessToken, loginWithTokenResult.IdentityToken, loginWithTokenResult.RefreshToken, loginWithTokenResult.Claims).ConfigureAwait(continueOnCapturedContext: false);
+                if (result != null)
+                    _tokenReceivedCallback(result);
+            }
+            catch (System.Exception ex)
+            {
+                LoggerService.LogInfo($"{nameof(LoginCallback)}: {ex.Message}");
+                _tokenReceivedCallback?.Invoke(null);
+            }
         }
         public async Task<LoginResult> LoginWithRefreshTokenOnly(int port)
         {
@@ -164,10 +173,17 @@ namespace SyvoVex.Auth
             if (IsLocalhostCallbackUrl(logoutCallbackUrl))
             {
                 _waitForLogout = true;
-                var listener = new HttpServerListener((Auth0GetCodeResponse obj) => { return; });
-                var logoutResult =  listener.StartLogoutListener(logoutCallbackUrl, _configuration.GetSetting("OvtLogoutUrlReturnTo"));
-                _waitForLogout = false;
-                return await Task.FromResult(logoutResult);
+                try
+                {
+                    var listener = new HttpServerListener((Auth0GetCodeResponse obj) => { return; });
+                    var logoutResult =  listener.StartLogoutListener(logoutCallbackUrl, _configuration.GetSetting("OvtLogoutUrlReturnTo"));
+                    _waitForLogout = false;
+                    return await Task.FromResult(logoutResult);
+                }
+                finally
+                {
+                    _waitForLogout = false;
+                }
             }
               
             _waitForLogout = false;
@@ -229,6 +245,7 @@ namespace SyvoVex.Auth
                 LoggerService.LogInfo($"{nameof(Persist)}: Error during parsing Access Token.");
                 LoggerService.LogInfo(ex.Message);
                 await LoginWithCredentials().ConfigureAwait(false);
+                return null;
             }
             LoggerService.LogInfo($"{nameof(Persist)}: Refresh token {!string.IsNullOrEmpty(refreshToken)}");
 
@@ -274,9 +291,12 @@ namespace SyvoVex.Auth
 
             try
             {
-                var ipAddress = System.Net.Dns.GetHostEntry("localhost").AddressList[0];
-                tcpListener = new TcpListener(ipAddress, port);
-                tcpListener.Start();
+                foreach (var ipAddress in System.Net.Dns.GetHostEntry("localhost").AddressList)
+                {
+                    tcpListener = new TcpListener(ipAddress, port);
+                    tcpListener.Start();
+                    tcpListener.Stop();
+                }
             }
             catch (SocketException)
             {
