@@ -48,10 +48,11 @@ namespace SyvoVex.Auth
 
         private void LoginListenerCallback(IAsyncResult result)
         {
-            if (_loginListener.IsListening)
+            var listener = (HttpListener)result.AsyncState;
+            if (listener.IsListening)
             {
                 LoggerService.LogInfo("LoginListenerCallback is listening.");
-                var context = _loginListener.EndGetContext(result);
+                var context = listener.EndGetContext(result);
                 var code = context.Request.QueryString["code"];
                 var state = context.Request.QueryString["state"];
                 LoggerService.LogInfo($"LoginListenerCallback - Code is empty: {string.IsNullOrEmpty(code)}");
@@ -68,7 +69,7 @@ namespace SyvoVex.Auth
                 }
                 else
                 {
-                    _loginListener.BeginGetContext(LoginListenerCallback, _loginListener);
+                    listener.BeginGetContext(LoginListenerCallback, listener);
                 }
             }
         }
