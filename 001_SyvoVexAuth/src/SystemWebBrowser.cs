@@ -30,7 +30,7 @@ namespace SyvoVex.Auth
                                 AuthBrowser.Window.Visibility = Visibility.Collapsed;
                             });
                             responseValue = args.Uri.ToString();
-                            manualResetEvent.Set();
+                            manualResetEvent?.Set();
                         }
                     };
                 }
@@ -46,7 +46,7 @@ namespace SyvoVex.Auth
                                 AuthBrowser.Window.Visibility = Visibility.Collapsed;
                             });
                             responseValue = args.Uri.ToString();
-                            manualResetEvent.Set();
+                            manualResetEvent?.Set();
                         }
                     };
                 }
@@ -62,7 +62,7 @@ namespace SyvoVex.Auth
                 });
             });
             BrowserResult result = new BrowserResult {
-                ResultType = BrowserResultType.HttpError,
+                ResultType = string.IsNullOrEmpty(responseValue) ? BrowserResultType.HttpError : BrowserResultType.Success,
                 Response = responseValue
             };
             return result;
