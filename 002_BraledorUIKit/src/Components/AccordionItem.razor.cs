@@ -176,6 +176,8 @@ namespace Braledor.UIKit.Components
 
             IsSelected = newIsSelected;
             CheckboxState = newCheckboxState;
+            _prevIsSelected = newIsSelected;
+            _prevCheckboxState = newCheckboxState;
 
             if (OnSelectionChanged.HasDelegate)
             {
