@@ -156,9 +156,12 @@ namespace Braledor.UIKit.Components
             await OnClose.InvokeAsync();  // Trigger OnClose event callback if assigned
         }
 
-        private void HandleButtonClick(Func<Task> action)
+        private async Task HandleButtonClick(Func<Task> action)
         {
-            action?.Invoke();
+            if (action != null)
+            {
+                await action();
+            }
         }
     }
 }
