@@ -46,7 +46,7 @@ namespace Braledor.UIKit.Components
             builder.AddAttribute(10, "tabindex", Disabled ? "-1" : "0");
             builder.AddAttribute(11, "role", "button");
             builder.AddAttribute(12, "aria-haspopup", "listbox");
-            builder.AddAttribute(13, "aria-expanded", IsDropdownOpen);
+            builder.AddAttribute(13, "aria-expanded", IsDropdownOpen ? "true" : "false");
             builder.AddAttribute(14, "aria-disabled", Disabled ? "true" : null);
             builder.AddAttribute(15, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, HandleDropdownKeyDown));
 
