@@ -19,7 +19,7 @@ namespace Braledor.UIKit.Components
                     {
                         __builder.OpenElement((3), "div");
                         __builder.AddAttribute((4), "class", "progress-bar-inner");
-                        __builder.AddAttribute((5), "style", "width:" + $"{Percent.Value}%" + ";");
+                        __builder.AddAttribute((5), "style", "width:" + $"{Percent.Value.ToString(System.Globalization.CultureInfo.InvariantCulture)}%" + ";");
                         __builder.CloseElement();
                     }
 
