@@ -22,6 +22,7 @@ namespace Braledor.UIKit.Components
         /// <summary>
         /// Event raised before navigation between steps. Allows cancellation.
         /// </summary>
+        [Parameter]
         public EventCallback<StepNavigatingEventArgs> OnNavigating { get; set; }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
