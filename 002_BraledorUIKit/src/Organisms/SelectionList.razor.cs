@@ -74,6 +74,7 @@ public class SelectionList<TItem> : ComponentBase, IDisposable
     private bool _itemProviderFirstCallCompleted;
     private bool ItemsInfoLoaded => Items is not null || _itemProviderFirstCallCompleted;
     private ObservableCollection<TItem>? _prevSelectedItems;
+    private bool _updatingSelection;
 
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
@@ -195,7 +196,7 @@ public class SelectionList<TItem> : ComponentBase, IDisposable
 
     private async Task OnItemClick(TItem item)
     {
-        if (GetDisabled != null && GetDisabled(item))
+        if (await GetItemDisabledAsync(item))
         {
             return;
         }
@@ -221,13 +222,16 @@ public class SelectionList<TItem> : ComponentBase, IDisposable
         {
             if (!IsItemSelected(item))
             {
+                _updatingSelection = true;
                 SelectedItems.Clear();
                 SelectedItems.Add(item);
+                _updatingSelection = false;
                 await SelectedItemsChanged.InvokeAsync(SelectedItems);
             }
         }
         else if (SelectionMode == SelectionMode.Multiple)
         {
+            _updatingSelection = true;
             if (IsItemSelected(item))
             {
                 SelectedItems.Remove(item);
@@ -236,6 +240,7 @@ public class SelectionList<TItem> : ComponentBase, IDisposable
             {
                 SelectedItems.Add(item);
             }
+            _updatingSelection = false;
             await SelectedItemsChanged.InvokeAsync(SelectedItems);
         }
     }
@@ -270,6 +275,10 @@ public class SelectionList<TItem> : ComponentBase, IDisposable
 
     private async void OnSelectedItemsCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
+        if (_updatingSelection)
+        {
+            return;
+        }
         await InvokeAsync(async () =>
         {
             await SelectedItemsChanged.InvokeAsync(SelectedItems);
