@@ -23,7 +23,7 @@ namespace SyvoVex.Adaptors
         public IUIDocument ActiveDocument => new UIDocumentAdaptor(_revitUIApplication.ActiveUIDocument);
         public double MinimumThickness => Autodesk.Revit.ApplicationServices.Application.MinimumThickness;
         public bool IsLoggedIn => Autodesk.Revit.ApplicationServices.Application.IsLoggedIn;
-        public bool ShowGraphicalWarningHangerDisconnects { get => _revitApplication.ShowGraphicalWarningCableTrayConduitDisconnects; set => _revitApplication.ShowGraphicalWarningCableTrayConduitDisconnects = value; }
+        public bool ShowGraphicalWarningHangerDisconnects { get => _revitApplication.ShowGraphicalWarningHangerDisconnects; set => _revitApplication.ShowGraphicalWarningHangerDisconnects = value; }
         public bool ShowGraphicalWarningElectricalDisconnects { get => _revitApplication.ShowGraphicalWarningElectricalDisconnects; set => _revitApplication.ShowGraphicalWarningElectricalDisconnects = value; }
         public double VertexTolerance => _revitApplication.VertexTolerance;
         public double AngleTolerance => _revitApplication.AngleTolerance;

@@ -12,6 +12,7 @@ namespace Autodesk.Revit.ApplicationServices
         public static bool IsLoggedIn { get; set; }
         public bool IsValidObject => true;
         public bool ShowGraphicalWarningCableTrayConduitDisconnects { get; set; }
+        public bool ShowGraphicalWarningHangerDisconnects { get; set; }
         public bool ShowGraphicalWarningElectricalDisconnects { get; set; }
         public bool ShowGraphicalWarningPipeDisconnects { get; set; }
         public bool ShowGraphicalWarningDuctDisconnects { get; set; }
