@@ -43,7 +43,7 @@ namespace SyvoVex.Adaptors.DB
             FailureHandlingOptions failureHandling = _revitTransaction.GetFailureHandlingOptions();
             
             var rollbackPreprocessor = new RollBackAllPreprocessor();
-            rollbackPreprocessor.FailureOccured += FailureOccured.Invoke;
+            rollbackPreprocessor.FailureOccured += message => FailureOccured?.Invoke(message);
             failureHandling.SetFailuresPreprocessor(rollbackPreprocessor);
 
             _revitTransaction.SetFailureHandlingOptions(failureHandling);
