@@ -48,10 +48,10 @@ namespace Braledor.Services.AdvancedRetrieve.DataProviders
         private readonly JsonSerializerSettings _jsonSettings;
         private readonly FileSystemWatcher _watcher;
         /// <summary>
-        /// Stop cancels this source and every response write receives its token. It is never
-        /// replaced, so once Stop has run, any later write gets an already-cancelled token.
+        /// Stop cancels this source and every response write receives its token. Start replaces a
+        /// cancelled source, so writes after a restart get a live token.
         /// </summary>
-        private readonly CancellationTokenSource _cts = new CancellationTokenSource();
+        private CancellationTokenSource _cts = new CancellationTokenSource();
         private readonly IBraledorService _braledorService;
         private readonly RevitEventHandler _revitEventHandler;
         private bool _disposed = false;
@@ -86,13 +86,15 @@ namespace Braledor.Services.AdvancedRetrieve.DataProviders
         /// </summary>
         public void Start()
         {
+            if (_cts.IsCancellationRequested)
+                _cts = new CancellationTokenSource();
             _watcher.EnableRaisingEvents = true;
         }
 
         /// <summary>
         /// Turning events off stops new requests, but requests already in progress carry on, and
-        /// only their response writes see the cancelled token. The token source can't be reset, so
-        /// a later Start resumes watching while every write gets an already-cancelled token.
+        /// only their response writes see the cancelled token. A later Start resumes watching with
+        /// a fresh token source.
         /// </summary>
         public void Stop()
         {
