@@ -38,7 +38,7 @@ public class IpcHandler : IIpcHandler, IDisposable
     /// <summary>
     /// Shared by every response write; Stop cancels it and Dispose releases it.
     /// </summary>
-    private readonly System.Threading.CancellationTokenSource _cts = new System.Threading.CancellationTokenSource();
+    private System.Threading.CancellationTokenSource _cts = new System.Threading.CancellationTokenSource();
     private bool _disposed = false;
 
     public IpcHandler(IBraledorService braledorService, RevitEventHandler revitEventHandler, string baseDirectory)
@@ -103,6 +103,10 @@ public class IpcHandler : IIpcHandler, IDisposable
     {
         // The watcher reports only files created after this point, so request files already in the
         // folder are never handled.
+        if (_cts.IsCancellationRequested)
+        {
+            _cts = new System.Threading.CancellationTokenSource();
+        }
         _watcher.EnableRaisingEvents = true;
     }
 
