@@ -308,7 +308,7 @@ namespace SyvoVex.External.Services
                             {
                                 transaction.RollBack();
                             }
-                            return 0;
+                            return changedSchedulesCount;
                         }
                     }
                 }
