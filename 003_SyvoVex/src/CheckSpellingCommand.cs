@@ -107,6 +107,7 @@ public class CheckSpellingCommand : BaseCommand, IExternalCommand
 				{
 					LoggerService.LogException(ex);
 					transactionGroup.RollBack();
+					throw;
 				}
 			}
 			stopwatch.Stop();
@@ -116,7 +117,7 @@ public class CheckSpellingCommand : BaseCommand, IExternalCommand
 				MetricValue = JsonConvert.SerializeObject(new
 				{
 					IsSignedIn = _braledorService.IsSignedIn(),
-					UserName = Environment.UserDomainName,
+					UserName = Environment.UserName,
 					RevitVersion = ServiceManager.RevitBuildVersion,
 					ZenvatroPluginVersion = ServiceManager.ZenvatroPluginVersion,
 					ChangedCount = changedCount,

@@ -165,6 +165,7 @@ public class FindAndReplaceCommand : BaseCommand, IExternalCommand
 				{
 					LoggerService.LogException(ex);
 					transactionGroup.RollBack();
+					throw;
 				}
 				stopwatch.Stop();
 				_braledorService.LogMetric(new BaseMetricLogItemViewModel
@@ -173,7 +174,7 @@ public class FindAndReplaceCommand : BaseCommand, IExternalCommand
 					MetricValue = JsonConvert.SerializeObject(new
 					{
 						IsSignedIn = _braledorService.IsSignedIn(),
-						UserName = Environment.UserDomainName,
+						UserName = Environment.UserName,
 						RevitVersion = ServiceManager.RevitBuildVersion,
 						ZenvatroPluginVersion = ServiceManager.ZenvatroPluginVersion,
 						FoundCount = foundMatches.Count,
@@ -205,7 +206,7 @@ public class FindAndReplaceCommand : BaseCommand, IExternalCommand
 		}
 		Dictionary<string, FamilyInstance> dictionary = (from fi in new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_Furniture).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
 														 group fi by ((ElementType)fi.Symbol).FamilyName).ToDictionary((IGrouping<string, FamilyInstance> g) => g.Key, (IGrouping<string, FamilyInstance> g) => g.FirstOrDefault());
-		if (dictionary == null)
+		if (dictionary.Count == 0)
 		{
 			List<RevitLinkInstance> list2 = (from instance in new FilteredElementCollector(document).OfClass(typeof(RevitLinkInstance)).Cast<RevitLinkInstance>()
 											 where instance.GetLinkDocument() != null
@@ -215,7 +216,7 @@ public class FindAndReplaceCommand : BaseCommand, IExternalCommand
 				dictionary = (from fi in new FilteredElementCollector(item.GetLinkDocument()).OfCategory(BuiltInCategory.OST_Furniture).OfClass(typeof(FamilyInstance))
 												 .Cast<FamilyInstance>()
 							  group fi by ((ElementType)fi.Symbol).FamilyName).ToDictionary((IGrouping<string, FamilyInstance> g) => g.Key, (IGrouping<string, FamilyInstance> g) => g.FirstOrDefault());
-				if (dictionary != null)
+				if (dictionary.Count > 0)
 				{
 					break;
 				}
