@@ -182,7 +182,7 @@ public class ScheduleEditorCommand : BaseCommand, IExternalCommand
 
                                         window.HighlightUIElements(
                                             highlightUiElements,
-                                            highlightUiElements.Skip(Math.Min(1, highlightUiElements.Count)).First(),
+                                            highlightUiElements.Skip(Math.Min(1, highlightUiElements.Count - 1)).FirstOrDefault(),
                                             editorWindowModel.AssistancePopupViewModel.StepViewModel.MessagePosition
                                         );
                                         break;
@@ -253,7 +253,7 @@ public class ScheduleEditorCommand : BaseCommand, IExternalCommand
 
                                     window.HighlightUIElements(
                                         highlightUiElements,
-                                        highlightUiElements.Skip(Math.Min(1, highlightUiElements.Count)).First(),
+                                        highlightUiElements.Skip(Math.Min(1, highlightUiElements.Count - 1)).FirstOrDefault(),
                                         editorWindowModel.AssistancePopupViewModel.StepViewModel.MessagePosition
                                     );
                                     break;
@@ -502,7 +502,7 @@ public class ScheduleEditorCommand : BaseCommand, IExternalCommand
             metric.MetricValue = JsonConvert.SerializeObject(new
             {
                 IsSignedIn = _braledorService.IsSignedIn(),
-                Username = Environment.UserDomainName,
+                Username = Environment.UserName,
                 RevitVersion = ServiceManager.RevitBuildVersion,
                 PluginVersion = ServiceManager.ZenvatroPluginVersion,
                 MaxScheduleEditorSelectedNumber = scheduleIds.Count,
