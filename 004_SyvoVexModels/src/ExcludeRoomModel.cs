@@ -9,7 +9,7 @@ using System.Windows.Media;
 
 namespace SyvoVex.Models
 {
-    public class ExcludeRoomModel
+    public class ExcludeRoomModel : INotifyPropertyChanged
     {
         private int _roomId;
         private bool _excluded;

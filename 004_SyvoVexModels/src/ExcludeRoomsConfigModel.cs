@@ -2,7 +2,7 @@
  * Keeps the list of rooms marked for exclusion and raises PropertyChanged after most changes.
  * Rooms are added either as objects, deduplicated by reference, or by name, where an existing
  * entry with the same name is merged instead of duplicated. Load replaces the list with a copy of
- * the given rooms, and RemoveAll swaps in a new empty list without notifying.
+ * the given rooms, and RemoveAll swaps in a new empty list.
  */
 using Autodesk.Revit.DB;
 using Newtonsoft.Json;
@@ -13,7 +13,7 @@ using System.Linq;
 
 namespace SyvoVex.Models
 {
-    public class ExcludeRoomsConfigModel
+    public class ExcludeRoomsConfigModel : INotifyPropertyChanged
     {
         private List<ExcludeRoomModel> _excludedRoomViewModels = new List<ExcludeRoomModel>();
 
@@ -73,7 +73,7 @@ namespace SyvoVex.Models
 
         public void RemoveAll()
         {
-            _excludedRoomViewModels = new List<ExcludeRoomModel>();
+            ExcludedRoomViewModels = new List<ExcludeRoomModel>();
         }
 
         public void Load(IList<ExcludeRoomModel> roomsToExclude)
