@@ -126,8 +126,9 @@ namespace SyvoVex.Models
                     transaction.Commit();
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                throw new InvalidOperationException("RDR settings could not be saved to the model.", ex);
             }
         }
 

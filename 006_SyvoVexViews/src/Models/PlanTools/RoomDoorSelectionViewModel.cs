@@ -749,7 +749,14 @@ namespace SyvoVex.Views.Models.PlanTools
             // To update data on current step
             DoorDataViewModel.CheckedDoors = DoorDataViewModel.CheckedDoors;
 
-            RDRSettingsPersistanceSchema.Save(_app.ActiveUIDocument.Document, Settings, new BorrowedPreprocessor(o as Window));
+            try
+            {
+                RDRSettingsPersistanceSchema.Save(_app.ActiveUIDocument.Document, Settings, new BorrowedPreprocessor(o as Window));
+            }
+            catch (InvalidOperationException ex)
+            {
+                LoggerService.LogException(ex);
+            }
 
             (o as Window)?.Close();
         });
