@@ -120,7 +120,15 @@ namespace SyvoVex.Models
                 }
                 string configFileName = entity.Get<string>(renumberingToolConfigFileNameFieldName);
                 string configRules = entity.Get<string>(renumberingToolRulesConfigFieldName);
-                string configExcludeRules = entity.Get<string>(renumberingToolRulesConfigFieldName);
+                string configExcludeRules;
+                try
+                {
+                    configExcludeRules = entity.Get<string>(renumberingToolExcludedRoomsConfigFieldName);
+                }
+                catch (Autodesk.Revit.Exceptions.ArgumentException)
+                {
+                    configExcludeRules = string.Empty;
+                }
 
                 // Argument order follows the constructor: file name, rules, excluded-rooms file
                 // name, then excluded-rooms config.
