@@ -51,7 +51,7 @@ namespace SyvoVex.Models
             _rules.Clear();
             foreach (RuleModel rule in ruleModels)
             {
-                _rules.Add(rule);
+                AddRule(rule);
             }
         }
 
@@ -130,8 +130,7 @@ namespace SyvoVex.Models
 
         public void RemoveAll()
         {
-            _rules = new ObservableCollection<RuleModel>();
-            Rules = new ReadOnlyObservableCollection<RuleModel>(_rules);
+            _rules.Clear();
         }
 
         public bool IsValid()
