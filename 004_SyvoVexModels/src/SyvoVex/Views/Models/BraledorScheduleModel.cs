@@ -88,6 +88,8 @@ namespace SyvoVex.Views.Models
                 get
                 {
                     var index = _fields.IndexOf(FieldConstants.Electrified);
+                    if (index < 0)
+                        return string.Empty;
                     var val = _data[index];
                     if (string.Equals(val, FieldConstants.BlankValue, StringComparison.CurrentCultureIgnoreCase))
                         val = string.Empty;
@@ -99,6 +101,8 @@ namespace SyvoVex.Views.Models
                 get
                 {
                     var index = _fields.IndexOf(FieldConstants.HardwareSetOperationalDescription);
+                    if (index < 0)
+                        return string.Empty;
                     var val = _data[index];
                     if (string.Equals(val, FieldConstants.BlankValue, StringComparison.CurrentCultureIgnoreCase))
                         val = string.Empty;
@@ -110,6 +114,8 @@ namespace SyvoVex.Views.Models
                 get
                 {
                     var index = _fields.IndexOf(FieldConstants.HardwareSetRemarks);
+                    if (index < 0)
+                        return string.Empty;
                     var val = _data[index];
                     if (string.Equals(val, FieldConstants.BlankValue, StringComparison.CurrentCultureIgnoreCase))
                         val = string.Empty;
