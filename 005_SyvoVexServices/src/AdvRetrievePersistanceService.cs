@@ -40,8 +40,9 @@ namespace SyvoVex.Services
                     File.WriteAllText(Path.Combine(RegistryService.UserDataFolderPath, "reminder.config"), string.Empty);
                 else if (File.Exists(Path.Combine(RegistryService.UserDataFolderPath, "reminder.config"))) File.Delete(Path.Combine(RegistryService.UserDataFolderPath, "reminder.config"));
             }
-            catch
+            catch (Exception ex)
             {
+                LoggerService.LogException(ex);
             }
         }
         public static AdvRetrievePersistance Load(Document document)
@@ -72,7 +73,8 @@ namespace SyvoVex.Services
         {
             try
             {
-                Guid guid = new(MD5.Create().ComputeHash(Encoding.Default.GetBytes(document.ProjectInformation.Name)));
+                using var md5 = MD5.Create();
+                Guid guid = new(md5.ComputeHash(Encoding.Default.GetBytes(document.ProjectInformation.Name)));
                 return guid.ToString();
             }
             catch
