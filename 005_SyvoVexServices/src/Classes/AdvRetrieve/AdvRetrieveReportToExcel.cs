@@ -23,7 +23,7 @@ namespace SyvoVex.Services.Classes.AdvRetrieve
                 var firstOpening = _report.UpdatedOpenings.First();
                 // Add 2 more columns for each parameter change (new value + old value)
                 var parameterColumns = firstOpening.Changes.Count * 2;
-                endColumn = $"{(char)('B' + parameterColumns)}";
+                endColumn = ToTableColumnLetters(2 + parameterColumns);
             }
 
             var table2 = new Spreadsheet.Table() { Id = (UInt32Value)1U, Name = "Table1", DisplayName = "Table1" };
@@ -85,7 +85,7 @@ namespace SyvoVex.Services.Classes.AdvRetrieve
                 }
 
                 // Update end column calculation
-                endColumn = $"{(char)('B' + firstOpening.Changes.Count * 2)}";
+                endColumn = ToTableColumnLetters(2 + firstOpening.Changes.Count * 2);
             }
 
             // Update reference range to match actual column count
@@ -98,6 +98,18 @@ namespace SyvoVex.Services.Classes.AdvRetrieve
             table2.Append(tableStyleInfo2);
 
             tableDefinitionPart2.Table = table2;
+        }
+
+        private static string ToTableColumnLetters(int columnNumber)
+        {
+            var letters = string.Empty;
+            while (columnNumber > 0)
+            {
+                var remainder = (columnNumber - 1) % 26;
+                letters = (char)('A' + remainder) + letters;
+                columnNumber = (columnNumber - 1) / 26;
+            }
+            return letters;
         }
     }
 }
