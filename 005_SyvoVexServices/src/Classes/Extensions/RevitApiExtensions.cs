@@ -16,7 +16,7 @@ namespace SyvoVex.Services.Classes.Extensions
     {
         public static bool IsImportedCategory(this Category category)
         {
-            if (Enum.IsDefined(typeof(BuiltInCategory), RevitApiHelper.GetIntValue(category.Id).ToString()))
+            if (Enum.IsDefined(typeof(BuiltInCategory), (int)RevitApiHelper.GetIntValue(category.Id)))
             {
                 return false;
             }
