@@ -17,7 +17,7 @@ namespace SyvoVex.Services.Classes.Extensions
             if (matches.Any())
             {
                 var match = matches.FirstOrDefault();
-                scheduleName = scheduleName.Replace(match?.Groups[1].Value ?? string.Empty, "DS_");
+                scheduleName = "DS_" + scheduleName.Substring(match?.Groups[1].Value.Length ?? 0);
             }
 
             return scheduleName;
