@@ -59,6 +59,8 @@ namespace SyvoVex.Services.Classes.ScheduleEditor
             {
                 var schedule = new FilteredElementCollector(doc).OfClass(typeof(ViewSchedule)).Cast<ViewSchedule>()
                     .FirstOrDefault(sch => RevitApiHelper.GetIntValue(sch.Id) == scheduleId);
+                if (schedule == null)
+                    continue;
 
                 var schElements = ScheduleService.GetElementsInSchedule(schedule, true);
 
@@ -218,6 +220,15 @@ namespace SyvoVex.Services.Classes.ScheduleEditor
             foreach (var change in notReportedChanges)
             {
                 var currentElement = doc.GetElement(new ElementId(change.ElementId));
+                if (currentElement == null)
+                {
+                    data[rowIndex, 0] = "";
+                    data[rowIndex, 1] = "";
+                    data[rowIndex, 2] = change.OldValue ?? "";
+                    data[rowIndex, 3] = change.NewValue ?? "";
+                    ++rowIndex;
+                    continue;
+                }
                 data[rowIndex, 0] = ParameterService.GetElementMarkParameterValue(doc, currentElement, null, true) ?? "";
                 var allPamams = currentElement.Parameters.Cast<Parameter>().ToList();
 
