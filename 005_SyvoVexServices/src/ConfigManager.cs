@@ -21,10 +21,10 @@ namespace SyvoVex.Services
             var nodes = GetConfig().ChildNodes.Cast<XmlNode>().FirstOrDefault(x => x.Name == "settings");
 
             var keyValue = nodes.ChildNodes.Cast<XmlNode>().FirstOrDefault(s =>
-                    s.Attributes.Cast<XmlAttribute>().FirstOrDefault(a => a.Name == "key").Value == name);
+                    s.Attributes?.Cast<XmlAttribute>().FirstOrDefault(a => a.Name == "key")?.Value == name);
 
-            var value = keyValue.Attributes.Cast<XmlAttribute>()
-                .FirstOrDefault(a => a.Name == "value").Value;
+            var value = keyValue?.Attributes?.Cast<XmlAttribute>()
+                .FirstOrDefault(a => a.Name == "value")?.Value;
 
             return value;
         }
