@@ -599,6 +599,7 @@ public class ElementFilter
         catch (Exception ex)
         {
             LoggerService.LogException(ex);
+            phasePairs = null;
         }
         finally
         {
@@ -658,6 +659,7 @@ public class ElementFilter
         catch (Exception ex)
         {
             LoggerService.LogException(ex);
+            phasePairs = null;
         }
         finally
         {
