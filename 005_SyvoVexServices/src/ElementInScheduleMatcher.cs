@@ -706,7 +706,11 @@ namespace SyvoVex.Services
         /// <returns>The generated hash string</returns>
         private static string GetHash(string input)
         {
-            byte[] hashBytes = SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(input));
+            byte[] hashBytes;
+            using (SHA256 sha256 = SHA256.Create())
+            {
+                hashBytes = sha256.ComputeHash(Encoding.UTF8.GetBytes(input));
+            }
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < hashBytes.Length; i++)
             {
