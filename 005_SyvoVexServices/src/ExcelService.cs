@@ -33,10 +33,11 @@ namespace SyvoVex.Services
                 Workbook workbook = doc.WorkbookPart!.Workbook;
                 var sharedStringTablePart = wbPart!.GetPartsOfType<SharedStringTablePart>();
                 SharedStringTable? sharedStringTable = sharedStringTablePart.FirstOrDefault()?.SharedStringTable;
-                int n = 0;
-                foreach (var worksheetPart in workbook.WorkbookPart!.WorksheetParts)
+                foreach (Sheet sheetElement in wbPart.Workbook.Descendants<Sheet>())
                 {
-                    string? sheetName = wbPart.Workbook.Descendants<Sheet>().ElementAt(n++).Name;
+                    if (sheetElement.Id?.Value is not string relId || wbPart.GetPartById(relId) is not WorksheetPart worksheetPart)
+                        continue;
+                    string? sheetName = sheetElement.Name;
                     List<List<string>> rows = [];
                     // Iterate through each row in the sheet
                     foreach (Row row in worksheetPart.Worksheet.Elements<SheetData>().First().Elements<Row>())
@@ -46,6 +47,8 @@ namespace SyvoVex.Services
                         // Iterate through each cell in the row
                         foreach (Cell cell in row.Elements<Cell>())
                         {
+                            int columnIndex = GetColumnIndex(cell.CellReference?.Value);
+                            while (columnIndex > csvRow.Count) csvRow.Add(string.Empty);
                             if (sharedStringTable is not null && cell.DataType is not null && cell.DataType == CellValues.SharedString)
                             {
                                 var ssId = int.Parse(cell.CellValue!.Text);
@@ -54,6 +57,7 @@ namespace SyvoVex.Services
                             }
                             else if (cell.CellValue is not null) csvRow.Add(cell.CellValue.Text);
                             else if (cell.InlineString is not null) csvRow.Add(cell.InlineString.InnerText);
+                            else csvRow.Add(string.Empty);
                         }
                         rows.Add(csvRow);
                     }
@@ -61,6 +65,17 @@ namespace SyvoVex.Services
                 }
             }
             return sheets;
+        }
+        private static int GetColumnIndex(string? cellReference)
+        {
+            if (string.IsNullOrEmpty(cellReference)) return -1;
+            int index = 0;
+            foreach (char c in cellReference)
+            {
+                if (!char.IsLetter(c)) break;
+                index = index * 26 + (char.ToUpperInvariant(c) - 'A' + 1);
+            }
+            return index - 1;
         }
         public static string Sanitize(string value)
         {

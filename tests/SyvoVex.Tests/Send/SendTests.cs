@@ -94,7 +94,7 @@ namespace SyvoVex.Tests.Send
 
             var report = System.IO.Path.Combine(System.IO.Path.GetTempPath(), $"Send_Report_{Guid.NewGuid():N}.xlsx");
             ExcelService.SaveToExcel(summary, report);
-            Assert.Contains(ExcelService.ExcelToCSV(report).First().Value, row => row.SequenceEqual(new[] { "Total number of Doors", "3" }));
+            Assert.Contains(ExcelService.ExcelToCSV(report).First().Value, row => row.SequenceEqual(new[] { "", "Total number of Doors", "3" }));
             Assert.Contains(ExcelService.ExcelToCSV(report).SelectMany(sheet => sheet.Value), row => row.Contains("Sheet: A101 - Level 1") && row.Contains("Fail"));
             System.IO.File.Delete(report);
         }
