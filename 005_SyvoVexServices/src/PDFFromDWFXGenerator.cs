@@ -311,45 +311,54 @@ namespace SyvoVex.Services
 
             long pdfFileSizeEstimation = 0;
 
-            for (int pageIndex = 0; pageIndex < documentPages.Count(); pageIndex++)
+            try
             {
-                if (IsCancellationRequested)
+                for (int pageIndex = 0; pageIndex < documentPages.Count(); pageIndex++)
                 {
-                    CleanupPDFGeneration(resultFileStream, xpsDoc, currentResultFilePath);
-                    return null;
-                }
-
-                PDFStatusChanged?.Invoke(this, new ProcessingEventArgs("PDF generation is started"));
-                PDFStatusChanged?.Invoke(viewSheetsPDF, new ProcessingEventArgs(
-                    $"generating PDF{Environment.NewLine}page {pageIndex + 1} of {documentPages.Count()}",
-                    500 + ((pageIndex + 1) * 500 / documentPages.Count()), 1000, false));
-
-                PdfPage page = pdfDocument.Pages.Add(new PdfPage());
-                DocumentPage source = documentPages[pageIndex];
-
-                long imageSize = 0;
-                if (source == null || !ProcessPage(viewSheetsPDF, source, page, pageIndex, out imageSize))
-                {
-                    pdfDocument.Pages.Remove(page);
-                }
-                else
-                {
-                    pdfFileSizeEstimation += imageSize;
-                }
-
-                if (CheckIfPDFSplittingRequired(resultFileStream, pdfFileSizeEstimation, pdfDocument))
-                {
-                    HandlePDFSplitting(ref pdfDocument, ref resultFileStream, ref currentResultFilePath, resultFilePaths, ref pdfFileSizeEstimation, pageIndex);
-                }
-                else if (pageIndex == documentPages.Count() - 1)
-                {
-                    if (pdfDocument.PageCount != 0)
+                    if (IsCancellationRequested)
                     {
-                        pdfDocument.Save(resultFileStream, false);
+                        CleanupPDFGeneration(resultFileStream, xpsDoc, currentResultFilePath);
+                        return null;
                     }
-                    resultFileStream.Close();
-                    pdfDocument.Close();
+
+                    PDFStatusChanged?.Invoke(this, new ProcessingEventArgs("PDF generation is started"));
+                    PDFStatusChanged?.Invoke(viewSheetsPDF, new ProcessingEventArgs(
+                        $"generating PDF{Environment.NewLine}page {pageIndex + 1} of {documentPages.Count()}",
+                        500 + ((pageIndex + 1) * 500 / documentPages.Count()), 1000, false));
+
+                    PdfPage page = pdfDocument.Pages.Add(new PdfPage());
+                    DocumentPage source = documentPages[pageIndex];
+
+                    long imageSize = 0;
+                    if (source == null || !ProcessPage(viewSheetsPDF, source, page, pageIndex, out imageSize))
+                    {
+                        pdfDocument.Pages.Remove(page);
+                    }
+                    else
+                    {
+                        pdfFileSizeEstimation += imageSize;
+                    }
+
+                    if (CheckIfPDFSplittingRequired(resultFileStream, pdfFileSizeEstimation, pdfDocument))
+                    {
+                        HandlePDFSplitting(ref pdfDocument, ref resultFileStream, ref currentResultFilePath, resultFilePaths, ref pdfFileSizeEstimation, pageIndex);
+                    }
+                    if (pageIndex == documentPages.Count() - 1)
+                    {
+                        if (pdfDocument.PageCount != 0)
+                        {
+                            pdfDocument.Save(resultFileStream, false);
+                        }
+                        resultFileStream.Close();
+                        pdfDocument.Close();
+                    }
                 }
+            }
+            catch
+            {
+                resultFileStream.Dispose();
+                CloseXPS(xpsDoc);
+                throw;
             }
 
             CloseXPS(xpsDoc);
@@ -417,7 +426,7 @@ namespace SyvoVex.Services
                     InfoNeedToBeLogged?.Invoke(this, new ProcessingEventArgs($"Saving the image of size {sizeOfImage}. Page index is: {pageIndex}"));
                     img = PdfSharp.Drawing.XImage.FromStream(memoryStream);
 
-                    double pointsPerXPSPoint = _XPSPointsPerInch / _PDFPointsPerInch;
+                    double pointsPerXPSPoint = (double)_PDFPointsPerInch / _XPSPointsPerInch;
                     page.Width = new XUnit(source.Size.Width * pointsPerXPSPoint);
                     page.Height = new XUnit(source.Size.Height * pointsPerXPSPoint);
                     pdfSheetPage.Graphics = XGraphics.FromPdfPage(page);
