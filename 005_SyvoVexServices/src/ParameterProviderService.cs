@@ -10,11 +10,11 @@ namespace SyvoVex.Services
         public bool CheckZenvatroParameterExists(IDocument document, PreprocessorHandler handler)
         {
             bool doesParameterExist = false;
+            IApplication application = document.Application;
+            //store shared parameters path
+            string old = document.Application.SharedParametersFilename;
             try
             {
-                IApplication application = document.Application;
-                //store shared parameters path
-                string old = document.Application.SharedParametersFilename;
                 application.SharedParametersFilename = Constants.BraledorParametersConfig;
                 foreach (IDefinitionGroup definitionsGroup in application.OpenSharedParameterFile().Groups)
                 {
@@ -49,11 +49,14 @@ namespace SyvoVex.Services
                         }
                     }
                 }
-                application.SharedParametersFilename = old;
             }
             catch (Exception e)
             {
                 LoggerService.LogException(e);
+            }
+            finally
+            {
+                application.SharedParametersFilename = old;
             }
 
 

@@ -88,10 +88,10 @@ public static class ParameterService
     public static bool CheckOvtParameterExists(Document document, IFailuresPreprocessor pp = null)
     {
         var retVal = false;
+        var currentApplication = document.Application;
+        var originSharedPFile = document.Application.SharedParametersFilename;
         try
         {      
-            var currentApplication = document.Application;
-            var originSharedPFile = document.Application.SharedParametersFilename;
 
             currentApplication.SharedParametersFilename = BraledorParametersConfig;
             foreach (DefinitionGroup group in currentApplication.OpenSharedParameterFile().Groups)
@@ -128,11 +128,14 @@ public static class ParameterService
                     trx.RollBack();
                 }
             }
-            currentApplication.SharedParametersFilename = originSharedPFile;
         }
         catch (Exception ex)
         {
             LoggerService.LogException(ex);
+        }
+        finally
+        {
+            currentApplication.SharedParametersFilename = originSharedPFile;
         }
         return retVal;
     }
@@ -140,12 +143,11 @@ public static class ParameterService
     public static SharedParameterElement CreateParameters(Document document, IFailuresPreprocessor pp = null)
     {
         SharedParameterElement parameter = null;
+        var currentApplication = document.Application;
+        var originSharedPFile = currentApplication.SharedParametersFilename;
 
         try
         {
-            var currentApplication = document.Application;
-            var originSharedPFile = currentApplication.SharedParametersFilename;
-
             var file = LoadSharedParametersFile(currentApplication);
 
             var category = document.Settings.Categories.get_Item(BuiltInCategory.OST_Doors);
@@ -191,12 +193,14 @@ public static class ParameterService
                     trx.RollBack();
                 }
             }
-
-            currentApplication.SharedParametersFilename = originSharedPFile;
         }
         catch (Exception ex)
         {
             LoggerService.LogException(ex);
+        }
+        finally
+        {
+            currentApplication.SharedParametersFilename = originSharedPFile;
         }
 
         return parameter;
@@ -232,12 +236,11 @@ public static class ParameterService
     public static IList<SharedParameterElement> CreateHWParameters(Document document, IFailuresPreprocessor? failuresPreprocessor = null)
     {
         var parameterElements = new List<SharedParameterElement>();
+        var currentApplication = document.Application;
+        var originSharedPFile = currentApplication.SharedParametersFilename;
 
         try
         {
-            var currentApplication = document.Application;
-            var originSharedPFile = currentApplication.SharedParametersFilename;
-
             var file = LoadSharedParametersFile(currentApplication);
 
             var category = document.Settings.Categories.get_Item(BuiltInCategory.OST_Doors);
@@ -249,12 +252,14 @@ public static class ParameterService
                 ProcessDefinitionGroupForHWParameters(document, definitionGroup, currentApplication, modelCatergorySet,
                     parameterElements, failuresPreprocessor);
             }
-
-            currentApplication.SharedParametersFilename = originSharedPFile;
         }
         catch (Exception ex)
         {
             LoggerService.LogException(ex);
+        }
+        finally
+        {
+            currentApplication.SharedParametersFilename = originSharedPFile;
         }
 
         return parameterElements;
@@ -331,12 +336,12 @@ public static class ParameterService
     public static IList<SharedParameterElement> GetDocumentHWParameters(Document document, IFailuresPreprocessor? failuresPreprocessor = null)
     {
         var parameters = new List<SharedParameterElement>();
+        var currentApplication = document.Application;
+        var originSharedPFile = currentApplication.SharedParametersFilename;
         try
         {
             IList<Guid> parameterGuids = new List<Guid>();
 
-            var currentApplication = document.Application;
-            var originSharedPFile = currentApplication.SharedParametersFilename;
             var file = LoadSharedParametersFile(currentApplication);
 
             foreach (DefinitionGroup definitionGroup in file.Groups)
@@ -346,8 +351,6 @@ public static class ParameterService
                     parameterGuids.Add((definition as ExternalDefinition)!.GUID);
                 }
             }
-
-            currentApplication.SharedParametersFilename = originSharedPFile;
 
             foreach (var parameterGuid in parameterGuids)
             {
@@ -362,6 +365,10 @@ public static class ParameterService
         {
             LoggerService.LogException(ex);
         }
+        finally
+        {
+            currentApplication.SharedParametersFilename = originSharedPFile;
+        }
            
         return parameters;        
     }
@@ -370,12 +377,11 @@ public static class ParameterService
     {
         var parameterss = new List<SharedParameterElement>();
         countOfParametersCreated = 0;
+        var currentApplication = document.Application;
+        var originSharedPFile = currentApplication.SharedParametersFilename;
 
         try
         {
-            var currentApplication = document.Application;
-            var originSharedPFile = currentApplication.SharedParametersFilename;
-
             var file = LoadSharedParametersFile(currentApplication);
 
             var category = document.Settings.Categories.get_Item(BuiltInCategory.OST_Doors);
@@ -387,12 +393,14 @@ public static class ParameterService
                 ProcessDefinitionGroupForAdvParameters(document, definitionGroup, currentApplication, modelCatergorySet, 
                     parameterss, ref countOfParametersCreated, pp);
             }
-
-            currentApplication.SharedParametersFilename = originSharedPFile;
         }
         catch (Exception ex)
         {
             LoggerService.LogException(ex);
+        }
+        finally
+        {
+            currentApplication.SharedParametersFilename = originSharedPFile;
         }
         return parameterss;
     }
@@ -731,7 +739,7 @@ public static class ParameterService
     {
         if (string.IsNullOrEmpty(columnHeading))
         {
-            headers.Add($"[{emptyValuesString}({tempHeaders.Count(header => header == emptyValuesString) + 1}])");
+            headers.Add($"[{emptyValuesString}({tempHeaders.Count(header => header == emptyValuesString) + 1})]");
             tempHeaders.Add(emptyValuesString);
             return;
         }
@@ -1335,8 +1343,7 @@ public static class ParameterService
                 }
 
 
-                trx.GetFailureHandlingOptions().SetClearAfterRollback(true);
-                trx.Commit(trx.GetFailureHandlingOptions().SetFailuresPreprocessor(new LoggingMessagePreprocessor()));
+                trx.Commit(trx.GetFailureHandlingOptions().SetClearAfterRollback(true).SetFailuresPreprocessor(new LoggingMessagePreprocessor()));
             }
             catch (Exception ex)
             {
@@ -1522,7 +1529,7 @@ public static class ParameterService
             mainParameters = mainParameters.Concat(typeParameters);
         }
 
-        if (element is FamilyInstance familyInstance)
+        if (element is FamilyInstance familyInstance && elementType is null)
         {
             var symbolParameters = familyInstance.Symbol?.Parameters?.Cast<Parameter>();
             if (symbolParameters != null)
