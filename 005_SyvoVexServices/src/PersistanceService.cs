@@ -35,6 +35,7 @@ public static class PersistanceService
 
                 transaction.Start();
                 entity.Set(PersistanceSchema.projectIdFieldName, projectId.ToString());
+                if (projectOwnerEmail is not null) entity.Set(PersistanceSchema.projectOwnerEmail, projectOwnerEmail);
                 if (scheduleIds is not null) entity.Set(PersistanceSchema.scheduleIdsFieldName, string.Join(",", scheduleIds));
                 if (hardwareSetParameterId is not null) entity.Set(PersistanceSchema.hardwareSetParameterIdFieldName, hardwareSetParameterId);
                 new FilteredElementCollector(document)
@@ -96,7 +97,8 @@ public static class PersistanceService
     {
         try
         {
-            var hash = MD5.Create().ComputeHash(Encoding.Default.GetBytes(document.ProjectInformation.Name));
+            using var md5 = MD5.Create();
+            var hash = md5.ComputeHash(Encoding.Default.GetBytes(document.ProjectInformation.Name));
             var guid = new Guid(hash);
             return guid.ToString();
         }
@@ -402,8 +404,9 @@ public static class PrintPersistanceSchema
                 transaction.Commit();
             }
         }
-        catch
+        catch (Exception ex)
         {
+            LoggerService.LogException(ex);
         }
     }
 
@@ -501,8 +504,9 @@ internal static class ExportConfigPersistenceSchema
                 transaction.Commit();
             }
         }
-        catch
+        catch (Exception ex)
         {
+            LoggerService.LogException(ex);
         }
     }
 }
