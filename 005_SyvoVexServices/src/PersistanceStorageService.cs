@@ -70,9 +70,10 @@ namespace SyvoVex.Services
 					File.Delete(Path.Combine(RegistryService.UserDataFolderPath, "reminder.config"));
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
-				LoggerService.LogInfo("PersistanceStorageSave error");
+				LoggerService.LogInfo("PersistanceStorageSave error: " + ex);
+				throw;
 			}
 		}
 
