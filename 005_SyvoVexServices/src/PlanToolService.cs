@@ -187,7 +187,7 @@ Vestibule
                 rulesConfigModel.AddRule(new RuleModel(document)
                 {
                     Type = (FieldType)typeValue,
-                    Value = StoreValueToValue(rightString),
+                    Value = (FieldType)typeValue == FieldType.Delimiter ? StoreValueToValue(rightString) : rightString,
                 });
 
             }
@@ -333,10 +333,12 @@ Vestibule
                     break;
                 case FieldType.ProjectParameter:
                     Element projectInfo = doc.ProjectInformation;
-                    retVal = ParameterService.GetElementParameterValue(doc, projectInfo, projectInfo.GetOrderedParameters().First(p => p.Definition.Name == rule.Value).Id, null, true);
+                    var projectParameter = projectInfo.GetOrderedParameters().FirstOrDefault(p => p.Definition.Name == rule.Value);
+                    retVal = projectParameter != null ? ParameterService.GetElementParameterValue(doc, projectInfo, projectParameter.Id, null, true) : string.Empty;
                     break;
                 case FieldType.RoomParameter:
-                    if (room != null) retVal = ParameterService.GetElementParameterValue(doc, room, room.GetOrderedParameters().First(p => p.Definition.Name == rule.Value).Id, null, true);
+                    var roomParameter = room?.GetOrderedParameters().FirstOrDefault(p => p.Definition.Name == rule.Value);
+                    if (roomParameter != null) retVal = ParameterService.GetElementParameterValue(doc, room, roomParameter.Id, null, true);
                     break;
                 case FieldType.Incrementer:
                     retVal = GetIncrementerValue(rule.Value, incrementIndex);
@@ -367,7 +369,7 @@ Vestibule
                 if (incrementIndex == 0) return result;
                 var twoCharInt = (int)((incrementIndex - 1) % letterRange);
                 result = (char)(twoCharInt + 65) + result;
-                incrementIndex /= letterRange;
+                incrementIndex = (incrementIndex - 1) / letterRange;
                 if (incrementIndex == 0) return result;
                 var threeCharInt = (int)((incrementIndex - 1) % letterRange);
                 result = (char)(threeCharInt + 65) + result;
