@@ -110,8 +110,15 @@ namespace SyvoVex.Services
 		private static string GetUserNameFromSID(string sid)
 		{
 			var sIdentifier = new SecurityIdentifier(sid);
-			var ntAccount = sIdentifier.Translate(typeof(NTAccount));
-			return ntAccount.ToString();
+			try
+			{
+				var ntAccount = sIdentifier.Translate(typeof(NTAccount));
+				return ntAccount.ToString();
+			}
+			catch (IdentityNotMappedException)
+			{
+				return sid;
+			}
 		}
 	}
 }
