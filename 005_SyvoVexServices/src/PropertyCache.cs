@@ -59,7 +59,17 @@ namespace SyvoVex.Services
             }
 
             var key = keySelector(obj);
-            cache[key] = propertyDict;
+            if (cache.TryGetValue(key, out var existing))
+            {
+                foreach (var entry in propertyDict)
+                {
+                    existing[entry.Key] = entry.Value;
+                }
+            }
+            else
+            {
+                cache[key] = propertyDict;
+            }
         }
 
         /// <summary>
@@ -82,7 +92,17 @@ namespace SyvoVex.Services
             }
 
             var key = keySelector(obj);
-            cache[key] = methodResults;
+            if (cache.TryGetValue(key, out var existing))
+            {
+                foreach (var entry in methodResults)
+                {
+                    existing[entry.Key] = entry.Value;
+                }
+            }
+            else
+            {
+                cache[key] = methodResults;
+            }
         }
 
         /// <summary>
@@ -103,7 +123,10 @@ namespace SyvoVex.Services
                     var prop = typeof(T).GetProperty(cachedKey);
                     if (prop != null)
                     {
-                        prop.SetValue(obj, propertyDict[cachedKey]);
+                        if (prop.CanWrite)
+                        {
+                            prop.SetValue(obj, propertyDict[cachedKey]);
+                        }
                     }
                     // Then try as Set method for Get methods
                     else if (cachedKey.StartsWith("Get"))
