@@ -110,21 +110,34 @@ namespace SyvoVex.Services
                 }
             }
 
-            // sync links
-            foreach (var kvp in linkedDocumentWithPathDictionay)
+            try
             {
-                var document = Doc.Application.OpenDocumentFile(kvp.Value);
-                SyncWithoutRelinquishing(document);
-                document.Close();
-            }
-
-            // reload links
-            foreach (var kvp in linkedDocumentWithPathDictionay)
-            {
-                var linkType = kvp.Key;
-                if (!linkType.IsNestedLink)
+                // sync links
+                foreach (var kvp in linkedDocumentWithPathDictionay)
                 {
-                    linkType.Load();
+                    if (string.IsNullOrEmpty(kvp.Value))
+                        continue;
+                    var document = Doc.Application.OpenDocumentFile(kvp.Value);
+                    try
+                    {
+                        SyncWithoutRelinquishing(document);
+                    }
+                    finally
+                    {
+                        document.Close();
+                    }
+                }
+            }
+            finally
+            {
+                // reload links
+                foreach (var kvp in linkedDocumentWithPathDictionay)
+                {
+                    var linkType = kvp.Key;
+                    if (!linkType.IsNestedLink)
+                    {
+                        linkType.Load();
+                    }
                 }
             }
         }
