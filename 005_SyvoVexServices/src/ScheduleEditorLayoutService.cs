@@ -41,7 +41,7 @@ namespace SyvoVex.Services
 		{
 			try
 			{
-				List<ScheduleEditorLayout> layouts = Load().ToList();
+				List<ScheduleEditorLayout> layouts = ReadAll();
 				int index = layouts.FindIndex(l => string.Equals(l.Name, layout.Name, StringComparison.OrdinalIgnoreCase));
 				if (index >= 0)
 				{
@@ -64,7 +64,7 @@ namespace SyvoVex.Services
 		{
 			try
 			{
-				List<ScheduleEditorLayout> layouts = Load().ToList();
+				List<ScheduleEditorLayout> layouts = ReadAll();
 				layouts.RemoveAll(l => l.Id == layoutId);
 				WriteAll(layouts);
 			}
@@ -72,6 +72,24 @@ namespace SyvoVex.Services
 			{
 				LoggerService.LogException(ex);
 			}
+		}
+
+		private static List<ScheduleEditorLayout> ReadAll()
+		{
+			if (!File.Exists(FilePath))
+			{
+				return new List<ScheduleEditorLayout>();
+			}
+
+			string json = File.ReadAllText(FilePath);
+			if (string.IsNullOrWhiteSpace(json))
+			{
+				return new List<ScheduleEditorLayout>();
+			}
+
+			ScheduleEditorLayoutStore store = JsonConvert.DeserializeObject<ScheduleEditorLayoutStore>(json);
+
+			return store?.Layouts?.ToList() ?? new List<ScheduleEditorLayout>();
 		}
 
 		private static void WriteAll(List<ScheduleEditorLayout> layouts)
