@@ -95,7 +95,10 @@ namespace SyvoVex.Services
 					t.Commit();
 				}
 			}
-			catch { }
+			catch (Exception ex)
+			{
+				LoggerService.LogException(ex);
+			}
 		}
 
 		public static readonly Guid schemaGuid = new Guid("{952D146B-D2FF-404D-AC0F-BD571222B771}");
