@@ -71,8 +71,9 @@ namespace SyvoVex.Services
                     tran.Commit();
                     return schedule;
                 }
-                catch
+                catch (Exception ex)
                 {
+                    LoggerService.LogException(ex);
                     tran.RollBack();
                 }
 
