@@ -86,6 +86,7 @@ public class SchedulesProcessor
                     SendCancellationLog.ThrowIfCanceled(cancellationToken,
                             $"schedules: before schedule {scheduleCounter + 1} of {scheduleCount}");
                     var schedule = currentSchedule.Schedule;
+                    var scheduleName = schedule.Name;
                     LoggerService.LogInfo($"SEND: Schedule processing started: [{schedule.Name}] ({scheduleCounter + 1} of {scheduleCount}).");
                     
                     if (currentSchedule.IsLinked && currentSchedule.DocumentPath != Document.PathName)
@@ -116,7 +117,12 @@ public class SchedulesProcessor
 
                                 Document = linkedDocument;
                             }
-                            else continue;
+                            else
+                            {
+                                scheduleCounter++;
+                                RegisterFailedSchedule(scheduleName);
+                                continue;
+                            }
                         }
                         catch (OperationCanceledException)
                         {
@@ -125,6 +131,8 @@ public class SchedulesProcessor
                         catch (Exception e)
                         {
                             LoggerService.LogException(e);
+                            scheduleCounter++;
+                            RegisterFailedSchedule(scheduleName);
                             continue;
                         }
                     }
@@ -333,6 +341,13 @@ public class SchedulesProcessor
         return filesToSave;
     }
 
+    private void RegisterFailedSchedule(string scheduleName)
+    {
+        LoggerService.LogInfo($"SEND: Schedule processing failed: [{scheduleName}]. Continuing with the remaining schedules.");
+        Summary.FailuresCount++;
+        Summary.Schedules.Add(new ScheduleExportDataSummary { ScheduleName = scheduleName, NumberOfOpenings = 0 });
+    }
+
     private void CloseAndReloadLinkedModel(Document currentLinkedDocument, RevitLinkType linkedType,
         Document mainDocument)
     {
@@ -489,7 +504,7 @@ public class SchedulesProcessor
         foreach (OpeningViewModel braledorElement in modelBraledorElements)
         {
             if (string.IsNullOrEmpty(braledorElement.ExchangeElementId)
-                && string.IsNullOrEmpty(braledorElement.ExchangeTypeId))
+                || string.IsNullOrEmpty(braledorElement.ExchangeTypeId))
             {
                 continue;
             }
