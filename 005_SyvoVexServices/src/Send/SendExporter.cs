@@ -302,7 +302,10 @@ namespace SyvoVex.Services.Send
                     return;
                 }
 
-                File.Copy(file.Path, Path.Combine(OfflineFolder, file.FileName));
+                if (Path.GetFullPath(file.Path) != Path.GetFullPath(Path.Combine(OfflineFolder, file.FileName)))
+                {
+                    File.Copy(file.Path, Path.Combine(OfflineFolder, file.FileName), true);
+                }
                 file.IsExportSuccessful = true;
                 LoggerService.LogInfo("Successfully copied file [" + file.FileName + "].");
                 ReportExportProgress(++processed, total, file.FileName);
