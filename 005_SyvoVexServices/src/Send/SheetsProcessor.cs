@@ -42,6 +42,9 @@ namespace SyvoVex.Services.Send
             {
                 if (!TryOpenLinkedDocument(modelSheets, mainDocument, out currentLinkedDocument, out linkedType))
                 {
+                    LoggerService.LogInfo("SEND: Linked model could not be opened for [" + modelSheets.Key + "]. Continuing with the remaining models.");
+                    Summary.FailuresCount++;
+                    CleanupLinkedDocument(currentLinkedDocument, linkedType, mainDocument);
                     return;
                 }
             }
