@@ -152,8 +152,8 @@ namespace SyvoVex.Services
 			else
 			{
 				return new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_DoorTags).Where(element => element is IndependentTag).Cast<IndependentTag>()
-					.Where(t => ((t.GetType().GetMethod("GetTaggedElementIds").Invoke(t, null) as ICollection<LinkElementId>).FirstOrDefault()?.HostElementId != ElementId.InvalidElementId) ||
-								((t.GetType().GetMethod("GetTaggedElementIds").Invoke(t, null) as ICollection<LinkElementId>).FirstOrDefault()?.LinkedElementId != ElementId.InvalidElementId))
+					.Where(t => (((t.GetType().GetMethod("GetTaggedElementIds").Invoke(t, null) as ICollection<LinkElementId>).FirstOrDefault()?.HostElementId ?? ElementId.InvalidElementId) != ElementId.InvalidElementId) ||
+								(((t.GetType().GetMethod("GetTaggedElementIds").Invoke(t, null) as ICollection<LinkElementId>).FirstOrDefault()?.LinkedElementId ?? ElementId.InvalidElementId) != ElementId.InvalidElementId))
 								.Select(t =>
 								{
 									var id = (t.GetType().GetMethod("GetTaggedElementIds").Invoke(t, null) as ICollection<LinkElementId>).FirstOrDefault();
