@@ -30,6 +30,17 @@ namespace SyvoVex.Views.Common
             // text it can parse into its own objects.
             AnimatedLogoXamlString = XamlWriter.Save(AnimatedLogoOrigin);
             Loaded+= OnLoaded;
+            Unloaded += OnUnloaded;
+        }
+
+        private Dispatcher _workerDispatcher;
+
+        private string _animatedLogoStoryboardXamlString;
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            _workerDispatcher?.InvokeShutdown();
+            _workerDispatcher = null;
         }
 
         /// <summary>
@@ -53,6 +64,7 @@ namespace SyvoVex.Views.Common
         private HostVisual CreateAnimatedLogoOnWorkerThread()
         {
             HostVisual hostVisual = new HostVisual();
+            _animatedLogoStoryboardXamlString = XamlWriter.Save(FindResource("AnimatedLogoStoryboard"));
 
             Thread newWindowThread = new Thread(AnimatedLogoWorkerThread);
             newWindowThread.SetApartmentState(ApartmentState.STA);
@@ -70,7 +82,7 @@ namespace SyvoVex.Views.Common
         private FrameworkElement CreateAnimatedLogo()
         {
             Canvas animatedLogo = XamlReader.Parse(AnimatedLogoXamlString) as Canvas;
-            Storyboard storyBoard = FindResource("AnimatedLogoStoryboard") as Storyboard;
+            Storyboard storyBoard = XamlReader.Parse(_animatedLogoStoryboardXamlString) as Storyboard;
             animatedLogo.Visibility = Visibility.Visible;
             animatedLogo.BeginStoryboard(storyBoard);
             return animatedLogo;
@@ -82,10 +94,11 @@ namespace SyvoVex.Views.Common
         private void AnimatedLogoWorkerThread(object arg)
         {
             VisualTargetPresentationSource visualTargetPresentationSource = new VisualTargetPresentationSource((HostVisual)arg);
+            _workerDispatcher = Dispatcher.CurrentDispatcher;
             _autoResetEvent.Set();
             visualTargetPresentationSource.RootVisual = CreateAnimatedLogo();
-            // Runs this thread's message loop so the storyboard keeps ticking; as a background
-            // thread it ends with the process.
+            // Runs this thread's message loop so the storyboard keeps ticking; the loop is shut
+            // down when the control is unloaded.
             Dispatcher.Run();
         }
 
