@@ -27,6 +27,7 @@ public partial class RetrieveOptionWindow : Window
         dispatcherTimer.Tick += dispatcherTimer_Tick;
         dispatcherTimer.Interval = new TimeSpan(0, 0, 1);
         dispatcherTimer.Start();
+        Closed += (_, _) => dispatcherTimer.Stop();
     }
 
     private void dispatcherTimer_Tick(object sender, EventArgs e)
