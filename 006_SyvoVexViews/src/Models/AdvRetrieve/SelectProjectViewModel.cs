@@ -53,7 +53,7 @@ internal class SelectProjectViewModel : IAdvRetrieveStepViewModel
         set
         {
             _allProjects = value;
-            _projects = value;
+            _projects = value == null || string.IsNullOrEmpty(_filter) ? value : new ObservableCollection<ProjectModel>(value.Where(p => p.Name.ToLower().Contains(_filter)));
             OnPropertyChanged("AllProjects");
             OnPropertyChanged("Projects");
         }
@@ -81,7 +81,7 @@ internal class SelectProjectViewModel : IAdvRetrieveStepViewModel
         {
             _filter = value.ToLower();
             _projects = new ObservableCollection<ProjectModel>(
-                _allProjects.Where(p => p.Name.ToLower().Contains(_filter)));
+                (_allProjects ?? Enumerable.Empty<ProjectModel>()).Where(p => p.Name.ToLower().Contains(_filter)));
             OnPropertyChanged("Filter");
             OnPropertyChanged("Projects");
         }
@@ -136,6 +136,11 @@ internal class SelectProjectViewModel : IAdvRetrieveStepViewModel
             recivedProjectsFromBraledor = new ObservableCollection<ProjectModel>(_braledorService.GetProjects());
         };
         projectsBw.RunWorkerCompleted += (o, args) => {
+            if (args.Error != null)
+            {
+                LoggerService.LogInfo("ADV RETRIEVE: Failed to load projects: " + args.Error.Message);
+                MessageBox.Show("Unable to load projects: " + args.Error.Message, "Select a Project", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
             AllProjects = recivedProjectsFromBraledor;
             ProjectModel project = AllProjects.FirstOrDefault(p => p.Id == _config.ProjectId);
             if (project == null && _lastProject != LastProjectPersistance.Empty)

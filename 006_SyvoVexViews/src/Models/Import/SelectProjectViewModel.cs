@@ -222,6 +222,8 @@ namespace SyvoVex.Views.Models.Import
             bw.RunWorkerCompleted += (o, e) =>
             {
                 LoggerService.LogInfo("Displaying projects list to user");
+                if (e.Error != null)
+                    LastProjectsRequestFailedVisibility = Visibility.Visible;
                 AllProjects = ovtProjectList;
                 var currentProject = AllProjects.FirstOrDefault(p => p.Id == _config.ProjectId);
                 if (currentProject == null && _lastProject != LastProjectPersistance.Empty)

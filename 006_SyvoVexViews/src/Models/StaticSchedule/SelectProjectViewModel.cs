@@ -68,7 +68,7 @@ namespace SyvoVex.Views.Models.StaticSchedule
             set
             {
                 _allProjects = value;
-                _projects = value;
+                _projects = value == null || string.IsNullOrEmpty(_filter) ? value : new ObservableCollection<ProjectModel>(value.Where(p => p.Name.ToLower().Contains(_filter)));
                 OnPropertyChanged(nameof(AllProjects));
                 OnPropertyChanged(nameof(Projects));
             }
