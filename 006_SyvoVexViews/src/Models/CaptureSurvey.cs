@@ -28,6 +28,7 @@ namespace SyvoVex.Views.Models
         public void CaptureSurveyDataInitialize()
         {
             int datediff = 0;
+            bool showDialog = false;
             if (!File.Exists(_path))
             {
                 InvokeCaptureSurveyDialog(false);
@@ -38,7 +39,7 @@ namespace SyvoVex.Views.Models
                 var content = File.ReadAllText(_path);
                 var template = JsonConvert.DeserializeObject<ConfigTemplate>(content);
                 var info = template.UserInfo.FirstOrDefault(item => item.TypeOfTask.Equals(_key));
-                if (info == null) InvokeCaptureSurveyDialog(false);
+                if (info == null) showDialog = true;
                 else 
                 {
                     var oldDate = info.Date;
@@ -47,13 +48,15 @@ namespace SyvoVex.Views.Models
 
                 if (datediff > _frequency)
                 {
-                    InvokeCaptureSurveyDialog(false);
+                    showDialog = true;
                 }
             }
             catch
             {
                 InvokeCaptureSurveyDialog(true);
+                return;
             }
+            if (showDialog) InvokeCaptureSurveyDialog(false);
         }
         private void InvokeCaptureSurveyDialog(bool error)
         {
