@@ -156,6 +156,7 @@ namespace SyvoVex.Views.Models.Common.Commands
                 guideTourView.Owner = window;
 
                 updatePosition(window, EventArgs.Empty);
+                window.Loaded += (s, e) => guideTourView?.Show();
             }
             catch (Exception ex)
             {
