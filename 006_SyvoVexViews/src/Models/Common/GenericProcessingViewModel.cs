@@ -142,7 +142,7 @@ namespace SyvoVex.Views.Models.Common
         }
         public void ReportPercentageInDescription()
         {
-            DescriptionText = $"{Value} of {Maximum} ({Value * 100 / Maximum}% Complete)";
+            DescriptionText = $"{Value} of {Maximum} ({(Maximum == 0 ? 0 : Value * 100 / Maximum)}% Complete)";
         }
         public void ResetValue(
              int maximum = 100,
