@@ -64,6 +64,7 @@ namespace SyvoVex.Views.Models.Common
             }
             _model.Value = value;
             _model.DescriptionText = description;
+            _manualResetEvent?.Dispose();
             _manualResetEvent = new ManualResetEvent(false);
             Thread progressShowThread = new Thread(() =>
             {
