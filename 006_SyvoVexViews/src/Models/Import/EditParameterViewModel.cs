@@ -328,10 +328,21 @@ namespace SyvoVex.Views.Models.Import
                 }
                 catch (Exception ex)
                 {
-                    // Any failure, during the removal or after it, is logged and a rollback is
-                    // attempted.
+                    // Any failure, during the removal or after it, is logged and shown to the
+                    // user, and a rollback is attempted while the transaction is still open.
                     LoggerService.LogException(ex);
-                    t.RollBack();
+                    if (t.GetStatus() == TransactionStatus.Started)
+                    {
+                        t.RollBack();
+                    }
+                    var warningViewModel = new ZenvatroMessageWindowViewModel
+                    {
+                        Header = "Remove Parameter",
+                        Message = "Removing the parameter did not complete.",
+                        RightButtonText = "BACK",
+                    };
+                    warningViewModel.RightButtonCommand = warningViewModel.CloseCommand;
+                    ShowWarning(warningViewModel);
                 }
             }
         }, arg =>
@@ -1033,10 +1044,9 @@ namespace SyvoVex.Views.Models.Import
                             cellStyle.SetCellStyleOverrideOptions(overrideOptions);
                             scheduleField.SetStyle(cellStyle);
                             t.Commit();
-                            // Returns after the first matching column, so at most one column is
-                            // highlighted per call and columns later in the field order are not
-                            // visited.
-                            return;
+                            // Goes on to the next column, so columns later in the field order are
+                            // still visited.
+                            continue;
                         }
 
 
