@@ -72,7 +72,7 @@ namespace SyvoVex.Views.Models.Import
 
             set
             {
-                _saveLocally = true;
+                _saveLocally = value;
                 PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("SaveLocally"));
                 PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("SaveToCloud"));
                 PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("NextButtonEnabled"));
@@ -88,7 +88,7 @@ namespace SyvoVex.Views.Models.Import
 
             set
             {
-                _saveLocally = false;
+                _saveLocally = !value;
                 PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("SaveLocally"));
                 PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("SaveToCloud"));
                 PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("NextButtonEnabled"));
