@@ -42,7 +42,7 @@ namespace SyvoVex.Views.Models.Import
         /// <summary>
         /// List of projects as returned from Braledor
         /// </summary>
-        public ObservableCollection<ProjectModel> AllProjects { get => _allProjects; set { _allProjects = value; _projects = value; OnPropertyChanged(nameof(AllProjects)); OnPropertyChanged(nameof(Projects)); } }
+        public ObservableCollection<ProjectModel> AllProjects { get => _allProjects; set { _allProjects = value; _projects = value == null || string.IsNullOrEmpty(_filter) ? value : new ObservableCollection<ProjectModel>(value.Where(p => p.Name.ToLower().Contains(_filter.ToLower()))); OnPropertyChanged(nameof(AllProjects)); OnPropertyChanged(nameof(Projects)); } }
         public ProjectModel CurrentProject
         {
             get => Config.Project;
@@ -78,7 +78,8 @@ namespace SyvoVex.Views.Models.Import
             {
                 _filter = value;
                 string filterLowerValue = _filter.ToLower();
-                _projects = new ObservableCollection<ProjectModel>(_allProjects.Where(p => p.Name.ToLower().Contains(filterLowerValue)));
+                if (_allProjects != null)
+                    _projects = new ObservableCollection<ProjectModel>(_allProjects.Where(p => p.Name.ToLower().Contains(filterLowerValue)));
                 OnPropertyChanged(nameof(Filter));
                 OnPropertyChanged(nameof(Projects));
             }
@@ -389,6 +390,7 @@ namespace SyvoVex.Views.Models.Import
 
                 PersistanceService.Save(_document, _config.ProjectId, projectOwnerEmail, _config.ScheduleIds, _config.HardwareSetParameterId, _config.DoNotShowIntroMessage, new BorrowedPreprocessor((Window)o));
                 LastProjectPersistanceSchema.Save(document: _document, projectId: _config.Project.Id, projectName: _config.Project.Name, projectOwnerEmail: projectOwnerEmail, preprocessor: null);
+                _lastProject = LastProjectPersistanceSchema.Load(_document);
             }, null);
 
         #endregion
