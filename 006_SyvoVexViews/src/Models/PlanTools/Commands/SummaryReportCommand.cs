@@ -77,6 +77,7 @@ public class SummaryReportCommand : ICommand
             {
                 ZenvatroMessageWindow.ShowFileErrorMessage(Path.GetFileName(saveFileDialog.FileName),
                     parameter as System.Windows.Window);
+                return;
             }
 
             if (SystemService.HasAssociatedProgram(saveFileDialog.FileName))
