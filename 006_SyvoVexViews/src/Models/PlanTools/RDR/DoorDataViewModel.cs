@@ -119,7 +119,7 @@ public class DoorDataViewModel : INotifyPropertyChanged
 
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(CheckedDoors)));
         },
-        (o) => CheckedDoors.Any());
+        (o) => CheckedDoors?.Any() == true);
 
     public ICommand OrderByCurrentCommand => new Views.Models.Common.Command(
         (o) =>
@@ -139,7 +139,7 @@ public class DoorDataViewModel : INotifyPropertyChanged
 
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(CheckedDoors)));
         },
-        (o) => CheckedDoors.Any());
+        (o) => CheckedDoors?.Any() == true);
 
     /// <summary>
     /// Gets the command to update door data in Revit based on the current model.
