@@ -55,8 +55,10 @@ public class DoorMarkNumberViewModel : INotifyPropertyChanged
                     var bounds = RvtDoorInstance.get_BoundingBox(_app.ActiveUIDocument.ActiveView);
                     XYZ xyz1 = transform.OfPoint(bounds.Min);
                     XYZ xyz2 = transform.OfPoint(bounds.Max);
-                    xyz1 = new XYZ(xyz1.X - (xyz2.X - xyz1.X) / 2, xyz1.Y - (xyz2.Y - xyz1.Y) / 2, xyz1.Z);
-                    xyz2 = new XYZ(xyz2.X + (xyz2.X - xyz1.X) / 2, xyz2.Y + (xyz2.Y - xyz1.Y) / 2, xyz2.Z);
+                    var halfX = (xyz2.X - xyz1.X) / 2;
+                    var halfY = (xyz2.Y - xyz1.Y) / 2;
+                    xyz1 = new XYZ(xyz1.X - halfX, xyz1.Y - halfY, xyz1.Z);
+                    xyz2 = new XYZ(xyz2.X + halfX, xyz2.Y + halfY, xyz2.Z);
                     activeUIView.ZoomAndCenterRectangle(xyz1, xyz2);
                 }
             }
