@@ -69,14 +69,16 @@ namespace SyvoVex.Views.Models.PlanTools
                 {
                     if (SelectedRoom != null)
                         SelectedRoom.IsSelected = false;
-                    SingleDoorsCommonRoom.Doors.ForEach(d => d.Override = d.Current);
-                    SingleDoorsCommonRoom.IsHighlighted = true;
+                    SingleDoorsCommonRoom?.Doors.ForEach(d => d.Override = d.Current);
+                    if (SingleDoorsCommonRoom != null)
+                        SingleDoorsCommonRoom.IsHighlighted = true;
                     RoomlessModeVisibility = Visibility.Visible;
                     RoomDataVisibility = Visibility.Hidden;
                 }
                 else
                 {
-                    SingleDoorsCommonRoom.IsHighlighted = false;
+                    if (SingleDoorsCommonRoom != null)
+                        SingleDoorsCommonRoom.IsHighlighted = false;
                     RoomlessModeVisibility = Visibility.Hidden;
                     RoomDataVisibility = Visibility.Visible;
                 }
@@ -258,8 +260,10 @@ namespace SyvoVex.Views.Models.PlanTools
                         var min = transformation.OfPoint(bounding.Min);
                         var max = transformation.OfPoint(bounding.Max);
 
-                        min = new XYZ(min.X - (max.X - min.X) / 2, min.Y - (max.Y - min.Y) / 2, min.Z);
-                        max = new XYZ(max.X + (max.X - min.X) / 2, max.Y + (max.Y - min.Y) / 2, max.Z);
+                        var halfWidth = (max.X - min.X) / 2;
+                        var halfHeight = (max.Y - min.Y) / 2;
+                        min = new XYZ(min.X - halfWidth, min.Y - halfHeight, min.Z);
+                        max = new XYZ(max.X + halfWidth, max.Y + halfHeight, max.Z);
                         uiView.ZoomAndCenterRectangle(min, max);
                     }
                 }
