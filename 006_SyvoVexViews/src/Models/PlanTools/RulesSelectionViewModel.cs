@@ -82,6 +82,7 @@ namespace SyvoVex.Views.Models.PlanTools
                     _rulesConfig = PlanToolService.GetDefaultRules(_uIApplication.ActiveUIDocument.Document);
                     RuleSampleObject = new RuleSample(_roomDoor);
                     RuleSampleObject.Update(_rulesConfig);
+                    OnPropertyChanged("RuleSampleObject");
 
                     _ruleName = "Default Rule";
                     OnPropertyChanged("Rules");
@@ -102,6 +103,9 @@ namespace SyvoVex.Views.Models.PlanTools
                     _rulesConfig.AddRule(
                         new RuleModel(_uIApplication.ActiveUIDocument.Document)
                     );
+                    OnPropertyChanged("RuleName");
+                    OnPropertyChanged("RulesEmptyVisibility");
+                    OnPropertyChanged("RulesControlVisibility");
                 });
             }
         }
