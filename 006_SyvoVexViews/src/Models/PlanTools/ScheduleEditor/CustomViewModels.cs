@@ -227,7 +227,8 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
             get
             {
                 var inputModel = new MultilineInputModel("");
-                return inputModel.InputSessions.Count(session => session.Name == SessionTitle) != 0;
+                var title = string.IsNullOrEmpty(SessionTitle) ? "Untitled" : SessionTitle;
+                return inputModel.InputSessions.Count(session => session.Name == title) != 0;
             }
         }
 
@@ -293,7 +294,7 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
                 };
                 if(sessionTitleDuplicated)
                 {
-                    LoggerService.LogInfo(model.InputSessions.RemoveAll(s => s.Name == SessionTitle) + "MultilineInputSessions removed");
+                    LoggerService.LogInfo(model.InputSessions.RemoveAll(s => s.Name == session.Name) + "MultilineInputSessions removed");
                 }
                 model.InputSessions.Add(session);
                 model.Save();
@@ -332,8 +333,8 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
             ZenvatroMessageWindow.ShowDialog(new ZenvatroMessageWindowViewModel()
             {
                 Header = "Replace Existing Save",
-                Message = $"The {SessionTitle.Substring(0, 8)}\n" +
-                          $"{SessionTitle.Substring(8)} already exists. " +
+                Message = $"The {SessionTitle.Substring(0, Math.Min(8, SessionTitle.Length))}\n" +
+                          $"{SessionTitle.Substring(Math.Min(8, SessionTitle.Length))} already exists. " +
                           "Do you want to replace the existing save?",
                 LeftButtonText = "YES",
                 LeftButtonCommand = new Command(o => 
