@@ -49,6 +49,7 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
         {
             _mainTable.SetRowsToShow(rowsIds);
             RowsList = _mainTable.Rows.ToList();
+            PageIndex = 0;
             return SetPaging(RowsList, RecordsPerPage);
         }
 
@@ -89,7 +90,7 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
             PageIndex = 0;
 
             var finalTable = SetPaging(ListToPage, RecordsPerPage);
-            FirstOpened.Invoke(this, finalTable);
+            FirstOpened?.Invoke(this, finalTable);
 
             return finalTable;
         }
@@ -116,8 +117,9 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
 
         public DataTable SetRecordsPerPage(int RecordsPerPage)
         {
+            PageIndex = Math.Min(PageIndex, Math.Max(0, (RowsList.Count - 1) / RecordsPerPage));
             var finalTable = SetPaging(RowsList, RecordsPerPage);
-            RecordsPerPageChanged.Invoke(this, finalTable);
+            RecordsPerPageChanged?.Invoke(this, finalTable);
             return finalTable;
         }
 
