@@ -53,6 +53,7 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
             set
             {
                 _numberOfRecordsSelectedItem = value;
+                _numberOfRowsPerPage = value;
                 PagingModel.CanUncheck = false;
                 PagingModel.First(RowsList, NumberOfRecordsSelectedItem);
                 PageInfoContent = PageNumberDisplay(); 
