@@ -113,11 +113,13 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
                             else
                             {
                                 fieldParameterViewModel.IsFrozen = false;
+                                ChangesMadeByUser[fieldParameterViewModel.Column] = new Tuple<bool, bool>(ChangesMadeByUser[fieldParameterViewModel.Column].Item1, false);
                             }
                         }
                         else
                         {
                             fieldParameterViewModel.IsFrozen = false;
+                            ChangesMadeByUser[fieldParameterViewModel.Column] = new Tuple<bool, bool>(ChangesMadeByUser[fieldParameterViewModel.Column].Item1, false);
                         }
                     }
                 }
@@ -254,6 +256,8 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
 
             resultScheduledFields.AddRange(scheduleFields);
             resultScheduledFields.AddRange(hiddenFields);
+
+            FrozenFieldParameters.Clear();
 
             foreach (var frozenField in scheduleFields.Where(field => field.IsFrozen))
             {
