@@ -61,7 +61,8 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
         /// </summary>
         public void RestoreRvtFilters(ViewSchedule schedule)
         {
-            if (_rvtInitialScheduleFilters == null || !_rvtInitialScheduleFilters.Any()) return;
+            if (_rvtInitialScheduleFilters == null)
+                _rvtInitialScheduleFilters = new List<ScheduleFilter>();
 
             using (var t = new Transaction(schedule.Document, " Restore Revit Filters "))
             {
