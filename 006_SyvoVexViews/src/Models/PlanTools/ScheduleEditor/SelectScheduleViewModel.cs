@@ -28,7 +28,20 @@ namespace SyvoVex.Views.Models.PlanTools.ScheduleEditor
         private ISelectScheduleStepViewModel _stepViewModel;
         private ScheduleTableViewModel _selectedTable;
 
-        public IFailuresPreprocessor FailuresPreprocessor { get; set; }
+        private IFailuresPreprocessor _failuresPreprocessor;
+
+        public IFailuresPreprocessor FailuresPreprocessor
+        {
+            get => _failuresPreprocessor;
+            set
+            {
+                _failuresPreprocessor = value;
+                if (ScheduleEditorSettingsCommand is ScheduleEditorSettingsCommand settingsCommand)
+                {
+                    settingsCommand.FailuresPreprocessor = value;
+                }
+            }
+        }
         public IViewService ViewService { get; set; }
 
         public SelectScheduleViewModel(UIApplication uiapp, IViewService viewService)
