@@ -60,6 +60,7 @@ namespace SyvoVex.Views.Models.PlanTools
             {
                 _showRoomNumberChanges = value;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ShowRoomNumberChanges)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(CanReport)));
             }
         }
         #endregion
@@ -76,6 +77,7 @@ namespace SyvoVex.Views.Models.PlanTools
             {
                 _showRoomNameChanges = value;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ShowRoomNameChanges)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(CanReport)));
             }
         }
 
@@ -95,6 +97,7 @@ namespace SyvoVex.Views.Models.PlanTools
             {
                 _showDoorMarkChanges = value;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ShowDoorMarkChanges)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(CanReport)));
             }
         }
 
