@@ -74,6 +74,7 @@ namespace SyvoVex.Views.Models.StaticSchedule.Commands
                     ConfigUpdated?.Invoke(_config, EventArgs.Empty);
 
                     ViewSchedule? schedule = null;
+                    var scheduleReused = false;
                     using (Transaction TransactionCreateSchedule = new Transaction(doc, "Create HW Schedule"))
                     {
                     TransactionCreateSchedule.Start();
@@ -122,9 +123,7 @@ namespace SyvoVex.Views.Models.StaticSchedule.Commands
                             }
 
                             schedule.Definition.ClearFields();
-                            var scheduleFilteredElements = (new FilteredElementCollector(doc, schedule.Id)).ToElementIds();
-                            var deletedIds = doc.Delete(scheduleFilteredElements);
-                            _config.ParametersCreated += 1;
+                            scheduleReused = true;
                             schedule.Definition.AddField(ScheduleFieldType.Instance, new ElementId(BuiltInParameter.REF_TABLE_ELEM_NAME)).IsHidden = true;
                             shareParameter = shareParameters.First(p => p.Name.Contains("Original Id"));
                             schedule.Definition.AddField(ScheduleFieldType.Instance, shareParameter.Id).IsHidden = true;
@@ -371,7 +370,7 @@ namespace SyvoVex.Views.Models.StaticSchedule.Commands
                                 }
                             }
                             TransactionSchedule.Commit();
-                            if (_config.UseExistingSchedule) 
+                            if (scheduleReused) 
                             {
                                 _config.SchedulesUpdated = 1;
                             }
