@@ -241,7 +241,7 @@ internal class SelectDataViewModel : IStaticScheduleStepViewModel
         }
         set
         {
-            if (_selectAllSheets is null)
+            if (value ?? (_selectAllSheets is null))
             {
                 foreach (DataOptionViewModel? viewModel in AllOptionViewModels)
                 {
