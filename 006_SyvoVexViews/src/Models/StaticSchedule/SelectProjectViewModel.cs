@@ -91,7 +91,8 @@ namespace SyvoVex.Views.Models.StaticSchedule
             set
             {
                 _filter = value.ToLower();
-                _projects = new ObservableCollection<ProjectModel>(_allProjects.Where(p => p.Name.ToLower().Contains(_filter)));
+                if (_allProjects != null)
+                    _projects = new ObservableCollection<ProjectModel>(_allProjects.Where(p => p.Name.ToLower().Contains(_filter)));
                 OnPropertyChanged(nameof(Filter));
                 OnPropertyChanged(nameof(Projects));
             }
@@ -185,6 +186,8 @@ namespace SyvoVex.Views.Models.StaticSchedule
             worker.RunWorkerCompleted += (o, e) =>
             {
                 LoggerService.LogInfo("Displaying projects list to user");
+                if (e.Error != null)
+                    LastProjectsRequestFailedVisibility = Visibility.Visible;
                 _dispatcher?.Invoke(() =>
                 {
 
@@ -197,7 +200,7 @@ namespace SyvoVex.Views.Models.StaticSchedule
                         currentProj = AllProjects.FirstOrDefault(p => p.Id == _lastProject.ProjectId);
                         if (currentProj == null)
                         {
-                            currentProj = new ProjectModel { Id = _lastProject.ProjectId, Name = _lastProject.ProjectName, IsCollaborator = false, ShowProjectWarning = false };
+                            currentProj = new ProjectModel { Id = _lastProject.ProjectId, Name = _lastProject.ProjectName, ContactEmail = _lastProject.ProjectOwnerEmail, IsCollaborator = false, ShowProjectWarning = false };
                         }
                     }
 
@@ -230,7 +233,8 @@ namespace SyvoVex.Views.Models.StaticSchedule
 
         public ICommand NotACollaboratorCommand => new Command(o =>
         {
-            if (string.IsNullOrEmpty(_lastProject.ProjectOwnerEmail))
+            var project = CurrentProject;
+            if (string.IsNullOrEmpty(project?.ContactEmail))
             {
                 var noOwnerVM = new ZenvatroMessageWindowViewModel();
 
@@ -250,7 +254,7 @@ namespace SyvoVex.Views.Models.StaticSchedule
                 RightButtonText = "REQUEST",
                 RightButtonCommand = new Command(obj =>
                 {
-                    ProcessHelper.StartProcess($"mailto:{_lastProject.ProjectOwnerEmail}?body=Braledor%20Project%20Name:%20{_lastProject.ProjectName}%0ABraledor%20Project%20ID:%20{_lastProject.ProjectId}%0A%0APlease%20add%20me%20as%20a%20Collaborator%20to%20the%20Braledor%20project%20listed%20above.%0A");
+                    ProcessHelper.StartProcess($"mailto:{project.ContactEmail}?body=Braledor%20Project%20Name:%20{project.Name}%0ABraledor%20Project%20ID:%20{project.Id}%0A%0APlease%20add%20me%20as%20a%20Collaborator%20to%20the%20Braledor%20project%20listed%20above.%0A");
                 }),
                 LeftButtonText = "CLOSE"
             };
