@@ -69,11 +69,15 @@ namespace SyvoVex.Views.PlanTools.ScheduleEditor
 
       FitColumnWidthToHeaderLabelWidth();
       ScheduleEditorGridViewModel viewModel = DataContext as ScheduleEditorGridViewModel;
-      viewModel.BeforeDataReload += ( object senderObj, EventArgs args ) =>
-      {
-        SaveColumnsWidthValues?.Invoke( this, GetColumnsActualWidth() );
-      };
+      viewModel.BeforeDataReload -= OnBeforeDataReload;
+      viewModel.BeforeDataReload += OnBeforeDataReload;
+      viewModel.AfterLayoutApplied -= OnAfterLayoutApplied;
       viewModel.AfterLayoutApplied += OnAfterLayoutApplied;
+    }
+
+    private void OnBeforeDataReload( object? senderObj, EventArgs args )
+    {
+      SaveColumnsWidthValues?.Invoke( this, GetColumnsActualWidth() );
     }
 
     private void OnAfterLayoutApplied( object? sender, EventArgs e )
@@ -225,7 +229,7 @@ namespace SyvoVex.Views.PlanTools.ScheduleEditor
         ScheduleEditorGridViewModel control = dataGridCell.FindAncestor<ScheduleEditorGridControl>().DataContext as ScheduleEditorGridViewModel;
         ZenvatroRvtScheduleEditorColumn[] columns = control.VisibleColumnsCache;
         int columnIndex = ( e.OriginalSource as DataGridCell ).Column.DisplayIndex - 1;
-        if( columnIndex > 0 && columns[ columnIndex ].PartlyReadonly )
+        if( columnIndex >= 0 && columns[ columnIndex ].PartlyReadonly )
         {
           if( control.IsReadOnlyInPartlyReadonlyColumn(
             columns[ ( e.OriginalSource as DataGridCell ).Column.DisplayIndex - 1 ],
