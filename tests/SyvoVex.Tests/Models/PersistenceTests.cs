@@ -2,6 +2,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using SyvoVex.Models;
+using SyvoVex.Services;
 using Xunit;
 
 namespace SyvoVex.Tests.Models
@@ -31,6 +32,18 @@ namespace SyvoVex.Tests.Models
             var doc = new Document { IsReadOnly = true };
             Assert.Equal(RDRSettings.GetDefaults().DuplicateIncrementingType, RDRSettingsPersistanceSchema.Load(doc).DuplicateIncrementingType);
             Assert.Empty(new FilteredElementCollector(doc).OfClass(typeof(DataStorage)));
+        }
+
+        [Fact]
+        public void ProjectConfigIsSavedWithItsOwnerEmailAndReadBack()
+        {
+            LoggerService.Init();
+            var doc = new Document();
+            PersistanceService.Save(doc, 7, "ann@example.com", new[] { "11", "12" }, "13", true, null);
+
+            var loaded = PersistanceService.Load(doc);
+            Assert.Equal(7, loaded.ProjectId);
+            Assert.Equal("ann@example.com", loaded.ProjectOwnerEmail);
         }
 
         [Fact]

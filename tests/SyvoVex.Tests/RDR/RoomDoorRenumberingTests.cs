@@ -121,6 +121,37 @@ namespace SyvoVex.Tests.RDR
         }
 
         [Fact]
+        public void OnAPlanWithoutDoorsTheDoorsOnlyModeTurnsOn()
+        {
+            var doc = new Document("Shell");
+            var app = new UIApplication(new Autodesk.Revit.ApplicationServices.Application()) { ActiveUIDocument = new UIDocument(doc) { ActiveView = doc.Add(new ViewPlan { Name = "Level 1" }) } };
+            var selection = new RoomDoorSelectionViewModel(app, RDRSettings.GetDefaults()) { RvtChanges = new RvtChanges() };
+
+            selection.RoomlessMode = true;
+
+            Assert.True(selection.FilterByDoors);
+            Assert.Equal(System.Windows.Visibility.Visible, selection.RoomlessModeVisibility);
+        }
+
+        [Fact]
+        public void ATextRuleAndAMissingProjectParameterGiveTheTextAndNothing()
+        {
+            var settings = RDRSettings.GetDefaults();
+            settings.ShowIncrementerForSingleDoor = true;
+            var selection = new RoomDoorSelectionViewModel(_app, settings) { RvtChanges = new RvtChanges() };
+            selection.RulesConfig = PlanToolService.LoadRules(new[] { "2;Client Name", "3;Number", "6;-", "5;Numerical" }, _doc);
+            selection.DoorDataViewModel.AutoApplyAll();
+
+            Assert.Equal(new[] { "101-1", "103-1" }, new[] { _d1, _d4 }.Select(Mark));
+        }
+
+        [Fact]
+        public void TheAlphabeticCounterGoesOnFromZZToAAA()
+        {
+            Assert.Equal(new[] { "Z", "AA", "ZA", "ZZ", "AAA" }, new[] { 26, 27, 677, 702, 703 }.Select(i => PlanToolService.GetIncrementerValue(IncrementingType.Alphabetic, i)));
+        }
+
+        [Fact]
         public void WithoutPostfixesADuplicateKeepsItsValueAndRevitKeepsTheWarning()
         {
             DuplicateSettings(false, IncrementingType.Alphabetic);

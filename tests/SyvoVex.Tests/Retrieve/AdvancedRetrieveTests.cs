@@ -131,6 +131,36 @@ namespace SyvoVex.Tests.Retrieve
         }
 
         [Fact]
+        public void ASecondStaticScheduleUpdatesTheKeyScheduleAndKeepsItsRows()
+        {
+            var project = ProjectWithWorkbook(
+                new[] { "hardwareSetId", "hardwareSetNumber", "products", "electrified", "hardwareSetRemarks", "hardwareSetOperationalDescription" },
+                new[] { "hs-1", "HW-1", "[]", "No", "Keep closed", "Free egress" });
+            StaticScheduleConfig Run()
+            {
+                var config = new StaticScheduleConfig
+                {
+                    ProjectId = project.Id,
+                    Project = project,
+                    ScheduleCreationOptions = new KeyScheduleCreationOptions { ScheduleName = "Hardware Sets", ParameterName = "Hardware Set Key" },
+                    DataOptionsSelection = FullDetail()
+                };
+                new StaticScheduleRetrieveCommand(config, _service, new RevitEventHandler(), _settings).Execute(null);
+                ExternalEvent.RunPending(_uiApp);
+                return config;
+            }
+            ElementId[] Rows() => new FilteredElementCollector(_doc, new FilteredElementCollector(_doc).OfClass(typeof(ViewSchedule)).Cast<ViewSchedule>()
+                .Single(s => s.Definition.IsKeySchedule).Id).ToElementIds().ToArray();
+
+            Run();
+            var firstRows = Rows();
+            var second = Run();
+
+            Assert.Equal(firstRows, Rows());
+            Assert.Equal((0, 0, 1, 0), (second.Failures, second.SchedulesCreated, second.SchedulesUpdated, second.ParametersCreated));
+        }
+
+        [Fact]
         public void StaticScheduleWithoutAHardwareSetsSheetCreatesNothing()
         {
             var project = ProjectWithWorkbook(new[] { "braledorId", "hardwareSet" }, new[] { "b:x", "HW-1" });
@@ -223,6 +253,18 @@ namespace SyvoVex.Tests.Retrieve
 
             Assert.True(response.Success);
             Assert.Equal(new[] { "Door Schedule" }, response.ScheduleGroups.SelectMany(g => g.Schedules).Select(s => s.Name));
+            handler.Stop();
+        }
+
+        [Fact]
+        public void IpcIsAnsweredAgainAfterStopAndStart()
+        {
+            using var handler = new IpcHandler(_service, new RevitEventHandler(), Path.Combine(_dir, "ipc"));
+            handler.Start();
+            handler.Stop();
+            handler.Start();
+
+            Assert.True(Ask<GetSchedulesResponse>(handler, "GetSchedules").Success);
             handler.Stop();
         }
 

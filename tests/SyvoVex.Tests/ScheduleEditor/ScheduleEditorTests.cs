@@ -96,6 +96,29 @@ namespace SyvoVex.Tests.ScheduleEditor
         }
 
         [Fact]
+        public void TheReportIsMadeWhenAnEditedDoorAndAnOpenedScheduleAreGone()
+        {
+            var doc = ScheduleRulesTests.DoorSchedule().Document;
+            var wide = DoorScheduleOfWidth(doc, "900");
+            var grid = OpenEditor(out var wrappers, DoorScheduleOfWidth(doc, "800"), wide);
+            foreach (var wrapper in wrappers)
+                ScheduleEditorChangesManager.Instance.OpenedScheduleIds.Add(wrapper.OriginalSchedule.Id.GetIntValue());
+            grid.OnUpdateCellValue(null, new ScheduleEditorGridCellUpdateEventArgs(Tuple.Create(1, 2, (object)"D30")));
+            Commands.ScheduleEditorCommand.DeleteTemporaryCopies(doc, grid.MainWrapper, wrappers);
+            using (var t = new Transaction(doc, "Delete"))
+            {
+                t.Start();
+                doc.Delete(Door(doc, "D30").Id);
+                doc.Delete(wide.Id);
+                t.Commit();
+            }
+
+            var allEdits = ExcelService.ExcelToCSV(ScheduleEditorChangesManager.Instance.PrepareReport(doc)).Single(s => s.Key == "All edits").Value;
+
+            Assert.Contains(allEdits, row => row.Contains("D3") && row.Contains("D30"));
+        }
+
+        [Fact]
         public void ReadOnlyParametersAreNotEditedAndTheCellEditIsCancelled()
         {
             var schedule = ScheduleRulesTests.DoorSchedule();
@@ -172,6 +195,30 @@ namespace SyvoVex.Tests.ScheduleEditor
             grid.OnUpdateColumnsValues(new List<Tuple<int, object>> { Tuple.Create(2, (object)"650") });
             Assert.Equal(2, Doors(doc).Count(d => d.get_Parameter(BuiltInParameter.DOOR_WIDTH).AsString() == "650"));
             Assert.Null(grid.AllRowsChecked);
+        }
+
+        [Fact]
+        public void ThePageRangeFollowsTheChosenNumberOfRowsPerPage()
+        {
+            var schedule = ScheduleRulesTests.DoorSchedule();
+            var doc = schedule.Document;
+            using (var t = new Transaction(doc, "More doors"))
+            {
+                t.Start();
+                for (int i = 4; i <= 12; i++)
+                {
+                    var door = doc.Add(new FamilyInstance { Category = Category.GetCategory(doc, BuiltInCategory.OST_Doors) });
+                    door.AddParameter(BuiltInParameter.ALL_MODEL_MARK, "Mark", StorageType.String, $"D{i}");
+                    door.AddParameter(BuiltInParameter.DOOR_WIDTH, "Width", StorageType.String, "700");
+                }
+                t.Commit();
+            }
+            var grid = OpenEditor(schedule);
+
+            grid.PagingViewModel.NumberOfRecordsSelectedItem = 5;
+
+            Assert.Equal(5, grid.PageViewData.Count);
+            Assert.Equal("|  1 - 5 OF 12 ITEMS", grid.PagingViewModel.PageInfoContent);
         }
 
         [Fact]

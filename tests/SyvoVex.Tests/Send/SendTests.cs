@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Json;
 using System.Threading;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -144,6 +146,32 @@ namespace SyvoVex.Tests.Send
             Assert.True(summary.FailuresCount > 0);
             Assert.Equal(ProgressLogState.Failed, wizard.Log.Records.Single(r => r.Caption == "sending").State);
             Assert.Null(wizard.Config.PreviouslySubmittedSchedules.FirstOrDefault());
+        }
+
+        [Fact]
+        public void OnlyOpeningsOfAKnownElementMissingFromTheModelAreReportedDeleted()
+        {
+            var wizard = Wizard();
+            var openings = _api.Urls.First() + $"/projects/{wizard.Config.Project.Id}/openings";
+            new HttpClient().PostAsJsonAsync(openings, new { ExchangeTypeId = "Front Office", ExchangeElementId = "gone-door", MarkNumber = "D9" }).Result.EnsureSuccessStatusCode();
+            new HttpClient().PostAsJsonAsync(openings, new { ExchangeTypeId = "Front Office", ExchangeElementId = "", MarkNumber = "D10" }).Result.EnsureSuccessStatusCode();
+
+            var summary = wizard.Send(CancellationToken.None);
+
+            Assert.Equal(1, summary.NumberDeletedDoorsDetected);
+        }
+
+        [Fact]
+        public void AnOfflineSendKeepsTheWorkbookInTheOutputFolder()
+        {
+            var wizard = Wizard();
+            wizard.Config.OnlineProcess = false;
+
+            var summary = wizard.Send(CancellationToken.None);
+
+            Assert.True(summary.ScheduleDataFile.IsExportSuccessful);
+            Assert.True(System.IO.File.Exists(summary.ScheduleDataFile.Path));
+            Assert.Equal(ProgressLogState.Done, wizard.Log.Records.Single(r => r.Caption == "sending").State);
         }
 
         [Fact]

@@ -115,5 +115,30 @@ namespace SyvoVex.Tests.Services
             Assert.Contains(new List<string> { "Additional Files Selected:", "0 files selected", "", "" }, sheets["Send Summary"]);
             Assert.Equal("Transaction Status", sheets["PDF Status"].Last().First());
         }
+
+        [Fact]
+        public void AWorkbookIsReadBackUnderItsSheetNamesWithEmptyCellsKeptInPlace()
+        {
+            string path = Path.Combine(_dir, "Doors.xlsx");
+            using (var document = SpreadsheetDocument.Create(path, DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook))
+            {
+                var workbookPart = document.AddWorkbookPart();
+                workbookPart.Workbook = new Workbook(new Sheets());
+                var notes = workbookPart.AddNewPart<WorksheetPart>();
+                notes.Worksheet = new Worksheet(new SheetData(new Row(new Cell { CellReference = "A1", CellValue = new CellValue("1") })));
+                var doors = workbookPart.AddNewPart<WorksheetPart>();
+                doors.Worksheet = new Worksheet(new SheetData(new Row(
+                    new Cell { CellReference = "A1", DataType = CellValues.InlineString, InlineString = new InlineString(new Text("D1")) },
+                    new Cell { CellReference = "C1", CellValue = new CellValue("900") })));
+                workbookPart.Workbook.Sheets.Append(
+                    new Sheet { Id = workbookPart.GetIdOfPart(doors), SheetId = 1, Name = "Doors" },
+                    new Sheet { Id = workbookPart.GetIdOfPart(notes), SheetId = 2, Name = "Notes" });
+            }
+
+            var sheets = ExcelService.ExcelToCSV(path);
+
+            Assert.Equal(new[] { "Doors", "Notes" }, sheets.Select(s => s.Key));
+            Assert.Equal(new[] { "D1", "", "900" }, sheets[0].Value.Single());
+        }
     }
 }

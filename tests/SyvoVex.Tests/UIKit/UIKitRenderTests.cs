@@ -56,6 +56,29 @@ namespace SyvoVex.Tests.UIKit
             Assert.DoesNotContain("role=\"dialog\"", await Render<Alert>(new() { ["Title"] = "Note" }));
         }
 
+        [Fact]
+        public async Task ProgressBar_WidthIsValidCssInACommaDecimalCulture()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("nb-NO");
+            try
+            {
+                Assert.Contains("style=\"width:12.5%;\"", await Render<ProgressBar>(new() { ["Percent"] = 12.5 }));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public async Task StepSet_TakesTheNavigatingHook()
+        {
+            var html = await Render<StepSet>(new() { ["OnNavigating"] = EventCallback.Factory.Create<StepNavigatingEventArgs>(this, _ => { }) });
+
+            Assert.Contains("class=\"step-headers\"", html);
+        }
+
         [Theory]
         [InlineData(SelectionMode.Multiple, "checkbox-placeholder")]
         [InlineData(SelectionMode.Single, "radio-placeholder")]

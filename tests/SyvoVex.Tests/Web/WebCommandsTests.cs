@@ -148,6 +148,32 @@ namespace SyvoVex.Tests.Web
             }
         }
 
+        [Fact]
+        public void TheProjectFilterHoldsWhenTheProjectListIsRefreshed()
+        {
+            _doc.Add(new Phase { Name = "New Construction" });
+            _doc.Add(new PhaseFilter { Name = "Show All" });
+            _service.LoginWithRefreshTokenOnly();
+            _service.CreateProject();
+            new HttpClient().PostAsJsonAsync(_api.Urls.First() + "/projects", new { Name = "Not shared" }).Result.EnsureSuccessStatusCode();
+            var retrieve = new ImportWindowViewModel(new UIApplication(_doc.Application) { ActiveUIDocument = new UIDocument(_doc) },
+                new RetrieveConfig(), _service, new BraledorProjectsCache(), new Settings(_api.Urls.First() + "/"), null, null);
+            var advancedRetrieve = new AdvRetrieveWindowViewModel(new AdvRetrieveConfig(), _doc, _service, new Settings(_api.Urls.First() + "/"));
+
+            foreach (var step in new IStepViewModel[] { retrieve.CurrentStep, advancedRetrieve.CurrentStep })
+            {
+                object Get(string name) => step.GetType().GetProperty(name).GetValue(step);
+                // The user types in the search box, then refreshes the list.
+                step.GetType().GetProperty("Filter").SetValue(step, "Shared");
+                SpinWait.SpinUntil(() => (Get("Projects") as IEnumerable<ProjectModel>)?.Any() == true, 5000);
+                var shown = Get("Projects");
+                Assert.Equal("Not shared", Assert.Single((IEnumerable<ProjectModel>)shown).Name);
+                ((System.Windows.Input.ICommand)Get("RefreshCommand")).Execute(null);
+                SpinWait.SpinUntil(() => Get("Projects") != shown, 5000);
+                Assert.Equal("Not shared", Assert.Single((IEnumerable<ProjectModel>)Get("Projects")).Name);
+            }
+        }
+
         private sealed class Settings : IConfigurationManager
         {
             private readonly string _apiUrl;
