@@ -52,17 +52,17 @@ public class FindAndReplaceCommand : BaseCommand, IExternalCommand
 				{
 					transactionGroup.Start();
 					SelectCategoryViewModel selectCategoryViewModel = new SelectCategoryViewModel();
-					IEnumerable<Category> enumerable = from c in document.Settings.Categories.Cast<Category>()
+					IEnumerable<Category> categories = from c in document.Settings.Categories.Cast<Category>()
 													   where !c.IsImportedCategory() && c.Name != "Dimensions"
 													   select c;
-					IEnumerable<CategoryViewModel> enumerable2 = from c in enumerable
+					IEnumerable<CategoryViewModel> categoryViewModels = from c in categories
 																 select new CategoryViewModel
 																 {
 																	 Id = RevitApiHelper.GetIntValue(c.Id),
 																	 IsSelected = false,
 																	 Name = c.Name
 																 };
-					selectCategoryViewModel.Categories = enumerable2.OrderByAlphaNumeric((CategoryViewModel m) => m.Name).ToList();
+					selectCategoryViewModel.Categories = categoryViewModels.OrderByAlphaNumeric((CategoryViewModel m) => m.Name).ToList();
 					FindAndReplaceViewModel findAndReplaceViewModel = new FindAndReplaceViewModel(document);
 					findAndReplaceViewModel.SelectedElementIds = commandData.Application.ActiveUIDocument.Selection.GetElementIds();
 					findAndReplaceViewModel.FindAllCommand.MatchesFound += delegate(object _, IEnumerable<ParameterValueMatch> matches)
@@ -90,7 +90,7 @@ public class FindAndReplaceCommand : BaseCommand, IExternalCommand
 					{
 						replacedMatches.Add(match);
 					};
-					findAndReplaceViewModel.CategoryParameterControlModel = new CategoryParameterControlViewModel(enumerable.ToList(), new RevitDocService(document), findAndReplaceViewModel.CategoriesAppliedHandler, findAndReplaceViewModel.RemoveAppliedHandler);
+					findAndReplaceViewModel.CategoryParameterControlModel = new CategoryParameterControlViewModel(categories.ToList(), new RevitDocService(document), findAndReplaceViewModel.CategoriesAppliedHandler, findAndReplaceViewModel.RemoveAppliedHandler);
 					findAndReplaceViewModel.CategoryParameterControlModel.ApplyButtonTooltipText = "Apply selection of categories and" + Environment.NewLine + "parameters for the Find & Replace";
 					FindAndReplaceWindow findAndReplacewindow = new FindAndReplaceWindow();
 					new WindowInteropHelper(findAndReplacewindow).Owner = mainWindowHandleForCommand;
@@ -208,10 +208,10 @@ public class FindAndReplaceCommand : BaseCommand, IExternalCommand
 														 group fi by ((ElementType)fi.Symbol).FamilyName).ToDictionary((IGrouping<string, FamilyInstance> g) => g.Key, (IGrouping<string, FamilyInstance> g) => g.FirstOrDefault());
 		if (dictionary.Count == 0)
 		{
-			List<RevitLinkInstance> list2 = (from instance in new FilteredElementCollector(document).OfClass(typeof(RevitLinkInstance)).Cast<RevitLinkInstance>()
+			List<RevitLinkInstance> linkInstances = (from instance in new FilteredElementCollector(document).OfClass(typeof(RevitLinkInstance)).Cast<RevitLinkInstance>()
 											 where instance.GetLinkDocument() != null
 											 select instance).ToList();
-			foreach (RevitLinkInstance item in list2)
+			foreach (RevitLinkInstance item in linkInstances)
 			{
 				dictionary = (from fi in new FilteredElementCollector(item.GetLinkDocument()).OfCategory(BuiltInCategory.OST_Furniture).OfClass(typeof(FamilyInstance))
 												 .Cast<FamilyInstance>()
@@ -223,34 +223,31 @@ public class FindAndReplaceCommand : BaseCommand, IExternalCommand
 			}
 		}
 		HashSet<string> hashSet = new HashSet<string>();
-		foreach (KeyValuePair<string, FamilyInstance> item2 in dictionary)
+		foreach (KeyValuePair<string, FamilyInstance> entry in dictionary)
 		{
-			HashSet<string> hashSet2 = hashSet;
-			FamilyInstance value = item2.Value;
-			IEnumerable<string> other;
-			if (value == null)
+			FamilyInstance familyInstance = entry.Value;
+			IEnumerable<string> instanceParameterNames;
+			if (familyInstance == null)
 			{
-				other = null;
+				instanceParameterNames = null;
 			}
 			else
 			{
-				other = from p in value.GetOrderedParameters()
+				instanceParameterNames = from p in familyInstance.GetOrderedParameters()
 						select p.Definition.Name;
 			}
-			hashSet2.UnionWith(other);
-			HashSet<string> hashSet3 = hashSet;
-			FamilyInstance value2 = item2.Value;
-			IEnumerable<string> other2;
-			if (value2 == null)
+			hashSet.UnionWith(instanceParameterNames);
+			IEnumerable<string> typeParameterNames;
+			if (familyInstance == null)
 			{
-				other2 = null;
+				typeParameterNames = null;
 			}
 			else
 			{
-				other2 = from p in value2.Symbol.GetOrderedParameters()
+				typeParameterNames = from p in familyInstance.Symbol.GetOrderedParameters()
 						 select p.Definition.Name;
 			}
-			hashSet3.UnionWith(other2);
+			hashSet.UnionWith(typeParameterNames);
 		}
 		list.AddRange(hashSet.ToList());
 		return list;

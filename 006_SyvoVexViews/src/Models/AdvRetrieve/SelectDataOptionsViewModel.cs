@@ -251,27 +251,27 @@ public class SelectDataOptionsViewModel : IAdvRetrieveStepViewModel
 
 	private List<DataOptionsTreeViewNode> CreateNodes()
 	{
-		List<DataOptionsTreeViewNode> list = new List<DataOptionsTreeViewNode>();
-		foreach (AdvRetrieveParameter item in AdvRetrieveParameter.All)
+		List<DataOptionsTreeViewNode> nodes = new List<DataOptionsTreeViewNode>();
+		foreach (AdvRetrieveParameter parameter in AdvRetrieveParameter.All)
 		{
-			List<DataOptionViewModel> list2 = new List<DataOptionViewModel>();
-			foreach (AdvRetrieveField fieldsInParameter in AdvRetrieveDataOptionSet.GetFieldsInParameter(item.Code))
+			List<DataOptionViewModel> dataOptions = new List<DataOptionViewModel>();
+			foreach (AdvRetrieveField field in AdvRetrieveDataOptionSet.GetFieldsInParameter(parameter.Code))
 			{
-				list2.Add(new DataOptionViewModel
+				dataOptions.Add(new DataOptionViewModel
 				{
 					IsChecked = true,
-					Name = fieldsInParameter.Name,
-					DescriptionText = fieldsInParameter.DescriptionText
+					Name = field.Name,
+					DescriptionText = field.DescriptionText
 				});
 			}
-			list.Add(new DataOptionsTreeViewNode
+			nodes.Add(new DataOptionsTreeViewNode
 			{
-				Name = item.Name,
-				DataOptionsViewModels = list2,
-				IsExpanded = (item.Code == AdvRetrieveParameter.EnumCode.Data)
+				Name = parameter.Name,
+				DataOptionsViewModels = dataOptions,
+				IsExpanded = (parameter.Code == AdvRetrieveParameter.EnumCode.Data)
 			});
 		}
-		return list;
+		return nodes;
 	}
 
 	private AdvRetrieveDataOptionsSelectionModel GetCurrentSelectionsModel()
