@@ -1653,15 +1653,15 @@ public static class ParameterService
 
                 var definition = paramElement.GetDefinition();
 
-                var flag1 = true;
-                if (!definition.VariesAcrossGroups && (long)definition.BuiltInParameter != -1L)
+                var varies = true;
+                if (!definition.VariesAcrossGroups && definition.BuiltInParameter != BuiltInParameter.INVALID)
                 {
-                    flag1 = false;
+                    varies = false;
                 }
 
-                var flag2 = field.FieldType == ScheduleFieldType.Instance;
+                var isInstance = field.FieldType == ScheduleFieldType.Instance;
                      
-                if (!(IsTextParameter(definition) & flag1 & flag2))
+                if (!(IsTextParameter(definition) & varies & isInstance))
                 {
                     continue;
                 }
@@ -1744,7 +1744,7 @@ public static class ParameterService
     private static bool IsParameterEnabled(ParameterElement paramElem, ScheduleField field)
     {
         var definition = paramElem.GetDefinition();
-        var varies = definition.VariesAcrossGroups || (long)definition.BuiltInParameter == -1L;
+        var varies = definition.VariesAcrossGroups || definition.BuiltInParameter == BuiltInParameter.INVALID;
         var isInstance = field.FieldType == ScheduleFieldType.Instance;
         return IsTextParameter(definition) && varies && isInstance;
     }
