@@ -123,7 +123,7 @@ namespace SyvoVex.External
                 LoggerService.LogInfo($"GetProjectWarnings: Last shared date: {lastSharedDate}");
 
                 // Check for DataUnderReview first (priority)
-                if (IsMoreRecent(latestDataProvidedDate, lastSharedDate))
+                if (IsOlder(latestDataProvidedDate, lastSharedDate))
                 {
                     LoggerService.LogInfo("GetProjectWarnings: Data under review warning");
                     return new GetProjectWarningsResponse
@@ -189,7 +189,7 @@ namespace SyvoVex.External
             return difference > 14;
         }
 
-        private bool IsMoreRecent(System.DateTime? date1, DateTime? date2)
+        private bool IsOlder(System.DateTime? date1, DateTime? date2)
         {
             if (!date1.HasValue || !date2.HasValue)
                 return false;

@@ -936,7 +936,7 @@ namespace Braledor.Services.AdvancedRetrieve.DataProviders
 
                 // A shared export newer than the newest retrieval is checked first. For example, a
                 // retrieval on day 5 and an export on day 10 give DataUnderReview.
-                if (IsMoreRecent(latestDataProvidedDate, lastSharedDate))
+                if (IsOlder(latestDataProvidedDate, lastSharedDate))
                 {
                     LoggerService.LogInfo($"GetProjectWarnings: Data under review warning");
                     return new GetProjectWarningsResponse
@@ -1017,7 +1017,7 @@ namespace Braledor.Services.AdvancedRetrieve.DataProviders
         /// <param name="date1">First date to compare</param>
         /// <param name="date2">Second date to compare</param>
         /// <returns>True if date1 is earlier than date2, false otherwise (also false if either date is null)</returns>
-        private bool IsMoreRecent(DateTime? date1, DateTime? date2)
+        private bool IsOlder(DateTime? date1, DateTime? date2)
         {
             if (date1 == null || date2 == null)
             {
