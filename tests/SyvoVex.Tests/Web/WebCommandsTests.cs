@@ -123,8 +123,8 @@ namespace SyvoVex.Tests.Web
             Assert.Matches("System.Windows.Window|user32", failures);
         }
 
-        [Fact]
-        public void OnlyTheUsersOwnProjectsCanBeChosenInTheProjectSteps()
+        /// <summary>The Retrieve and Advanced Retrieve windows, signed in, over one shared project and one that is not shared.</summary>
+        private (ImportWindowViewModel, AdvRetrieveWindowViewModel) ProjectSteps()
         {
             _doc.Add(new Phase { Name = "New Construction" });
             _doc.Add(new PhaseFilter { Name = "Show All" });
@@ -134,6 +134,13 @@ namespace SyvoVex.Tests.Web
             var retrieve = new ImportWindowViewModel(new UIApplication(_doc.Application) { ActiveUIDocument = new UIDocument(_doc) },
                 new RetrieveConfig(), _service, new BraledorProjectsCache(), new Settings(_api.Urls.First() + "/"), null, null);
             var advancedRetrieve = new AdvRetrieveWindowViewModel(new AdvRetrieveConfig(), _doc, _service, new Settings(_api.Urls.First() + "/"));
+            return (retrieve, advancedRetrieve);
+        }
+
+        [Fact]
+        public void OnlyTheUsersOwnProjectsCanBeChosenInTheProjectSteps()
+        {
+            var (retrieve, advancedRetrieve) = ProjectSteps();
 
             foreach (var (step, canNext) in new (IStepViewModel, Func<bool>)[] { (retrieve.CurrentStep, () => retrieve.CanNext), (advancedRetrieve.CurrentStep, () => advancedRetrieve.NextCommand.CanExecute(null)) })
             {
@@ -151,14 +158,7 @@ namespace SyvoVex.Tests.Web
         [Fact]
         public void TheProjectFilterHoldsWhenTheProjectListIsRefreshed()
         {
-            _doc.Add(new Phase { Name = "New Construction" });
-            _doc.Add(new PhaseFilter { Name = "Show All" });
-            _service.LoginWithRefreshTokenOnly();
-            _service.CreateProject();
-            new HttpClient().PostAsJsonAsync(_api.Urls.First() + "/projects", new { Name = "Not shared" }).Result.EnsureSuccessStatusCode();
-            var retrieve = new ImportWindowViewModel(new UIApplication(_doc.Application) { ActiveUIDocument = new UIDocument(_doc) },
-                new RetrieveConfig(), _service, new BraledorProjectsCache(), new Settings(_api.Urls.First() + "/"), null, null);
-            var advancedRetrieve = new AdvRetrieveWindowViewModel(new AdvRetrieveConfig(), _doc, _service, new Settings(_api.Urls.First() + "/"));
+            var (retrieve, advancedRetrieve) = ProjectSteps();
 
             foreach (var step in new IStepViewModel[] { retrieve.CurrentStep, advancedRetrieve.CurrentStep })
             {
