@@ -15,20 +15,7 @@ namespace SyvoVex.Services
 		{
 			try
 			{
-				if (!File.Exists(FilePath))
-				{
-					return new List<ScheduleEditorLayout>();
-				}
-
-				string json = File.ReadAllText(FilePath);
-				if (string.IsNullOrWhiteSpace(json))
-				{
-					return new List<ScheduleEditorLayout>();
-				}
-
-				ScheduleEditorLayoutStore store = JsonConvert.DeserializeObject<ScheduleEditorLayoutStore>(json);
-
-				return store?.Layouts ?? new List<ScheduleEditorLayout>();
+				return ReadAll();
 			}
 			catch (Exception ex)
 			{
