@@ -50,10 +50,6 @@ namespace SyvoVex.Models
         public const string renumberingToolRulesConfigFieldName = "renumberingToolRulesConfig";
         public const string renumberingToolExcludedRoomsConfigFieldName= "renumberingToolExcludedRoomsConfig";
 
-        /// <summary>
-        /// Only the file name and rules fields are added when the schema is built here; the
-        /// excluded-rooms field names above are not part of it.
-        /// </summary>
         public static Schema GetSchema()
         {
             // A schema registered earlier in the session under this GUID is returned as is, with
@@ -73,6 +69,8 @@ namespace SyvoVex.Models
 
             builder.AddSimpleField(renumberingToolConfigFileNameFieldName, typeof(string));
             builder.AddSimpleField(renumberingToolRulesConfigFieldName, typeof(string));
+            builder.AddSimpleField(renumberingToolExcludedRoomsConfigFileNameFieldName, typeof(string));
+            builder.AddSimpleField(renumberingToolExcludedRoomsConfigFieldName, typeof(string));
             return builder.Finish();
         }
 

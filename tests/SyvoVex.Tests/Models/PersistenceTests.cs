@@ -52,10 +52,12 @@ namespace SyvoVex.Tests.Models
             var doc = new Document();
             RDRSettingsPersistanceSchema.Save(doc, RDRSettingsPersistanceSchema.Load(doc));
             RenumberingToolPersistanceSchema.Save(doc, "rules.json", "{\"rules\":1}");
+            RenumberingToolPersistanceSchema.SaveExpressions(doc, "rooms.json", "R-101");
 
             var loaded = RenumberingToolPersistanceSchema.Load(doc);
             Assert.Equal("rules.json", loaded.RenumberingToolConfigFileName);
             Assert.Equal("{\"rules\":1}", loaded.RenumberingToolRulesConfig);
+            Assert.Equal(("rooms.json", "R-101"), (loaded.RenumberingToolExcludedRoomsConfigFileName, loaded.RenumberingToolExcludedRoomsConfig));
             Assert.Equal(2, new FilteredElementCollector(doc).OfClass(typeof(DataStorage)).Count());
         }
     }

@@ -70,16 +70,22 @@ namespace SyvoVex.Tests.Retrieve
         }
 
         // A project whose retrieval workbook holds one sheet of the given rows.
-        private ProjectModel ProjectWithWorkbook(params string[][] rows)
+        private ProjectModel ProjectWithWorkbook(params string[][] rows) => ProjectWithWorkbook(new[] { rows });
+
+        // A project whose retrieval workbook holds a sheet for each given set of rows.
+        private ProjectModel ProjectWithWorkbook(string[][][] sheets)
         {
             _service.CreateProject();
             var project = _service.GetProjects().Single();
-            var data = new string[rows.Length, rows[0].Length];
-            for (int r = 0; r < rows.Length; r++)
-                for (int c = 0; c < rows[0].Length; c++)
-                    data[r, c] = rows[r][c];
             var path = Path.Combine(_dir, "Retrieval.xlsx");
-            ExcelService.SaveToExcel(new[] { new ZenvatroTableDataSheet { Name = "Data", TableData = new ZenvatroTableData { Data = data } } }, path);
+            ExcelService.SaveToExcel(sheets.Select((rows, i) =>
+            {
+                var data = new string[rows.Length, rows[0].Length];
+                for (int r = 0; r < rows.Length; r++)
+                    for (int c = 0; c < rows[0].Length; c++)
+                        data[r, c] = rows[r][c];
+                return new ZenvatroTableDataSheet { Name = i == 0 ? "Data" : "Sheet" + (i + 1), TableData = new ZenvatroTableData { Data = data } };
+            }).ToArray(), path);
             using var http = new HttpClient();
             var sas = http.PostAsJsonAsync(_api.Urls.First() + $"/projects/{project.Id}/files/sas", new { FileName = "Retrieval.xlsx", Kind = "retrieval" })
                 .Result.Content.ReadFromJsonAsync<FileSasResponseModel>().Result;
@@ -296,6 +302,25 @@ namespace SyvoVex.Tests.Retrieve
 
             Assert.True(response.Success, response.ErrorMessage);
             Assert.Equal(new[] { "HW-1", "HW-2" }, _doors.Select(d => d.LookupParameter("ZENVATRO Hardware Set").AsString()));
+            handler.Stop();
+        }
+
+        [Fact]
+        public void IpcRetrieveSkipsAWorkbookSheetThatHoldsNoDoors()
+        {
+            var project = ProjectWithWorkbook(new[]
+            {
+                new[] { new[] { "Project", "Revision" }, new[] { "Tower", "3" } },
+                new[] { new[] { "braledorId", "hardwareSet" }, new[] { "b:" + _doors[0].UniqueId, "HW-1" } },
+            });
+            using var handler = new IpcHandler(_service, new RevitEventHandler(), Path.Combine(_dir, "ipc"));
+            handler.Start();
+            var parameter = Ask<CreateBraledorParameterResponse>(handler, "CreateBraledorParameter").CreatedParameter;
+
+            var response = SingleRetrieve(handler, project, parameter);
+
+            Assert.True(response.Success, response.ErrorMessage);
+            Assert.Equal(1, response.Result.OpeningsUpdated);
             handler.Stop();
         }
 

@@ -770,7 +770,7 @@ namespace SyvoVex.External.Services
 
                             Parameter hwParameter = ElemParam.HWParameter;
                             Parameter urlParameter = ElemParam.URLParameter;
-                            var doorZenvatroModel = doorModel.Doors.FirstOrDefault(d => d.UniqueId == revitDoorElement.UniqueId);
+                            var doorZenvatroModel = doorModel.Doors?.FirstOrDefault(d => d.UniqueId == revitDoorElement.UniqueId);
                             if (doorZenvatroModel == null) continue;
 
                             //wrap parameters
