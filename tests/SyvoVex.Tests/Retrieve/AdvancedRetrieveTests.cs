@@ -28,6 +28,8 @@ using ZenvatroPlugin.Application.API.Abstract.Services;
 
 namespace SyvoVex.Tests.Retrieve
 {
+    using Settings = SyvoVex.Tests.Send.Settings;
+
     // Revit runs every raised external event at once, and the shared-parameter file is one per session:
     // the classes that raise events or change that file take turns.
     [Collection("Revit session")]

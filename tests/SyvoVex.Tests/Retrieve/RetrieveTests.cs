@@ -17,10 +17,11 @@ using SyvoVex.Views.Models.Export;
 using SyvoVex.Views.Models.Import;
 using Xunit;
 using ZenvatroPlugin.Application.API.Abstract.Auth;
-using ZenvatroPlugin.Application.API.Abstract.Services;
 
 namespace SyvoVex.Tests.Retrieve
 {
+    using Settings = SyvoVex.Tests.Send.Settings;
+
     // Revit runs every raised external event at once, and the shared-parameter file is one per session:
     // the classes that raise events or change that file take turns.
     [Collection("Revit session")]
@@ -170,14 +171,6 @@ namespace SyvoVex.Tests.Retrieve
 
             Assert.Equal(ParameterWarning.NotShared, wizard.CheckSelectedParameter());
         }
-    }
-
-    // The web service's address, the one setting the retrieve tests read.
-    internal sealed class Settings : IConfigurationManager
-    {
-        private readonly string _apiUrl;
-        public Settings(string apiUrl) => _apiUrl = apiUrl;
-        public string GetSetting(string name) => name == "BraledorApiUrl" ? _apiUrl : string.Empty;
     }
 
     internal sealed class NoAuth : IAuthService

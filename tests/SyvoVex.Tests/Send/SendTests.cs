@@ -216,6 +216,7 @@ namespace SyvoVex.Tests.Send
         }
     }
 
+    // The web service's address, the one setting that the Send, Retrieve and web-service tests read.
     internal sealed class Settings : IConfigurationManager
     {
         private readonly string _apiUrl;

@@ -15,10 +15,11 @@ using SyvoVex.Services.Common.Persistance;
 using SyvoVex.Services.Exceptions;
 using Xunit;
 using ZenvatroPlugin.Application.API.Abstract.Auth;
-using ZenvatroPlugin.Application.API.Abstract.Services;
 
 namespace SyvoVex.Tests.Services
 {
+    using Settings = SyvoVex.Tests.Send.Settings;
+
     public class WebServiceTests : IDisposable
     {
         private readonly WebApplication _api = BraledorApiStandIn.Start("http://127.0.0.1:0");
@@ -138,13 +139,6 @@ namespace SyvoVex.Tests.Services
         private static string Token(DateTime expires) => new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(
             claims: new[] { new Claim("email", "ann@example.com"), new Claim("http://sydero.com/claims/user_id", "42"), new Claim("http://sydero.com/claims/roles", "RevitPremium") },
             notBefore: expires.AddHours(-2), expires: expires));
-
-        private sealed class Settings : IConfigurationManager
-        {
-            private readonly string _apiUrl;
-            public Settings(string apiUrl) => _apiUrl = apiUrl;
-            public string GetSetting(string name) => name == "BraledorApiUrl" ? _apiUrl : string.Empty;
-        }
 
         private sealed class FakeAuth : IAuthService
         {
